@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BtnEquipSelect : MonoBehaviour {
+
+	public Animation BtnEquip;
+	
+	void OnClick () 
+	{
+		BtnEquip.Play("BtnEquipSelectedState");
+	}
+}

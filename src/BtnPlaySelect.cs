@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BtnPlaySelect : MonoBehaviour 
+{
+	public Animation BtnPlay;
+	
+	void OnClick () 
+	{
+		BtnPlay.Play("BtnPlaySelectedState");
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BtnUpgradeUnlockSelect : MonoBehaviour 
+{
+	public Animation BtnUpgradeUnlock;
+	
+	void OnClick () 
+	{
+		BtnUpgradeUnlock.Play("UpgradeUnlockButtonSelectedState");
+	}
+}

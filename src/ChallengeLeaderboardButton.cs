@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ChallengeLeaderboardButton : MonoBehaviour {
+	
+	public enum Type {challenge, leaderboard}
+	public  Type type;
+	
+	void OnClick() {
+		Audio.Play(Audio.audioIns.category);
+	}
+}

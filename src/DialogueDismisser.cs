@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DialogueDismisser : MonoBehaviour {
+	
+	void OnClick() {
+		Tutorial.Tap();
+	}
+}

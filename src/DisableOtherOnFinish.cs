@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class DisableOtherOnFinish : MonoBehaviour {
+
+	public string finishAnimation;
+	public GameObject gameObject;
+	
+	void Update() {
+		if (Jive.IsFinished(animation[finishAnimation])) {
+			gameObject.SetActive(false);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ExitButton : MonoBehaviour {
+	
+	void OnClick() {
+		BrivoRix.Unity3d.SdkU3d.exit();	
+		Application.Quit();
+	}
+}

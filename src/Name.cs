@@ -1,0 +1,7 @@
+/// <summary>
+/// Implementers return the display name used for this object.
+/// </summary>
+public interface Name
+{
+    string GetName();
+}

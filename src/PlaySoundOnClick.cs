@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; it does nothing by itself.
+/// </summary>
+public class PlaySoundOnClick : MonoBehaviour {
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ResetDataButton : MonoBehaviour {
+	
+	void OnClick() {
+		Persistent.ResetData();
+		Audio.Play(Audio.audioIns.category);
+	}
+}

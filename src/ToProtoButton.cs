@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ToProtoButton : MonoBehaviour {
+
+	public UserProto proto;
+	
+	void OnClick() {
+        proto.ShowOn();
+	}
+}

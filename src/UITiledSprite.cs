@@ -1,0 +1,14 @@
+using System;
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class UITiledSprite : UISlicedSprite
+{
+	/// <summary>
+	/// Keeps the sliced-sprite behaviour but always reports the tiled type.
+	/// </summary>
+	public override Type type
+	{
+		get { return Type.Tiled; }
+	}
+}
