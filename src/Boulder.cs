@@ -59,8 +59,8 @@ public class Boulder : MonoBehaviour {
 			// Stuck without floor under it and with no open tile beside it in the same section,
 			// the boulder waits popOutDelay and is then thrown up and in the tilt direction.
 			if (settled && !floorInFront) {
-				bool westClear = !Castle.IsSolidFloor(westC) && Castle.GetSection(westC) == mySect && Castle.GetTile(westC) != Castle.Tile.Empty;
-				bool eastClear = !Castle.IsSolidFloor(eastC) && Castle.GetSection(eastC) == mySect && Castle.GetTile(eastC) != Castle.Tile.Empty;
+				bool westClear = !Castle.IsSolidFloor(westC) && Castle.GetSection(westC) == mySect && Castle.GetTile(westC) != Tile.Empty;
+				bool eastClear = !Castle.IsSolidFloor(eastC) && Castle.GetSection(eastC) == mySect && Castle.GetTile(eastC) != Tile.Empty;
 				if (!westClear && !eastClear) {
 					popOutDelayNow -= Time.deltaTime;
 					if (popOutDelayNow <= 0) {

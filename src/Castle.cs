@@ -635,8 +635,8 @@ public class Castle : MonoBehaviour
                     fakeConstruct.SetOrigin(coords);
                     fakeConstruct.Place();
                     fakeObject.GetComponent<FakeFloor>().Initialize(Quads.GetQuad(
-                        FloorIsLight(x, newFake) ? (castle.vacation ? QuadID.floorLightVacation : QuadID.floorLight) :
-                            (castle.vacation ? QuadID.floorDarkVacation : QuadID.floorDark),
+                        FloorIsLight(x, newFake) ? (castle.vacation ? QuadID.floorVacLight : QuadID.floorLight) :
+                            (castle.vacation ? QuadID.floorVacDark : QuadID.floorDark),
                         castle.colors[newFake]), patch);
                 }
             }
@@ -896,7 +896,7 @@ public class Castle : MonoBehaviour
                 Coords coords = new Coords(x, y);
                 Quad quad = new Quad();
                 Vector3 origin = GetWallCenter(coords) + new Vector3(0, -(floorOffset + floorThick), wallWidth);
-                quad = AdjustForEdge(Quads.GetQuad(dungeon ? QuadID.wallDungeon : vacation ? QuadID.wallVacation : QuadID.wall, color), coords);
+                quad = AdjustForEdge(Quads.GetQuad(dungeon ? QuadID.wallDark : vacation ? QuadID.wallVac : QuadID.wall, color), coords);
                 AddQuad(quad, origin);
                 origin = GetFloorCenter(coords);
                 if (IsEdge(coords))
@@ -907,9 +907,9 @@ public class Castle : MonoBehaviour
                 else if (tiles[x, y] != Tile.Gap && tiles[x, y] != Tile.LadderTop)
                 {
                     quad = Quads.GetQuad(FloorIsLight(x, y) ? (vacation ? 
-                        QuadID.floorLightVacation : 
+                        QuadID.floorVacLight : 
                         QuadID.floorLight) : 
-                        (vacation ? QuadID.floorDarkVacation : QuadID.floorDark), color);
+                        (vacation ? QuadID.floorVacDark : QuadID.floorDark), color);
                     AddQuad(quad, origin);
                 }
                 else if (tiles[x, y] == Tile.LadderTop)

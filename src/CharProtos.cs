@@ -25,7 +25,7 @@ public class CharProtos : MonoBehaviour
         // For these types, the type is written into the shared prototype before it is returned.
         // This suggests one prototype entry may serve several of them, so the prototype's type is
         // whichever was asked for last.
-        if (type == Character.Type.Peasant || type == Character.Type.LittleKnightShieldWood || type == Character.Type.LittleKnightShieldSteel || type == Character.Type.LKMiner || type == Character.Type.LKMinerWood || type == Character.Type.LKMinerSteel || type == Character.Type.LKVacWood || type == Character.Type.LKVacSteel)
+        if (type == Character.Type.LittleKnight || type == Character.Type.LittleKnightShieldWood || type == Character.Type.LittleKnightShieldSteel || type == Character.Type.LKMiner || type == Character.Type.LKMinerWood || type == Character.Type.LKMinerSteel || type == Character.Type.LKVacWood || type == Character.Type.LKVacSteel)
         {
             CharProtos.charProtos.protos[(int)type].type = type;
         }

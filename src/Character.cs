@@ -469,7 +469,7 @@ public class Character : MonoBehaviour, Center
 					else if (value == State.doorExit) {
 						// Teleports to the paired door's midpoint and walks away from it, opposite
 						// that door's dir.
-						GameObject counterpart = Castle.GetConstruct(Castle.GetCoords(transform.position)).GetComponent<Door>().neighbor;
+						Construct counterpart = Castle.GetConstruct(Castle.GetCoords(transform.position)).GetComponent<Door>().neighbor;
 						Door newExit = counterpart.GetComponent<Door>();
 						transform.position = newExit.between;
 						rigidbody.velocity = new Vector3(speed * -newExit.dir, 0, 0);
@@ -943,7 +943,7 @@ public class Character : MonoBehaviour, Center
 								{
 									// Already within 3 tiles of the target's floor center, so the
 									// hero stops where it is and shoots.
-									if(Mathf.Abs(transform.position.x - Castle.GetFloorCenter(atkCoords).x) <= Castle.tileSize * ranbowRangeTiles) {
+									if(Mathf.Abs(transform.position.x - Castle.GetFloorCenter(atkCoords).x) <= Castle.wallWidth * ranbowRangeTiles) {
 										target = transform.position;
 									}
 								}
@@ -1083,7 +1083,7 @@ public class Character : MonoBehaviour, Center
 		if(state != State.treadmill) {
 			// A shielded scream princess within one tile redirects the hero to destroy the nearby
 			// scream machine first.
-			if(task == Task.princess && PrincessShield.activeForCoords(section, coords.y) && intendGoal.type == Goal.Type.scream && coords.y == targetCoords.y && (coords.x >= targetCoords.x - 1 && coords.x <= targetCoords.x + 1)) {
+			if(task == Task.princess && PrincessShield.activeForCoords(section, coords.y) && intendGoal.type == Goal.Type.princess && coords.y == targetCoords.y && (coords.x >= targetCoords.x - 1 && coords.x <= targetCoords.x + 1)) {
 				Construct machine = Game.game.GetScreamMachineNear(section, coords.y);
 				if(machine != null) {
 					atk = machine.GetComponentInChildren<Attackable>();
@@ -1097,7 +1097,7 @@ public class Character : MonoBehaviour, Center
 			} else if(coordsFacing == Coords.zero && targetCoords != coords) {
 				// Special case: if we're approaching a goal we want to stop by, we get a Tile.Basic there.
 				Tile currentTile = Castle.GetTile(coords);
-				if(intendGoal != null && intendGoal.type == Goal.Type.scream && currentTile == Tile.Door && coords == intendGoal.GetComponent<Princess>().screamMachine.GetOrigin()) {
+				if(intendGoal != null && intendGoal.type == Goal.Type.princess && currentTile == Tile.Door && coords == intendGoal.GetComponent<Princess>().screamMachine.GetOrigin()) {
 					currentTile = Tile.Basic;
 				}
 				if (currentTile == Tile.Door) {
@@ -1391,7 +1391,7 @@ public class Character : MonoBehaviour, Center
 				float attackRange = atk.transform.position.x - transform.position.x;
 				// Melee gives up and re-approaches past 1.25 tiles. Ranged attackers keep firing
 				// from any distance.
-				if (!isRanged && Mathf.Abs (attackRange) > Castle.tileSize * 1.25f) {
+				if (!isRanged && Mathf.Abs (attackRange) > Castle.wallWidth * 1.25f) {
 					state = State.run;
 				}
 				else {
@@ -2381,7 +2381,7 @@ public class Character : MonoBehaviour, Center
 		bool seenTrap = false;
 		while(!seenTrap && (coords.x >= Castle.GetFloorStart (coords.y) && coords.x <= Castle.GetFloorEnd (coords.y)) &&
 		      Castle.GetSection (coords) == section) {
-			Attackable[] atks = CharMap.GetGuards(coords);
+			CharMapICP<Attackable> atks = CharMap.GetGuards(coords);
 			foreach(Attackable atk in atks) {
 				Character enemyChar = atk.GetComponent<Character>();
 				// Eligible guards are free, not carrying, not mid-rescue, grounded or shocked, and

@@ -1356,7 +1356,7 @@ public class Game : MonoBehaviour
         {
             // Shekel, evilness and powerup pickups are tapped silently, which collects them. Other
             // pickups are destroyed outright.
-            if (p.type == PickupType.shekel || p.type == PickupType.evilness || p.type == PickupType.powerup) // non screams act like buttons in jscript
+            if (p.type == PickupType.doomShekel || p.type == PickupType.evilness || p.type == PickupType.powerup) // non screams act like buttons in jscript
             {
                 p.audio = false;
                 p.OnTap();

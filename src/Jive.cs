@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 
 
-public class Jive
+public static class Jive
 {
     // changing this is not enough (you also need to change the settings in the 2D Toolkit prefab)
     public const float uiPixelsToUnit = 0.0013020834f;
@@ -82,7 +82,7 @@ public class Jive
         return IsZero(v1 - v2);
     }
 
-    public static T SelectRandomly<T>(T[] array)
+    public static T SelectRandomly<T>(this T[] array)
     {
         // An empty array makes Range return 0, which is out of bounds.
         return array[UnityEngine.Random.Range(0, array.Length)];
@@ -345,7 +345,7 @@ public class Jive
         }
     }
 
-    public static bool IsFinished(AnimationState anim)
+    public static bool IsFinished(this AnimationState anim)
     {
         // True one frame early, so the last frame counts as finished.
         return anim.time + Time.deltaTime >= anim.length;
@@ -462,7 +462,7 @@ public class Jive
         Notification.Notify(trap, NotifyOf.trapDamaged);
     }
 
-    public static float RightBound(Transform t)
+    public static float RightBound(this Transform t)
     {
         Bounds bounds = NGUIMath.CalculateAbsoluteWidgetBounds(t);
         return bounds.center.x + bounds.extents.x;

@@ -72,7 +72,7 @@ public class PlacementOverlay : MonoBehaviour {
 		}
 		// below shifts the overlay down one construct height, wall keeps it, anything else shifts
 		// it up one.
-		int extraVertical = c.verticalPlacement == VerticalPlacement.below ? -1 : c.verticalPlacement == VerticalPlacement.wall ? 0 : 1;
+		int extraVertical = c.verticalPlacement == VerticalPlacement.floor ? -1 : c.verticalPlacement == VerticalPlacement.wall ? 0 : 1;
 		Coords coords = c.GetOrigin();
 		float constructHeight = 1.787234f;
 		transform.localScale = new Vector3(3, constructHeight, 1);

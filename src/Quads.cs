@@ -57,7 +57,7 @@ public class Quads
 		Atlases.InjectUVs(ref q, "CDB_frame_vertical");
 		// Half-extents are used throughout, so this frame is 0.8 wide and about 5.36 tall around
 		// its centre.
-		quads[(int)QuadID.CDBFrameVertical] = q;
+		quads[(int)QuadID.wallCrossSection] = q;
 		q = new Quad();
 		q.normalDefined = false;
 		q.uvDefined = true;
@@ -66,7 +66,7 @@ public class Quads
 		q.pur = new Vector3(wallWidthH, floorThickH, 0f); // Upper-right
 		q.plr = new Vector3(wallWidthH, 0-floorThickH, 0f); // Lower-right
 		Atlases.InjectUVs(ref q, "CDB_frame_horizontal");
-		quads[(int)QuadID.CDBFrameHorizontal] = q;
+		quads[(int)QuadID.floorCrossSection] = q;
 		// Geometry-only quads below carry a normal instead of UVs; no atlas lookup is done for
 		// them.
 		q = new Quad();
@@ -77,7 +77,7 @@ public class Quads
 		q.pur = new Vector3(wallWidthH, 0f, wallWidthH); // Upper-right
 		q.plr = new Vector3(wallWidthH, 0f, -wallWidthH); // Lower-right
 		q.normal = Vector3.up;
-		quads[(int)QuadID.NormalDownPlus] = q;
+		quads[(int)QuadID.floorCollider] = q;
 		q = new Quad();
 		q.normalDefined = true;
 		q.uvDefined = false;
@@ -86,7 +86,7 @@ public class Quads
 		q.pur = new Vector3(0f, 0f, wallWidthH); // Upper-right
 		q.plr = new Vector3(0f, -0.5f, wallWidthH); // Lower-right
 		q.normal = Vector3.up;
-		quads[(int)QuadID.NormalDown] = q;
+		quads[(int)QuadID.floorColliderCrossSection] = q;
 		q = new Quad();
 		q.normalDefined = true;
 		q.uvDefined = false;
@@ -95,7 +95,7 @@ public class Quads
 		q.pur = new Vector3(0f, wallHeightH, wallWidthH); // Upper-right
 		q.plr = new Vector3(0f, wallHeightH, -wallWidthH); // Lower-right
 		q.normal = Vector3.right;
-		quads[(int)QuadID.NormalCorner] = q;
+		quads[(int)QuadID.wallCollider] = q;
 		// Each colour writes its nine quads at base ID plus c * 9; the atlas names are built by
 		// appending the colour suffix, so every suffixed sprite must exist in the atlas.
 		for (int c = 0; c < numColors; ++c) {
@@ -108,7 +108,7 @@ public class Quads
 			q.pur = new Vector3(wallWidthH, wallHeightH, 0f); // Upper-right
 			q.plr = new Vector3(wallWidthH, -wallHeightH, 0f); // Lower-right
 			Atlases.InjectUVs(ref q, "CDB_wall_1" + colorName);
-			quads[(int)QuadID.CDBWall1 + c * coloredCount] = q;
+			quads[(int)QuadID.wall + c * coloredCount] = q;
 			q = new Quad();
 			q.normalDefined = false;
 			q.uvDefined = true;
@@ -117,7 +117,7 @@ public class Quads
 			q.pur = new Vector3(wallWidthH, wallHeightH, 0f); // Upper-right
 			q.plr = new Vector3(wallWidthH, -wallHeightH, 0f); // Lower-right
 			Atlases.InjectUVs(ref q, "t2_wall1" + colorName);
-			quads[(int)QuadID.T2Wall1 + c * coloredCount] = q;
+			quads[(int)QuadID.wallDark + c * coloredCount] = q;
 			q = new Quad();
 			q.normalDefined = false;
 			q.uvDefined = true;
@@ -126,7 +126,7 @@ public class Quads
 			q.pur = new Vector3(wallWidthH, wallHeightH, 0f); // Upper-right
 			q.plr = new Vector3(wallWidthH, -wallHeightH, 0f); // Lower-right
 			Atlases.InjectUVs(ref q, "CDB_t4_wall" + colorName);
-			quads[(int)QuadID.CDBT4Wall + c * coloredCount] = q;
+			quads[(int)QuadID.wallVac + c * coloredCount] = q;
 			q = new Quad();
 			q.normalDefined = false;
 			q.uvDefined = true;
@@ -137,7 +137,7 @@ public class Quads
 			q.pur = new Vector3(wallWidthH, 0f, wallWidthH); // Upper-right
 			q.plr = new Vector3(wallWidthH, -floorOffset, wallWidthH); // Lower-right
 			Atlases.InjectUVs(ref q, "CDB_t1_floor" + colorName);
-			quads[(int)QuadID.CDBT1Floor + c * coloredCount] = q;
+			quads[(int)QuadID.floorEmpty + c * coloredCount] = q;
 			q = new Quad();
 			q.normalDefined = false;
 			q.uvDefined = true;
@@ -146,7 +146,7 @@ public class Quads
 			q.pur = new Vector3(wallWidthH, 0f, wallWidthH); // Upper-right
 			q.plr = new Vector3(wallWidthH, -floorOffset, wallWidthH); // Lower-right
 			Atlases.InjectUVs(ref q, "CDB_t1_floortile_1" + colorName);
-			quads[(int)QuadID.CDBT1Floortile1 + c * coloredCount] = q;
+			quads[(int)QuadID.floorLight + c * coloredCount] = q;
 			q = new Quad();
 			q.normalDefined = false;
 			q.uvDefined = true;
@@ -155,7 +155,7 @@ public class Quads
 			q.pur = new Vector3(wallWidthH, 0f, wallWidthH); // Upper-right
 			q.plr = new Vector3(wallWidthH, -floorOffset, wallWidthH); // Lower-right
 			Atlases.InjectUVs(ref q, "CDB_t1_floortile_2" + colorName);
-			quads[(int)QuadID.CDBT1Floortile2 + c * coloredCount] = q;
+			quads[(int)QuadID.floorDark + c * coloredCount] = q;
 			q = new Quad();
 			q.normalDefined = false;
 			q.uvDefined = true;
@@ -164,7 +164,7 @@ public class Quads
 			q.pur = new Vector3(wallWidthH, 0f, wallWidthH); // Upper-right
 			q.plr = new Vector3(wallWidthH, -floorOffset, wallWidthH); // Lower-right
 			Atlases.InjectUVs(ref q, "CDB_t4_floortile_1" + colorName);
-			quads[(int)QuadID.CDBT4Floortile1 + c * coloredCount] = q;
+			quads[(int)QuadID.floorVacLight + c * coloredCount] = q;
 			q = new Quad();
 			q.normalDefined = false;
 			q.uvDefined = true;
@@ -173,7 +173,7 @@ public class Quads
 			q.pur = new Vector3(wallWidthH, 0f, wallWidthH); // Upper-right
 			q.plr = new Vector3(wallWidthH, -floorOffset, wallWidthH); // Lower-right
 			Atlases.InjectUVs(ref q, "CDB_t4_floortile_2" + colorName);
-			quads[(int)QuadID.CDBT4Floortile2 + c * coloredCount] = q;
+			quads[(int)QuadID.floorVacDark + c * coloredCount] = q;
 			q = new Quad();
 			q.normalDefined = false;
 			q.uvDefined = true;
@@ -184,7 +184,7 @@ public class Quads
 			q.pur = new Vector3(wallWidthH, 0f, 0f); // Upper-right
 			q.plr = new Vector3(wallWidthH, -landingHeight, 0f); // Lower-right
 			Atlases.InjectUVs(ref q, "t1_ladderfloor" + colorName);
-			quads[(int)QuadID.T1Floor + c * coloredCount] = q;
+			quads[(int)QuadID.landing + c * coloredCount] = q;
 		}
 	} // Initialize()
 

@@ -236,7 +236,7 @@ public class SpawnController : MonoBehaviour {
 				}
 				break;
 			}
-			case(SpawnerLoc.Ground):
+			case(SpawnerLoc.Door):
 			{
 				Character.Type t2 = (CharProtos.GetProtoType(type).type);
 				Transform t3 = Instantiate(CharProtos.GetProto(type).transform) as Transform;

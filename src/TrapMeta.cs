@@ -2,11 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-public enum LockTier {
-	none,
-	silver,
-	gold
-}
 
 public class TrapMeta : MonoBehaviour {
 
@@ -902,32 +897,32 @@ public class TrapMeta : MonoBehaviour {
 	void Start() {
 		//Descriptions
 		descr[(int) TrapType.AC]			 = "冰冻所有途经的英雄并使其减速一段时间。brrr！";
-		descr[(int) TrapType.Dripper]		 = "来自上方的死亡威胁！安装在裂缝或是梯子的上面来袭击多个英雄。";
-		descr[(int) TrapType.HeartBomb]		 = "将多个英雄立即赶出城堡！炸弹魔鬼与您志同道合。";
+		descr[(int) TrapType.AcidDripper]		 = "来自上方的死亡威胁！安装在裂缝或是梯子的上面来袭击多个英雄。";
+		descr[(int) TrapType.BombMinion]		 = "将多个英雄立即赶出城堡！炸弹魔鬼与您志同道合。";
 		descr[(int) TrapType.Boot]			 = "点击给英雄一脚！比其他的手动陷阱恢复的更快。";
-		descr[(int) TrapType.BuzzSaw]		 = "安装在天花板上造成美妙的折磨！";
+		descr[(int) TrapType.Buzzsaw]		 = "安装在天花板上造成美妙的折磨！";
 		descr[(int) TrapType.Crossbow]		 = "远程攻击！在远方用弓箭打得英雄找不到北。";
-		descr[(int) TrapType.Cupidbot]		 = "爱无处不在！丘比特之箭让英雄马上与你坠入爱河！";
-		descr[(int) TrapType.Decoy]			 = "诱骗英雄来营救山寨公主";
-		descr[(int) TrapType.FatDemon]		 = "这个帅哥用他的大肚子阻挡途经的英雄。";
+		descr[(int) TrapType.CupidBot]		 = "爱无处不在！丘比特之箭让英雄马上与你坠入爱河！";
+		descr[(int) TrapType.DecoyPrincess]			 = "诱骗英雄来营救山寨公主";
+		descr[(int) TrapType.FatTroll]		 = "这个帅哥用他的大肚子阻挡途经的英雄。";
 		descr[(int) TrapType.FireballCannon] = "从远处点燃英雄！给予重创！";
 		descr[(int) TrapType.Generator]		 = "生产额外的资源来加速你搭建陷阱。好好算算！";
 		descr[(int) TrapType.Laser]			 = "一次发射3条激光束，击杀这些讨厌的英雄！";
-		descr[(int) TrapType.Heart] 		 = "来势汹汹！大块头恶魔在整个楼层狂奔。";
-		descr[(int) TrapType.Jbox]			 = "治愈破损的陷阱和佣兵。她是个有爱心的人，不是打手！";
-		descr[(int) TrapType.Lucky]			 = "佣兵没有空间限制！是黑暗统治者的好朋友。";
+		descr[(int) TrapType.MassiveMinion] 		 = "来势汹汹！大块头恶魔在整个楼层狂奔。";
+		descr[(int) TrapType.MedicMinion]			 = "治愈破损的陷阱和佣兵。她是个有爱心的人，不是打手！";
+		descr[(int) TrapType.Minion]			 = "佣兵没有空间限制！是黑暗统治者的好朋友。";
 		descr[(int) TrapType.PirateCannon]	 = "点击来装备，清扫整个楼层。yaaarrr！";
 		descr[(int) TrapType.SlotMachine]	 = "试试你的运气！你是下一个大赢家吗？";
 		descr[(int) TrapType.Spikes]		 = "安装在地面上，刺穿这些不速之客。ouch！";
 		descr[(int) TrapType.Stomper]		 = "点击从天花板放下秤砣。视屏游戏的城堡主题";
 		descr[(int) TrapType.Tentacles] 	 = "从天花板上抽打英雄，甚至可以夺走他们可恶的盾牌！";
-		descr[(int) TrapType.Tesla]		 	 = "击杀途经的英雄，用绳子把他们绑成一捆，揍死他们。";
-		descr[(int) TrapType.Vent]			 = "释放PM2.5，毒害途经的英雄和制造伤害。快戴好口罩！";
+		descr[(int) TrapType.TeslaCoil]		 	 = "击杀途经的英雄，用绳子把他们绑成一捆，揍死他们。";
+		descr[(int) TrapType.ToxicVent]			 = "释放PM2.5，毒害途经的英雄和制造伤害。快戴好口罩！";
 		descr[(int) TrapType.TrapDoor]		 = "使英雄坠落楼下一层。一夜回到解放前！";
 		descr[(int) TrapType.Treadmill]		 = "使一个英雄停止攻击原地跑步。感受一下吧！";
-		descr[(int) TrapType.Water]			 = "点击英雄，制造一些伤害，同时可以生产资源。棒棒哒！";
+		descr[(int) TrapType.IronMaiden]			 = "点击英雄，制造一些伤害，同时可以生产资源。棒棒哒！";
 		descr[(int) TrapType.Boulder]		 = "倾斜你的设备，将这个巨石推向英雄！";
-		descr[(int) TrapType.Waxline]		 = "在城堡的墙壁上流窜，电击沿途碰到的英雄。流动的电流！";
+		descr[(int) TrapType.SparkMinion]		 = "在城堡的墙壁上流窜，电击沿途碰到的英雄。流动的电流！";
 		
 		//Traploading Data
 		trapData[(int) TrapType.Spikes].purchased 		= true;
@@ -937,16 +932,16 @@ public class TrapMeta : MonoBehaviour {
 		// Traps not listed here stay LockTier.none, which is the array default.
 		locks[(int) TrapType.FireballCannon]	= LockTier.silver;
 		locks[(int) TrapType.Laser]				= LockTier.silver;
-		locks[(int) TrapType.Jbox]				= LockTier.silver;
-		locks[(int) TrapType.Vent]				= LockTier.silver;
-		locks[(int) TrapType.BuzzSaw]			= LockTier.silver;
+		locks[(int) TrapType.MedicMinion]				= LockTier.silver;
+		locks[(int) TrapType.ToxicVent]				= LockTier.silver;
+		locks[(int) TrapType.Buzzsaw]			= LockTier.silver;
 		
-		locks[(int) TrapType.Cupidbot]			= LockTier.gold;
-		locks[(int) TrapType.Decoy]				= LockTier.gold;
-		locks[(int) TrapType.Heart]				= LockTier.gold;
+		locks[(int) TrapType.CupidBot]			= LockTier.gold;
+		locks[(int) TrapType.DecoyPrincess]				= LockTier.gold;
+		locks[(int) TrapType.MassiveMinion]				= LockTier.gold;
 		locks[(int) TrapType.PirateCannon]		= LockTier.gold;
 		locks[(int) TrapType.SlotMachine]		= LockTier.gold;
-		locks[(int) TrapType.Tesla]				= LockTier.gold;
+		locks[(int) TrapType.TeslaCoil]				= LockTier.gold;
 		
 		Initialize();
 	}
@@ -1261,12 +1256,12 @@ public class TrapMeta : MonoBehaviour {
 			protos[(int) TrapType.SlotMachine].GetComponent<SlotMachine>().luck = arg;
 			break;
 		case U.TeslaCoilChainCount:
-			protos[(int) TrapType.Tesla].GetComponent<Zapper>().chainCount = (int) arg;
+			protos[(int) TrapType.TeslaCoil].GetComponent<Zapper>().chainCount = (int) arg;
 			break;
 			
 			
 		case U.ToxicVentDuration:
-			protos[(int) TrapType.Vent].GetComponent<ToxicVent>().duration = arg;
+			protos[(int) TrapType.ToxicVent].GetComponent<ToxicVent>().duration = arg;
 			break;
 		case U.TreadmillDuration:
 			protos[(int) TrapType.Treadmill].GetComponent<Treadmill>().duration = arg;
@@ -1274,11 +1269,11 @@ public class TrapMeta : MonoBehaviour {
 			
 			
 		case U.IronMaidenScreams:
-			protos[(int) TrapType.Water].GetComponent<IronMaiden>().screams = (int) arg;
+			protos[(int) TrapType.IronMaiden].GetComponent<IronMaiden>().screams = (int) arg;
 			break;
 			
 		case U.SparkMinionSpeed: 
-			protos[(int) TrapType.Waxline].GetComponent<SparkMinion>().speed = arg;
+			protos[(int) TrapType.SparkMinion].GetComponent<SparkMinion>().speed = arg;
 			break;
 			
 			
@@ -1304,25 +1299,25 @@ public class TrapMeta : MonoBehaviour {
 			protos[(int) TrapType.Boot].GetComponent<Boot>().damage = arg;
 			break;
 		case U.Attack_MassiveMinion:
-			protos[(int) TrapType.Heart].GetComponent<Minion>().damage = arg;
+			protos[(int) TrapType.MassiveMinion].GetComponent<Minion>().damage = arg;
 			break;
 		case U.Attack_Spikes:
 			protos[(int) TrapType.Spikes].GetComponent<Trap>().damage = arg;
 			break;
 		case U.Attack_IronMaiden:
-			protos[(int) TrapType.Water].GetComponent<IronMaiden>().damage = arg;
+			protos[(int) TrapType.IronMaiden].GetComponent<IronMaiden>().damage = arg;
 			break;
 			
 			
 			
 		case U.CriticalChance_Buzzsaw:
-			protos[(int) TrapType.BuzzSaw].GetComponent<Trap>().critChance = arg;
+			protos[(int) TrapType.Buzzsaw].GetComponent<Trap>().critChance = arg;
 			break;
 		case U.CriticalChance_Crossbow:
 			projProtos[(int) ProjType.Harpoon].GetComponent<Projectile>().critChance = arg;
 			break;
 		case U.CriticalChance_Minion:
-			protos[(int) TrapType.Lucky].GetComponent<Minion>().critChance = arg;
+			protos[(int) TrapType.Minion].GetComponent<Minion>().critChance = arg;
 			break;
 		case U.CriticalChance_Spikes:
 			protos[(int) TrapType.Spikes].GetComponent<Trap>().critChance = arg;
@@ -1334,7 +1329,7 @@ public class TrapMeta : MonoBehaviour {
 			
 			
 		case U.AttackSpeed_AcidDripper:
-			protos[(int) TrapType.Dripper].GetComponent<Dripper>().speed = arg;
+			protos[(int) TrapType.AcidDripper].GetComponent<Dripper>().speed = arg;
 			break;
 		case U.AttackSpeed_Crossbow:
 			protos[(int) TrapType.Crossbow].GetComponent<Trap>().cooldown = arg;
@@ -1371,7 +1366,7 @@ public class TrapMeta : MonoBehaviour {
 			Minion.bombMinionFireChance = arg;
 			break;
 		case U.Fire_DecoyPrincess:
-			traps[(int) TrapType.Decoy].GetComponent<DecoyPrincess>().fireChance = arg;
+			traps[(int) TrapType.DecoyPrincess].GetComponent<DecoyPrincess>().fireChance = arg;
 			break;
 			
 			
@@ -1400,7 +1395,7 @@ public class TrapMeta : MonoBehaviour {
 			protos[(int) TrapType.Boulder].GetComponent<Boulder>().hitsLeft = (int) arg;
 			break;
 		case U.Hits_SparkMinion:
-			protos[(int) TrapType.Waxline].GetComponent<SparkMinion>().hitsLeft = (int) arg;
+			protos[(int) TrapType.SparkMinion].GetComponent<SparkMinion>().hitsLeft = (int) arg;
 			break;
 			
 			

@@ -1096,8 +1096,8 @@ public class Tutorial : MonoBehaviour
 					// Right after the hero reveal, a different shocked idle pose is used.
 					stein.PlayContinuous(
 						part == Part.p1o2 ? 
-						Evilstein.State.shockIdle :
-						Evilstein.State.shockedIdle);
+						Evilstein.State.shock :
+						Evilstein.State.idle);
 				}
 			}
 		}

@@ -25,7 +25,7 @@ public class Zapper : MonoBehaviour {
    /// <summary>
    /// Attack length comes from the shared trap table, indexed by this trap type.
    /// </summary>
-   float shockTime { get { return TrapMeta.durations [(int)TrapType.Zapper]; } }
+   float shockTime { get { return TrapMeta.durations [(int)Character.Inf.Shock]; } }
 
    // Time between shocks.
    public float cooldown = 1.0f;
@@ -121,7 +121,7 @@ public class Zapper : MonoBehaviour {
       for (int dir = -range; dir <= range; ++dir) {
          Coords c = Castle.GetCoords(t.position) + new Coords(dir, 0);
          if (Castle.IsInBounds(c) && Castle.IsInCastle(c)) {
-            Character[] chars = CharMap.GetCharacters(c);
+            CharMapICP<Character> chars = CharMap.GetCharacters(c);
 
             foreach (Character ch in chars) {
                // Distance is measured from this zapper on x, not from t, so chained picks prefer

@@ -1,0 +1,212 @@
+// Stand-in for the Unity 4 engine's legacy animation (UnityEngine.Animation, AnimationState, AnimationClip,
+// WrapMode, TrackedReference): states are made on demand by name, enabled states advance their time by
+// deltaTime*speed each frame (Host.Step), and a Once/Default state stops at its length, ClampForever holds,
+// Loop wraps. Nothing is animated; only the timing is kept.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum WrapMode
+	{
+		Default = 0,
+		Once = 1,
+		Clamp = 1,
+		Loop = 2,
+		PingPong = 4,
+		ClampForever = 8
+	}
+
+	public class TrackedReference
+	{
+		public static bool operator ==(TrackedReference x, TrackedReference y) { return ReferenceEquals(x, y); }
+		public static bool operator !=(TrackedReference x, TrackedReference y) { return !ReferenceEquals(x, y); }
+		public override bool Equals(object o) { return ReferenceEquals(this, o); }
+		public override int GetHashCode() { return base.GetHashCode(); }
+		public static implicit operator bool(TrackedReference exists) { return !ReferenceEquals(exists, null); }
+	}
+
+	public class AnimationClip : Object
+	{
+		// Seconds; a host that makes clips gives them their length.
+		public float length = 1f;
+		public WrapMode wrapMode;
+	}
+
+	public sealed class AnimationState : TrackedReference
+	{
+		internal Animation m_Animation;
+		public float time;
+		public float speed = 1f;
+		public float weight;
+		public bool enabled;
+		public WrapMode wrapMode;
+		public AnimationClip clip;
+		public string name;
+
+		public float length { get { return clip != null ? clip.length : 1f; } }
+
+		public float normalizedTime
+		{
+			get { return length > 0f ? time / length : 0f; }
+			set { time = value * length; }
+		}
+
+		internal WrapMode EffectiveWrap
+		{
+			get
+			{
+				if (wrapMode != WrapMode.Default) return wrapMode;
+				if (m_Animation != null && m_Animation.wrapMode != WrapMode.Default) return m_Animation.wrapMode;
+				return clip != null ? clip.wrapMode : WrapMode.Default;
+			}
+		}
+
+		internal void Advance(float dt)
+		{
+			if (!enabled) return;
+			time += dt * speed;
+			float len = length;
+			switch (EffectiveWrap)
+			{
+				case WrapMode.ClampForever:
+					if (time > len) time = len;
+					break;
+				case WrapMode.Loop:
+				case WrapMode.PingPong:
+					if (len > 0f && time >= len) time %= len;
+					break;
+				default:
+					if (time >= len || time < 0f)
+					{
+						enabled = false;
+						time = 0f;
+						weight = 0f;
+					}
+					break;
+			}
+		}
+	}
+
+	public sealed class Animation : Behaviour, IEnumerable
+	{
+		readonly List<AnimationState> m_States = new List<AnimationState>();
+		public AnimationClip clip;
+		public WrapMode wrapMode;
+		public bool playAutomatically = true;
+
+		public AnimationState this[string name]
+		{
+			get { return State(name); }
+		}
+
+		AnimationState Find(string name)
+		{
+			foreach (AnimationState s in m_States)
+				if (s.name == name) return s;
+			return null;
+		}
+
+		AnimationState State(string name)
+		{
+			AnimationState s = Find(name);
+			if (s != null) return s;
+			s = new AnimationState();
+			s.m_Animation = this;
+			s.name = name;
+			s.clip = clip != null && clip.name == name ? clip : null;
+			m_States.Add(s);
+			return s;
+		}
+
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			AnimationState s = State(newName);
+			s.clip = clip;
+		}
+
+		public bool isPlaying
+		{
+			get
+			{
+				foreach (AnimationState s in m_States)
+					if (s.enabled) return true;
+				return false;
+			}
+		}
+
+		public bool IsPlaying(string name)
+		{
+			AnimationState s = Find(name);
+			return s != null && s.enabled;
+		}
+
+		public bool Play()
+		{
+			if (clip == null) return m_States.Count > 0 && Play(m_States[0].name);
+			return Play(clip.name);
+		}
+
+		public bool Play(string animation)
+		{
+			AnimationState target = State(animation);
+			foreach (AnimationState s in m_States)
+			{
+				if (s == target) continue;
+				s.enabled = false;
+				s.time = 0f;
+				s.weight = 0f;
+			}
+			target.enabled = true;
+			target.time = target.speed < 0f ? target.length : 0f;
+			target.weight = 1f;
+			return true;
+		}
+
+		public void CrossFade(string animation) { Play(animation); }
+		public void CrossFade(string animation, float fadeLength) { Play(animation); }
+
+		public void Stop()
+		{
+			foreach (AnimationState s in m_States) StopState(s);
+		}
+
+		public void Stop(string name)
+		{
+			AnimationState s = Find(name);
+			if (s != null) StopState(s);
+		}
+
+		static void StopState(AnimationState s)
+		{
+			s.enabled = false;
+			s.time = 0f;
+			s.weight = 0f;
+		}
+
+		// Applies the current state times to the object; nothing to apply here.
+		public void Sample() { }
+
+		public IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
+
+		internal void Tick(float dt)
+		{
+			foreach (AnimationState s in m_States.ToArray()) s.Advance(dt);
+		}
+
+		// Gives a clone its own states (Object.Instantiate).
+		internal void CopyStatesFrom(Animation source)
+		{
+			m_States.Clear();
+			foreach (AnimationState s in source.m_States)
+			{
+				AnimationState c = new AnimationState();
+				c.m_Animation = this;
+				c.name = s.name; c.clip = s.clip; c.time = s.time; c.speed = s.speed; c.weight = s.weight;
+				c.enabled = s.enabled; c.wrapMode = s.wrapMode;
+				m_States.Add(c);
+			}
+		}
+	}
+}

@@ -1,0 +1,30 @@
+// Stand-in for the engine's audio: UnityEngine.AudioClip (a named asset with a length) and UnityEngine.AudioSource
+// (keeps its clip and whether it is playing; no sound is made).
+namespace UnityEngine
+{
+	public class AudioClip : Object
+	{
+		// Seconds.
+		public float length;
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public bool isPlaying { get; private set; }
+
+		public void Play()
+		{
+			isPlaying = clip != null;
+		}
+
+		public void PlayOneShot(AudioClip clip)
+		{
+		}
+
+		public void Stop()
+		{
+			isPlaying = false;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+// Stand-in for 2D Toolkit's tk2dSprite: the plain sprite.
+using UnityEngine;
+
+public class tk2dSprite : tk2dBaseSprite
+{
+}
