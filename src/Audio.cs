@@ -116,9 +116,9 @@ public class Audio : MonoBehaviour {
 		audioIns = this;
 		audioSource = GetComponent<AudioSource>();
 		musicSource = transform.Find("MusicSource").GetComponent<AudioSource>();
-		// A missing key reads as 0, so sound and music both start off until a 1 has been saved.
-		soundOn = PlayerPrefs.GetInt("sound") == 1 ? true : false;
-		musicOn = PlayerPrefs.GetInt("music") == 1 ? true : false;
+		// A missing key reads as 1, so sound and music start on, as the toggles show them.
+		soundOn = PlayerPrefs.GetInt("sound", 1) == 1 ? true : false;
+		musicOn = PlayerPrefs.GetInt("music", 1) == 1 ? true : false;
 	}
 	
 	public static void Play(AudioClip clip)

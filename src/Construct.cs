@@ -81,8 +81,9 @@ public class Construct : MonoBehaviour, IComparable
 	public PlacementResult CanPlaceAt(Coords coords) {
 		if (!Castle.IsInBounds(coords))
 			return PlacementResult.outside;
+		// Only windows sit just outside a floor's ends.
 		if (!Castle.IsInCastle(coords) || !Castle.IsInPlay(coords.y))
-			return IsWindow(Castle.GetConstruct(coords)) ? PlacementResult.window : PlacementResult.outside;
+			return Castle.IsInCastle(coords) || !Castle.GetConstruct(coords) ? PlacementResult.outside : PlacementResult.window;
 		if (Castle.ScreamMachineIsAt(coords))
 			return PlacementResult.scream;
 		bool floor = big || verticalPlacement == VerticalPlacement.floor;
@@ -119,16 +120,11 @@ public class Construct : MonoBehaviour, IComparable
 			return PlacementResult.door;
 		if (there.tag == "Ladder")
 			return PlacementResult.ladder;
-		if (IsWindow(there))
+		if (there.tag == "VacationWindow")
 			return PlacementResult.window;
 		if (there.GetComponent<Goo>())
 			return PlacementResult.goo;
 		return PlacementResult.trap;
-	}
-	
-	static bool IsWindow(Construct c) {
-		return c && (c.tag == "VacationWindow" || c.siegeLadder || 
-			c == Castle.GetLeftWindow(c.origin.y) || c == Castle.GetRightWindow(c.origin.y));
 	}
 	
 	/* DRAG FROM THE SHELF */
@@ -151,12 +147,6 @@ public class Construct : MonoBehaviour, IComparable
 	
 	public static bool IsLifted(GameObject gameObject) {
 		return lifted && gameObject == lifted.gameObject;
-	}
-	
-	public static bool isDragging {
-		get {
-			return lifted;
-		}
 	}
 	
 	/// <summary>

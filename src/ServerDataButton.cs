@@ -6,7 +6,7 @@ public class ServerDataButton : MonoBehaviour {
 	void OnClick() {
 		if (globalData.serverRecord != string.Empty) {
             //写入存档
-            string savePath = Application.persistentDataPath + "/castleDoombadSave";
+            string savePath = Persistent.path;
 
             byte[] buf = Convert.FromBase64String(globalData.serverRecord);
             System.IO.FileStream fs = System.IO.File.Open(savePath, System.IO.FileMode.Create);

@@ -1552,9 +1552,11 @@ public class Tutorial : MonoBehaviour
 			case Construct.PlacementResult.trapDoor:
 				text = trapDoor;
 				break;
+			case Construct.PlacementResult.minionMax: // Minion.Tick reports a full floor with minionMax
 			case Construct.PlacementResult.minion:
 				text = minion;
 				break;
+			case Construct.PlacementResult.sparkMinionMax: // and too many spark minions with sparkMinionMax
 			case Construct.PlacementResult.spark:
 				text = spark;
 				break;

@@ -46,7 +46,7 @@ class ClientAvatar : mbclientavartentity
     }
 	public void get_support_token_ret(Hashtable v) {}
 	//ping
-	public void ping_aft_login_suc() {}
+	public void ping_aft_login_suc(Hashtable v) {}
 	public void save_record_ret(Hashtable v) {}
 	public void save_record_test_ret(Hashtable v) {}
 	public void get_record_ret(Hashtable v) {}

@@ -6,8 +6,8 @@ public class mbserverclient : MonoBehaviour
     private static mbclient.mbclient _client = null;
     private static string _entityId;
     private static string _auth_msg;
-    private static string _ip;
-    private static short _port;
+    private static string _ip { get { return System.Environment.GetEnvironmentVariable("GAME_RPC_HOST") ?? "127.0.0.1"; } }
+    private static short _port { get { return (short)int.Parse(System.Environment.GetEnvironmentVariable("GAME_RPC_PORT") ?? "8766"); } }
     public static string sdkUid = string.Empty;
     public static string udid = string.Empty;
 

@@ -11,6 +11,7 @@ using Xunit;
 public sealed class ServerFixture : IDisposable
 {
     public readonly string Url;
+    public readonly int RpcPort;    // the stand-in's RPC side (GAME_RPC_PORT)
     // Each request the stand-in served, as it prints it: "GET /Path?query -> reply".
     public readonly System.Collections.Generic.List<string> Requests = new System.Collections.Generic.List<string>();
     readonly Process process;
@@ -23,6 +24,8 @@ public sealed class ServerFixture : IDisposable
         ProcessStartInfo psi = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true };
         psi.ArgumentList.Add(dll);
         psi.ArgumentList.Add(port.ToString());
+        RpcPort = FreePort();
+        psi.ArgumentList.Add(RpcPort.ToString());
         process = Process.Start(psi);
         ManualResetEventSlim up = new ManualResetEventSlim();
         process.OutputDataReceived += (s, e) =>
@@ -35,6 +38,8 @@ public sealed class ServerFixture : IDisposable
         if (!up.Wait(TimeSpan.FromSeconds(30)))
             throw new Exception("game-server stand-in did not start");
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", Url);
+        Environment.SetEnvironmentVariable("GAME_RPC_HOST", "127.0.0.1");
+        Environment.SetEnvironmentVariable("GAME_RPC_PORT", RpcPort.ToString());
     }
 
     public bool Served(Func<string, bool> match)

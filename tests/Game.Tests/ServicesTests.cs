@@ -47,19 +47,22 @@ public class ServicesTests
     static int Gold() { return globalData.Decryptionnum(Game.shekels); }
     static int Evil() { return globalData.Decryptionnum(Game.evilness); }
 
-    // Boot's part that services need: audio, globalData, the SDK callback object, and a login through
-    // the SDK stand-in and the server (Login, GetNubId).
+    // The boot's part that services need (UniSDK level: product registration, SDK init and login
+    // through the SDK stand-in and the server's Login and GetNubId), with audio and globalData kept.
     static void LogIn()
     {
-        GameObject a = Go("Audio");
-        a.AddComponent<AudioSource>();
-        Go("MusicSource", a).AddComponent<AudioSource>();
-        a.AddComponent<Audio>();
-        Make<globalData>("globalData");
-        Make<SdkU3dCallbackMessage>("Cube");
-        SdkU3d.setCallbackModule("Cube");
+        Host.BuildScene(() =>
+        {
+            GameObject a = Go("Audio");
+            a.AddComponent<AudioSource>();
+            Go("MusicSource", a).AddComponent<AudioSource>();
+            a.AddComponent<Audio>();
+            a.AddComponent<DontDestroy>();
+            Make<globalData>("globalData").gameObject.AddComponent<DontDestroy>();
+            Make<SdkU3dCallbackMessage>("Cube");
+            Make<UniSDKLogin>("UniSDK");
+        });
         globalData.numid = "";
-        SdkU3d.ntLogin();
         RunUntil(() => globalData.numid != "");
     }
 
@@ -426,8 +429,8 @@ public class ServicesTests
         GameObject.Find("globalData").SendMessage("sendRecord");
         RunUntil(() => server.Served(r => r.StartsWith("POST /SaveRecord") && r.Contains("{\"s\": 0}")));
 
-        File.Delete(Application.persistentDataPath + "/castleDoombadSave");   // a new install, same account
-        Persistent.ResetData();
+        Persistent.ResetData();                          // a new install of the same account
+        Persistent.aid = "none";
         PlayerPrefs.SetInt("serverData", 0);
         Assert.Equal(0, SceneMeta.countCompleted);
         StartButton start = Make<StartButton>("Start");

@@ -69,6 +69,8 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Texture mainTexture;
+		// The renderer this material is the own copy of, if any.
+		internal Renderer owner;
 		Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
 		public Material()
@@ -78,7 +80,7 @@ namespace UnityEngine
 		// A copy of source (what a renderer's own material starts as).
 		public Material(Material source)
 		{
-			name = source.name;
+			name = source.name + " (Instance)";
 			mainTexture = source.mainTexture;
 			colors = new Dictionary<string, Color>(source.colors);
 		}
@@ -129,25 +131,19 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public Material sharedMaterial;
-		Material m_Instance;
 
 		// This renderer's own copy of the shared material, made on first use; from then on it is also the
-		// shared material, as in the engine.
+		// shared material, as in the engine. (A clone that shares it makes its own copy in turn.)
 		public Material material
 		{
 			get
 			{
-				if (m_Instance == null || m_Instance != sharedMaterial)
+				if (sharedMaterial == null || sharedMaterial.owner != this)
 				{
-					m_Instance = sharedMaterial != null ? new Material(sharedMaterial) : new Material();
-					sharedMaterial = m_Instance;
+					sharedMaterial = sharedMaterial != null ? new Material(sharedMaterial) : new Material();
+					sharedMaterial.owner = this;
 				}
-				return m_Instance;
-			}
-			set
-			{
-				sharedMaterial = value;
-				m_Instance = value;
+				return sharedMaterial;
 			}
 		}
 
