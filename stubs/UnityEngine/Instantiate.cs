@@ -103,7 +103,7 @@ namespace UnityEngine
 				bool engine = t.Namespace == "UnityEngine";
 				foreach (FieldInfo f in t.GetFields(Flags))
 				{
-					if (f.IsLiteral || f.IsInitOnly || f.IsNotSerialized) continue;
+					if (f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (engine || Serialized(f)) list.Add(f);
 				}
 			}

@@ -4,7 +4,7 @@ using UnityEngine;
 
 // A small castle as the Game scene and a castle level would hold it (the host's part): 9 floors,
 // floors 0-2 narrow (x 2..7) and 3-8 full width, a gap at (5,1), a ladder at (3,0) (ladder top
-// at (3,1)), a door at (6,0), the scream machine at (4,2), a window outside floor 1 at (8,1);
+// at (3,1)), a wall at (7,0) with a door on each side of it, the scream machine at (4,2), a window outside floor 1 at (8,1);
 // plus the objects the night's code finds around it: Game (its Start does not run: the scene
 // flow is not part of these jobs), camera, Touches, Control, Audio, Protos, the trap shelf with
 // one DragIcon per trap type, the selected-icon marker, placement overlay, garbage can, Tutorial
@@ -58,6 +58,19 @@ public class CastleFixture
         return Host.MakePrefab(go);
     }
 
+    static Door DoorPiece(Coords at, Door.Side side)
+    {
+        Construct c = Piece("Door", at, "Door");
+        Door door = c.gameObject.AddComponent<Door>();
+        door.enterFromSide = side;
+        door.fadeL = New("FadeL", c.transform);
+        door.fadeR = New("FadeR", c.transform);
+        door.torchL = New("TorchL", c.transform).transform;
+        door.torchR = New("TorchR", c.transform).transform;
+        door.betweenTrans = New("Between", c.transform).transform;
+        return door;
+    }
+
     public static CastleFixture Build(int stage = 8, Action<CastleFixture> prefabs = null)
     {
         Host.Reset();
@@ -89,6 +102,9 @@ public class CastleFixture
         source.gameObject.AddComponent<Audio>();
 
         ingame = New("Ingame", null, "Ingame").transform;
+        New("BLAnchor", ingame, "BLAnchor").transform.localPosition = new Vector3(-480, -320, 0);
+        New("BRAnchor", ingame, "BRAnchor").transform.localPosition = new Vector3(480, -320, 0);
+        New("TLAnchor", ingame, "TLAnchor").transform.localPosition = new Vector3(-480, 320, 0);
         Protos protos = Add<Protos>("Protos");
         protos.notificationV = Host.MakePrefab(Add<Notification>("Notification").gameObject).transform;
         protos.notificationV.gameObject.AddComponent<Animation>();
@@ -125,7 +141,13 @@ public class CastleFixture
         castle.floorProto = Host.MakePrefab(floorProto.gameObject).GetComponent<MeshFilter>();
         castle.atlasesProto = Host.MakePrefab(New("AtlasesPreload"));
         Piece("Ladder", new Coords(3, 0), "Ladder");
-        Piece("Door", new Coords(6, 0), "Door");
+        // A door pair through the wall at (7,0): (6,0) on its left, (7,0) on its right.
+        Construct wall = Piece("Wall", new Coords(7, 0), "Wall", VerticalPlacement.wall);
+        castle.walls = new[] { wall };
+        Door left = DoorPiece(new Coords(6, 0), Door.Side.left);
+        Door right = DoorPiece(new Coords(7, 0), Door.Side.right);
+        left.neighbor = right.GetComponent<Construct>();
+        right.neighbor = left.GetComponent<Construct>();
         Piece("Window", new Coords(8, 1));
         screamMachine = Piece("ScreamMachine", new Coords(4, 2), "ScreamMachine");
 
@@ -159,7 +181,8 @@ public class CastleFixture
     TrapShelf BuildShelf()
     {
         TrapShelf shelf = Add<TrapShelf>("TrapShelf", null, "TrapShelf");
-        shelf.gameObject.AddComponent<Animation>();
+        // Its clips hold their last pose (TrapShelf.Update disables a finished one itself).
+        shelf.gameObject.AddComponent<Animation>().wrapMode = WrapMode.ClampForever;
         Transform t = shelf.transform;
         shelf.lPart = Add<UISprite>("lPart", t).transform;
         shelf.rPart = Add<UISprite>("rPart", t).transform;

@@ -31,6 +31,13 @@ public class HeroTests
         Character c = null;
         Host.BuildScene(() =>
         {
+            if (Audio.audioIns.characterSubs == null)
+            {
+                // The Audio object's per-hero-type sound sets.
+                Audio.audioIns.characterSubs = new CharacterAudioSub[18];
+                for (int i = 0; i < 18; i++)
+                    Audio.audioIns.characterSubs[i] = CastleFixture.Add<CharacterAudioSub>("Sounds" + i, Audio.audioIns.transform);
+            }
             GameObject go = CastleFixture.New("Hero");
             go.layer = 10;
             Animation anim = go.AddComponent<Animation>();
@@ -61,7 +68,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void HeroWalksToThePrincessGrabsHerAndHeadsForTheDoor()
+    public void HeroWalksToThePrincessAndGrabsHer()
     {
         CastleFixture f = CastleFixture.Build();
         Princess p = PrincessAtMachine(f);
@@ -75,7 +82,7 @@ public class HeroTests
         Assert.Same(hero.transform, p.transform.parent);
         Assert.False(p.inMachine);
         Assert.True(Princess.grabbedThisNight);
-        Assert.Equal(hero.GetComponent<Goal>() ?? p.GetComponent<Goal>(), hero.carriedGoal);
+        Assert.Same(p.GetComponent<Goal>(), hero.carriedGoal);
     }
 
     [Fact]

@@ -68,6 +68,13 @@ public class NightTests
                         at = at.Find(parts[i]) ?? CastleFixture.New(parts[i], at).transform;
                     if (!at.GetComponent<UILabel>()) at.gameObject.AddComponent<UILabel>();
                 }
+                AnimationClip intro = new AnimationClip();
+                intro.name = "Intro";
+                intro.length = 1.5f;
+                intro.wrapMode = WrapMode.ClampForever;
+                Animation panelAnim = p.gameObject.AddComponent<Animation>();
+                panelAnim.AddClip(intro, "Intro");
+                panelAnim["Intro"].wrapMode = WrapMode.ClampForever;
                 p.gameObject.SetActive(false);
             }
             results.campLose = r.Find("CampLose");
@@ -130,10 +137,14 @@ public class NightTests
         Assert.True(results.gameObject.activeSelf);
         Assert.Equal(Results.State.challengeAnim, results.state);
 
-        results.Next();   // continue past the challenge debrief
+        Host.RunFor(2f);  // the challenge debrief plays, then waits for Continue
+        Assert.Equal(Results.State.challenge, results.state);
+        results.Next();
         Assert.True(results.campWinCrown.gameObject.activeSelf);
+        results.campWinCrown.animation.Play("Intro");   // the panel's own intro (the engine plays it on enable)
         Host.RunFor(2f);  // the crown bonus is paid, then next / retry / exit show
         Assert.Equal(Results.State.result, results.state);
+        Assert.Empty(Host.Exceptions);
         Assert.True(globalData.Decryptionnum(Game.shekels) > shekels);
         Assert.True(results.nextButtonGo.activeSelf && results.retryButtonGo.activeSelf && results.exitButton.activeSelf);
     }
@@ -163,6 +174,7 @@ public class NightTests
         Assert.Equal(Game.State.results, f.game.state);
         Assert.False(SceneMeta.completed[Game.stage]);
         Assert.True(results.gameObject.activeSelf);
+        Host.RunFor(2f);
         results.Next();
         Assert.True(results.campLose.gameObject.activeSelf);
     }

@@ -86,11 +86,11 @@ public class PlacementTests
 
         Game.screams = 1000;
         f.DragToTile(TrapType.Spikes, new Coords(4, 0));
-        f.DragToTile(TrapType.Spikes, new Coords(7, 0)); // still cooling down
-        Assert.False(Castle.GetConstruct(new Coords(7, 0)));
+        f.DragToTile(TrapType.Spikes, new Coords(2, 0)); // still cooling down
+        Assert.False(Castle.GetConstruct(new Coords(2, 0)));
         Host.RunFor(TrapMeta.cooldowns[(int)TrapType.Spikes] + 0.1f);
-        f.DragToTile(TrapType.Spikes, new Coords(7, 0));
-        Assert.True(Castle.GetConstruct(new Coords(7, 0)));
+        f.DragToTile(TrapType.Spikes, new Coords(2, 0));
+        Assert.True(Castle.GetConstruct(new Coords(2, 0)));
     }
 
     [Fact]
@@ -112,5 +112,43 @@ public class PlacementTests
         Assert.Null(GameObject.Find("Spikes(Clone)(Clone)"));
         Assert.Equal(Construct.PlacementResult.none, Construct.placementResult);
         Assert.Equal(1000, Game.screams);
+    }
+
+    [Fact]
+    public void OpenGarbageCanThrowsAwayTheTappedTrapForOneScream()
+    {
+        CastleFixture f = Night();
+        f.DragToTile(TrapType.Spikes, new Coords(4, 0));
+        Control.control.cameraAndPickingEnabled = true; // as in a night
+        Host.SendMessageTo(f.garbageCan.gameObject, "OnClick");
+        Assert.True(f.garbageCan.open);
+
+        CastleFixture.Touch(f.ScreenAt(new Coords(4, 0)), TouchPhase.Began);
+        Host.Step();
+        CastleFixture.NoTouch();
+        Host.Run(2);
+
+        Assert.False(Castle.GetConstruct(new Coords(4, 0)));
+        Assert.Null(GameObject.Find("Spikes(Clone)(Clone)"));
+        Assert.Single(GameObject.FindGameObjectsWithTag("ScreamPickup"));
+        Assert.False(f.garbageCan.open);
+    }
+
+    [Fact]
+    public void TapWithTheCanClosedRunsTheTrapsOwnAction()
+    {
+        CastleFixture f = Night();
+        f.DragToTile(TrapType.Spikes, new Coords(4, 0));
+        Control.control.cameraAndPickingEnabled = true;
+        int taps = 0;
+        Castle.GetConstruct(new Coords(4, 0)).GetComponent<Pickable>().onTapReleaseDelegate = () => taps++;
+
+        CastleFixture.Touch(f.ScreenAt(new Coords(4, 0)), TouchPhase.Began);
+        Host.Step();
+        CastleFixture.NoTouch();
+        Host.Run(2);
+
+        Assert.Equal(1, taps);
+        Assert.True(Castle.GetConstruct(new Coords(4, 0)));
     }
 }

@@ -17,8 +17,10 @@ public class ServicesTests
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
         Environment.SetEnvironmentVariable("UNISDK_UID", "svc" + (++users) + "-" + Guid.NewGuid().ToString("N").Substring(0, 6));
         Environment.SetEnvironmentVariable("UNISDK_FEATURES", null);
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "svc-tests-" + Environment.ProcessId));
         Host.Reset();
         globalData.serverurl = "0";
+        Assert.NotNull(SceneMeta.completed);   // loads the save first: a first Save() that touches SceneMeta fails
     }
 
     // ---- helpers: the objects a scene would hold, wired as the inspector would ----
