@@ -113,6 +113,9 @@ public class TrapTests
         Assert.Equal(Character.State.trapDoorFall, hero.state);
         Assert.Equal(fallen + 1, Challenge.challengeProg[15]);
         Host.RunFor(1f);
+        Assert.True(door.isOpen);   // kept open while he falls through it
+        hero.transform.position = Castle.GetFloorCenter(new Coords(6, 3));
+        Host.RunFor(1f);
         Assert.False(door.isOpen);
     }
 
