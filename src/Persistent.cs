@@ -13,11 +13,18 @@ public static class Persistent {
 	/// </summary>
 	public static string aid = "none";
 	
+	/// <summary>
+	/// Set once the save has been read or written: until then SceneMeta reads it on first use
+	/// (the title screen shows progress before any game scene loads it).
+	/// </summary>
+	internal static bool used = false;
+	
 	public static string path {
 		get { return Application.persistentDataPath + "/gameSave"; }
 	}
 	
 	public static void Save() {
+		used = true;
 		using (BinaryWriter w = new BinaryWriter(File.Open(path, FileMode.Create))) {
 			w.Write(aid);
 			foreach (bool b in SceneMeta.completed)
@@ -40,6 +47,7 @@ public static class Persistent {
 	/// powerup stocks, and that many fewer traps, challenges and achievements, purchases and stages.
 	/// </summary>
 	public static void Load(bool noPowerupStocks, int rfTraps, int rfChallenges, int rfPurchases, int rfStages) {
+		used = true;
 		ResetAll();
 		if (!File.Exists(path))
 			return;
@@ -69,6 +77,7 @@ public static class Persistent {
 	/// Reset data: everything but the account starts new, and the save is written at once.
 	/// </summary>
 	public static void ResetData() {
+		used = true;
 		ResetAll();
 		Save();
 	}

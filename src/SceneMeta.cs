@@ -37,7 +37,8 @@ public class SceneMeta : MonoBehaviour {
 	
 	static SceneMeta() {
 		// The title screen reads progress before any game scene has loaded the save.
-		Persistent.Load(false, 0, 0, 0, 0);
+		if (!Persistent.used)
+			Persistent.Load(false, 0, 0, 0, 0);
 	}
 	
 	public static int countCompleted {

@@ -39,17 +39,24 @@ namespace GameServer
         {
             HttpListenerRequest req = ctx.Request;
             NameValueCollection q = new NameValueCollection(req.QueryString);
+            string shown = req.Url.PathAndQuery;
             if (req.HttpMethod == "POST" && req.HasEntityBody)
             {
+                NameValueCollection form;
                 using (StreamReader r = new StreamReader(req.InputStream, Encoding.UTF8))
-                    q.Add(HttpUtility.ParseQueryString(r.ReadToEnd()));
+                    form = HttpUtility.ParseQueryString(r.ReadToEnd());
+                q.Add(form);
+                List<string> fields = new List<string>();
+                foreach (string key in form.AllKeys)
+                    fields.Add(key + "=" + (form[key].Length > 40 ? "(" + form[key].Length + " chars)" : form[key]));
+                shown += "?" + string.Join("&", fields);
             }
             string reply;
             lock (state.Lock)
             {
                 reply = Handle(req.Url.AbsolutePath.TrimStart('/'), q);
             }
-            Console.WriteLine(req.HttpMethod + " " + req.Url.PathAndQuery + " -> " + (reply ?? "404"));
+            Console.WriteLine(req.HttpMethod + " " + shown + " -> " + (reply ?? "404"));
             byte[] body = Encoding.UTF8.GetBytes(reply ?? "not found");
             ctx.Response.StatusCode = reply == null ? 404 : 200;
             ctx.Response.ContentType = "text/plain; charset=utf-8";

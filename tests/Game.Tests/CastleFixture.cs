@@ -77,6 +77,7 @@ public class CastleFixture
         string dir = Path.Combine(Path.GetTempPath(), "castle-fixture-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+        Persistent.Load(false, 0, 0, 0, 0); // what Game.OnEnable does on scene start
         Game.stage = stage;
         Game.floorsPlayable = 3;
         Game.down = false;

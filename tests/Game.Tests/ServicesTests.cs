@@ -279,7 +279,8 @@ public class ServicesTests
         Assert.Equal(evil + 10, Evil());
 
         receive.mailConfirm.SetActive(false);
-        receive.SendMessage("OnClick");                  // the same mail again
+        box.buttonGroups[0].transform.Find("Button").SendMessage("OnClick");   // the same mail, from the old list
+        receive.SendMessage("OnClick");
         RunUntil(() => receive.mailConfirm.activeSelf);
         Assert.Equal("领取失败", receive.confirmTitle.text);
         Assert.Equal(gold + 1000, Gold());
@@ -301,6 +302,7 @@ public class ServicesTests
     static void Redeem(GiftExchange g, string code)
     {
         g.desc.text = "请输入兑换码";
+        g.mailConfirm.SetActive(false);
         g.codeLabel.text = code;
         g.SendMessage("OnClick");
         RunUntil(() => g.mailConfirm.activeSelf || g.desc.text != "请输入兑换码");
@@ -344,7 +346,6 @@ public class ServicesTests
         SdkU3d.ntLogin();
         RunUntil(() => globalData.numid != "");
         Assert.NotEqual(first, globalData.numid);
-        g.mailConfirm.SetActive(false);
         Redeem(g, "VIP8888");
         Assert.Equal("兑换码已被使用", g.desc.text);
 
@@ -405,7 +406,9 @@ public class ServicesTests
     {
         LogIn();
         WatchAdsButton ad = Make<WatchAdsButton>("WatchAds", null, false);
+        ad.gameObject.AddComponent<BoxCollider>();
         ad.gameObject.AddComponent<ButtonDown>();
+        ad.textLabel = Make<UILabel>("label", ad.gameObject);
         ad.labels = new UILabel[0];
         ad.sprites = new UISprite[0];
         ad.gameObject.SetActive(true);
@@ -416,8 +419,11 @@ public class ServicesTests
 
         ApplifierImpactMobile.skipVideo = true;
         Host.RunFor(3.5f);
+        Assert.Equal("watch", ad.textLabel.text);
         ad.SendMessage("OnClick");
         ApplifierImpactMobile.skipVideo = false;
+        Host.Step();
+        Assert.Equal("wait", ad.textLabel.text);         // the video was shown, and skipped
         Assert.Equal(evil + 50, Evil());
     }
 
@@ -429,7 +435,7 @@ public class ServicesTests
         SceneMeta.completed[0] = SceneMeta.completed[1] = SceneMeta.completed[2] = true;
         Persistent.Save();
         GameObject.Find("globalData").SendMessage("sendRecord");
-        RunUntil(() => server.Served(r => r.StartsWith("POST /SaveRecord") && r.Contains("{\"s\": 0}")));
+        RunUntil(() => server.Served(r => r.StartsWith("POST /SaveRecord?u=" + globalData.aid + "&") && r.Contains("&c=3&")));
 
         Persistent.ResetData();                          // a new install of the same account
         Persistent.aid = "none";

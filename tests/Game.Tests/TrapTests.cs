@@ -96,7 +96,7 @@ public class TrapTests
         Assert.Equal(onMills + 1, Challenge.challengeProg[20]);
         Host.RunFor(1.2f);
         Assert.NotEqual(Character.State.treadmill, hero.state);
-        Assert.True(hero.rigidbody.velocity.y > 0 || hero.state != Character.State.jumpHold);
+        Assert.Equal(Character.State.jumpHold, hero.state);
         Assert.Equal(onMills, Challenge.challengeProg[20]);
     }
 
