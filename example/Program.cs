@@ -37,7 +37,7 @@ static class Program
         }
         grid.GetChild(open).SendMessage("OnClick");
         Until(() => Application.loadedLevelName == "Game", 600);
-        Console.WriteLine("started stage " + (Game.stage + 1) + " (index " + Game.stage + "), castle scene " + SceneMeta.GetSceneName(Game.stageNight));
+        Console.WriteLine("started stage " + (Game.stage + 1) + " (index " + Game.stage + ") in the Game level");
         return 0;
     }
 

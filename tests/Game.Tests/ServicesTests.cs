@@ -130,6 +130,23 @@ public class ServicesTests
         Assert.True(iap.popupExtras.buttonGroups[(int)PopupExtras.Show.restore].activeSelf);
     }
 
+    [Fact]
+    public void Purchase_OrderRequestFails_StoreFailurePopupAfterWait()
+    {
+        LogIn();
+        IAP iap = Shop();
+        IAPButton buy = Make<IAPButton>("Buy");
+        buy.purchaseID = "iappack2";
+        globalData.secondConfirm = "false";
+        globalData.serverurl = "http://127.0.0.1:" + ServerFixture.FreePort();
+        buy.SendMessage("OnClick");
+        Host.RunFor(29);
+        Assert.True(Jive.iapLoading.activeSelf);
+        Host.RunFor(2);
+        Assert.False(Jive.iapLoading.activeSelf);
+        Assert.True(iap.popupExtras.buttonGroups[(int)PopupExtras.Show.storeActionFailed].activeSelf);
+    }
+
     // ---- 14: sign-in, mail, gift code, sales package ----
     [Fact]
     public void SignIn_FetchShowClaimToday_OnlyOnce()
