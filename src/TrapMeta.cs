@@ -1335,12 +1335,12 @@ public class TrapMeta : MonoBehaviour {
 			protos[(int) TrapType.Crossbow].GetComponent<Trap>().cooldown = arg;
 			break;
 		case U.AttackSpeed_FireballCannon:
-			// This case, like several below, writes to the traps prefab reference and not to the
-			// cloned prototype. Fields already copied into protos are not changed by it.
-			traps[(int) TrapType.FireballCannon].GetComponent<Trap>().cooldown = arg;
+			// Mend: this case and several below wrote to the traps prefab, not to the prototype that
+			// tonight's traps are cloned from, so the upgrade only showed in a later scene.
+			protos[(int) TrapType.FireballCannon].GetComponent<Trap>().cooldown = arg;
 			break;
 		case U.AttackSpeed_Tentacles:
-			traps[(int) TrapType.Tentacles].GetComponent<Tentacles>().cooldown = arg;
+			protos[(int) TrapType.Tentacles].GetComponent<Tentacles>().cooldown = arg;
 			break;
 
 			
@@ -1348,16 +1348,16 @@ public class TrapMeta : MonoBehaviour {
 			projProtos[(int) ProjType.AcidDrip].GetComponent<Drip>().poisonChance = arg;
 			break;
 		case U.PoisonChance_Tentacles:
-			traps[(int) TrapType.Tentacles].GetComponent<Tentacles>().poisonChance = arg;
+			protos[(int) TrapType.Tentacles].GetComponent<Tentacles>().poisonChance = arg;
 			break;
 			
 			
 			
 		case U.ShockChance_Generator:
-			traps[(int) TrapType.Generator].GetComponent<Generator>().shockChance = arg;
+			protos[(int) TrapType.Generator].GetComponent<Generator>().shockChance = arg;
 			break;
 		case U.ShockChance_Treadmill:
-			traps[(int) TrapType.Treadmill].GetComponent<Treadmill>().shockChance = arg;
+			protos[(int) TrapType.Treadmill].GetComponent<Treadmill>().shockChance = arg;
 			break;
 			
 			
@@ -1366,17 +1366,17 @@ public class TrapMeta : MonoBehaviour {
 			Minion.bombMinionFireChance = arg;
 			break;
 		case U.Fire_DecoyPrincess:
-			traps[(int) TrapType.DecoyPrincess].GetComponent<DecoyPrincess>().fireChance = arg;
+			protos[(int) TrapType.DecoyPrincess].GetComponent<DecoyPrincess>().fireChance = arg;
 			break;
 			
 			
 			
 		
 		case U.ReuseTime_Boot:
-			traps[(int) TrapType.Boot].GetComponent<Boot>().cooldown = arg;
+			protos[(int) TrapType.Boot].GetComponent<Boot>().cooldown = arg;
 			break;
 		case U.ReuseTime_Laser:
-			traps[(int) TrapType.Laser].GetComponent<Laser>().timePerShot = arg;
+			protos[(int) TrapType.Laser].GetComponent<Laser>().timePerShot = arg;
 			break;
 		case U.ReuseTime_PirateCannon:
 			protos[(int) TrapType.PirateCannon].GetComponent<Cannon>().cooldown = arg;
@@ -1387,7 +1387,7 @@ public class TrapMeta : MonoBehaviour {
 			protos[(int) TrapType.SlotMachine].GetComponent<SlotMachine>().luck = arg;
 			break;
 		case U.ReuseTime_Stomper:
-			traps[(int) TrapType.Stomper].GetComponent<Stomper>().cooldown = arg;
+			protos[(int) TrapType.Stomper].GetComponent<Stomper>().cooldown = arg;
 			break;
 			
 			
@@ -1400,10 +1400,10 @@ public class TrapMeta : MonoBehaviour {
 			
 			
 		case U.ExplodeChance_FireballCannon:
-			traps[(int) TrapType.FireballCannon].GetComponent<Trap>().explodeChance = arg;
+			protos[(int) TrapType.FireballCannon].GetComponent<Trap>().explodeChance = arg;
 			break;
 		case U.ExplodeChance_Treadmill:
-			traps[(int) TrapType.Treadmill].GetComponent<Treadmill>().explodeChance = arg;
+			protos[(int) TrapType.Treadmill].GetComponent<Treadmill>().explodeChance = arg;
 			break;
 		}
 	}

@@ -1,7 +1,7 @@
 // Stand-in for the Applifier Impact video-ad plugin. A video is ready unless a caller sets
 // campaignsReady to false (setting it calls the campaigns-available or fetch-failed delegate, as a
 // finished or failed campaign fetch does). Showing it calls the delegates the game set, in the order a
-// watched video does: open, video started, video completed (reward key, skipped=false), close.
+// watched video does: open, video started, video completed (reward key, skipped = skipVideo), close.
 using UnityEngine;
 
 public static class ApplifierImpactMobile

@@ -1,7 +1,8 @@
 // Stand-in for the Unity 4 engine's legacy animation (UnityEngine.Animation, AnimationState, AnimationClip,
-// WrapMode, TrackedReference): states are made on demand by name, enabled states advance their time by
-// deltaTime*speed each frame (Host.Step), and a Once/Default state stops at its length, ClampForever holds,
-// Loop wraps. Nothing is animated; only the timing is kept.
+// WrapMode, TrackedReference): states are made on demand by name (taking their clip's wrapMode), enabled states
+// advance their time by deltaTime*speed each frame (Host.Step), and a Once/Default state stops at its length,
+// ClampForever holds, Loop wraps; with playAutomatically the clip plays when the object first wakes. Nothing is
+// animated; only the timing is kept.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -95,6 +96,7 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public WrapMode wrapMode;
 		public bool playAutomatically = true;
+		bool m_AutoPlayed;
 
 		public AnimationState this[string name]
 		{
@@ -116,6 +118,7 @@ namespace UnityEngine
 			s.m_Animation = this;
 			s.name = name;
 			s.clip = clip != null && clip.name == name ? clip : null;
+			if (s.clip != null) s.wrapMode = s.clip.wrapMode;
 			m_States.Add(s);
 			return s;
 		}
@@ -124,6 +127,7 @@ namespace UnityEngine
 		{
 			AnimationState s = State(newName);
 			s.clip = clip;
+			if (clip != null) s.wrapMode = clip.wrapMode;
 		}
 
 		public bool isPlaying
@@ -189,6 +193,15 @@ namespace UnityEngine
 		public void Sample() { }
 
 		public IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
+
+		// Once, when the object is first active (Host.Step, before Start): plays the clip with playAutomatically,
+		// unless a script's Awake already played something.
+		internal void AutoPlay()
+		{
+			if (m_AutoPlayed) return;
+			m_AutoPlayed = true;
+			if (playAutomatically && clip != null && !isPlaying) Play(clip.name);
+		}
 
 		internal void Tick(float dt)
 		{

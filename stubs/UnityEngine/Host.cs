@@ -39,6 +39,7 @@ namespace UnityEngine
 			Application.loadedLevel = 0;
 			Application.ResetPaths();
 			Time.Reset();
+			Physics.Reset();
 			Levels.Clear();
 			OpenedUrls.Clear();
 			QuitRequested = false;
@@ -103,8 +104,10 @@ namespace UnityEngine
 			Time.realtimeSinceStartup += dt;
 
 			FlushDeferred();
+			AutoPlay();
 			RunStarts();
 			Call("FixedUpdate");
+			Physics.Step();
 			Call("Update");
 			foreach (GameObject go in s_GameObjects.ToArray())
 			{
@@ -118,6 +121,21 @@ namespace UnityEngine
 			Coroutines.Tick();
 			Call("LateUpdate");
 			EndOfFrame();
+		}
+
+		// An Animation plays its clip when it first wakes, if playAutomatically is set.
+		static void AutoPlay()
+		{
+			for (int i = 0; i < s_GameObjects.Count; i++)
+			{
+				GameObject go = s_GameObjects[i];
+				if (go.m_Destroyed || !go.activeInHierarchy) continue;
+				foreach (Component c in go.m_Components)
+				{
+					Animation a = c as Animation;
+					if (a != null && !a.m_Destroyed && a.m_Enabled) a.AutoPlay();
+				}
+			}
 		}
 
 		static void RunStarts()

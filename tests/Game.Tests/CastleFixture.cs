@@ -22,6 +22,7 @@ public class CastleFixture
     public Camera camera;
     public Transform ingame;
     public readonly GameObject[] traps = new GameObject[TrapMeta.countTraps];
+    public readonly GameObject[] projectiles = new GameObject[5];   // by TrapMeta.ProjType
 
     public static GameObject New(string name, Transform parent = null, string tag = null)
     {
@@ -55,6 +56,19 @@ public class CastleFixture
         if (more != null) more(go);
         go.SetActive(false); // TrapMeta.Instantiate activates its clones
         traps[(int)type] = go;
+        return Host.MakePrefab(go);
+    }
+
+    // A projectile prefab as TrapMeta's inspector holds it (set it in Build's prefabs callback).
+    public GameObject ProjectilePrefab(TrapMeta.ProjType type, Action<GameObject> more)
+    {
+        GameObject go = New(type.ToString());
+        go.AddComponent<Rigidbody>().useGravity = false;
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        go.AddComponent<Animation>();
+        more(go);
+        go.SetActive(false);
+        projectiles[(int)type] = go;
         return Host.MakePrefab(go);
     }
 
@@ -172,7 +186,7 @@ public class CastleFixture
         trapMeta = Add<TrapMeta>("TrapMeta");
         if (prefabs != null) prefabs(this);
         trapMeta.traps = traps;
-        trapMeta.projectiles = new GameObject[0];
+        trapMeta.projectiles = projectiles;
         game.trapMeta = trapMeta;
 
         tutorial = BuildTutorial();

@@ -429,7 +429,7 @@ public class ServicesTests
         ad.labels = new UILabel[0];
         ad.sprites = new UISprite[0];
         ad.gameObject.SetActive(true);
-        Host.Run(2);
+        Host.RunFor(3.5f);                               // the button asks the ad SDK every 3 s
         int evil = Evil();
         ad.SendMessage("OnClick");
         Assert.Equal(evil + 50, Evil());

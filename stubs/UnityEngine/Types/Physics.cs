@@ -1,6 +1,6 @@
 // Stand-in for the engine's physics components: UnityEngine.Collider, BoxCollider, CapsuleCollider, MeshCollider,
-// Rigidbody, RigidbodyConstraints, ForceMode and Collision. Physics is not simulated: the components hold the
-// values the code writes and reads; the host raises trigger/collision messages itself.
+// Rigidbody, RigidbodyConstraints, ForceMode and Collision. The components hold the values the code writes and
+// reads; the plain step in Physics.cs moves the bodies and sends the trigger/collision messages.
 namespace UnityEngine
 {
 	public class Collider : Component
@@ -19,6 +19,9 @@ namespace UnityEngine
 			return new Bounds(transform.position + Vector3.Scale(localCenter, s),
 				new Vector3(System.Math.Abs(size.x), System.Math.Abs(size.y), System.Math.Abs(size.z)));
 		}
+
+		// Whether the collider's shape meets a world box that already overlaps its bounds (the physics step).
+		internal virtual bool Touches(Bounds box) { return true; }
 	}
 
 	public class BoxCollider : Collider
@@ -48,6 +51,42 @@ namespace UnityEngine
 				Bounds b = sharedMesh.bounds;
 				return WorldBounds(b.center, b.size);
 			}
+		}
+
+		// The mesh's triangles as world boxes (min, max), made again when the mesh or the transform changes.
+		Vector3[] m_TriBoxes = new Vector3[0];
+		(Mesh, Vector3[], int[], Vector3, Quaternion, Vector3) m_TriKey;
+
+		// A box meets the mesh when it overlaps one of its triangles' boxes: a floor or a wall face, not the
+		// whole castle around them.
+		internal override bool Touches(Bounds box)
+		{
+			if (sharedMesh == null) return true;
+			var key = (sharedMesh, sharedMesh.vertices, sharedMesh.triangles, transform.position, transform.rotation, transform.lossyScale);
+			if (!key.Equals(m_TriKey))
+			{
+				m_TriKey = key;
+				Vector3[] v = sharedMesh.vertices;
+				int[] tris = sharedMesh.triangles;
+				m_TriBoxes = new Vector3[tris.Length / 3 * 2];
+				for (int t = 0; t + 2 < tris.Length; t += 3)
+				{
+					Vector3 a = transform.TransformPoint(v[tris[t]]);
+					Vector3 b = transform.TransformPoint(v[tris[t + 1]]);
+					Vector3 c = transform.TransformPoint(v[tris[t + 2]]);
+					m_TriBoxes[t / 3 * 2] = new Vector3(System.Math.Min(a.x, System.Math.Min(b.x, c.x)),
+						System.Math.Min(a.y, System.Math.Min(b.y, c.y)), System.Math.Min(a.z, System.Math.Min(b.z, c.z)));
+					m_TriBoxes[t / 3 * 2 + 1] = new Vector3(System.Math.Max(a.x, System.Math.Max(b.x, c.x)),
+						System.Math.Max(a.y, System.Math.Max(b.y, c.y)), System.Math.Max(a.z, System.Math.Max(b.z, c.z)));
+				}
+			}
+			Vector3 min = box.center - box.extents, max = box.center + box.extents;
+			for (int i = 0; i + 1 < m_TriBoxes.Length; i += 2)
+			{
+				Vector3 lo = m_TriBoxes[i], hi = m_TriBoxes[i + 1];
+				if (lo.x <= max.x && hi.x >= min.x && lo.y <= max.y && hi.y >= min.y && lo.z <= max.z && hi.z >= min.z) return true;
+			}
+			return false;
 		}
 	}
 
