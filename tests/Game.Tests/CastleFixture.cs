@@ -124,6 +124,7 @@ public class CastleFixture
         protos.notificationV = Host.MakePrefab(Add<Notification>("Notification").gameObject).transform;
         protos.notificationV.gameObject.AddComponent<Animation>();
         protos.tapMeV = Host.MakePrefab(Add<TapMe>("TapMe").gameObject).transform;
+        protos.tapMeV.GetComponent<TapMe>().sprite = New("Sprite", protos.tapMeV).transform;
         protos.screamV = Host.MakePrefab(Add<Pickup>("ScreamPickup", null, "ScreamPickup").gameObject).transform;
 
         // Game's Awake sets Game.game; its Start (the stage flow) is left out.

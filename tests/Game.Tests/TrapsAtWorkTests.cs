@@ -34,6 +34,17 @@ public class TrapsAtWorkTests
         f.ShelveForNight(shelf);
         Game.screams = 5000;
         HeroTests.PrincessAtMachine(f);
+        Host.BuildScene(() =>
+        {
+            // The challenge popup a completed challenge shows.
+            Challenge popup = CastleFixture.Add<Challenge>("ChallengePopup");
+            popup.gameObject.AddComponent<Animation>();
+            popup.icon = CastleFixture.Add<UISprite>("Icon", popup.transform);
+            popup.description = CastleFixture.Add<UILabel>("Description", popup.transform);
+            popup.header = CastleFixture.Add<UILabel>("Header", popup.transform);
+            popup.badge = CastleFixture.Add<UISprite>("Badge", popup.transform);
+        });
+        Challenge.Initialize();
         Control.control.cameraAndPickingEnabled = true;
         return f;
     }
@@ -120,8 +131,7 @@ public class TrapsAtWorkTests
         int boots = Challenge.challengeProg[21];
 
         Tap(f, new Coords(2, 2));
-        Host.RunFor(0.45f);
-        Console.WriteLine("DBG attack " + boot.animation["attack"].time + " en " + boot.animation["attack"].enabled + " cd " + boot.cooldownNow + " deadzone " + Control.deadzone + " screen " + f.camera.WorldToScreenPoint(Castle.GetWallCenter(new Coords(2, 2))) + " exc " + Host.Exceptions.Count + " hero " + kicked.state + " layer " + kicked.gameObject.layer);
+        Host.RunFor(0.5f);
         Touch(boot, kicked);   // the kick lands 0.46 s into its clip
         Assert.Equal(70, kicked.attackable.healthNow);
         Assert.Equal(boots + 1, Challenge.challengeProg[21]);
