@@ -71,6 +71,7 @@ public class IronMaiden : MonoBehaviour {
 				else {
 					animation.Play("returnidle");
 					state = State.toIdle;
+					target = null;
 				}
 			}
 			break;
@@ -83,6 +84,7 @@ public class IronMaiden : MonoBehaviour {
 				for (int i = 0; i < screams; i++) {
 					Pickup.Create(GetComponent<Construct>().center, PickupType.scream);
 				}
+				target = null;
 			}
 			break;
 		case State.release:

@@ -114,7 +114,9 @@ public class CastleFixture
 
         AudioSource source = Add<AudioSource>("Audio");
         Add<AudioSource>("MusicSource", source.transform);
-        source.gameObject.AddComponent<Audio>();
+        Audio audio = source.gameObject.AddComponent<Audio>();
+        audio.trollHits = new AudioClip[1];
+        audio.minionAttacks = new AudioClip[1];
 
         ingame = New("Ingame", null, "Ingame").transform;
         New("BLAnchor", ingame, "BLAnchor").transform.localPosition = new Vector3(-480, -320, 0);
@@ -126,10 +128,13 @@ public class CastleFixture
         protos.tapMeV = Host.MakePrefab(Add<TapMe>("TapMe").gameObject).transform;
         protos.tapMeV.GetComponent<TapMe>().sprite = New("Sprite", protos.tapMeV).transform;
         protos.screamV = Host.MakePrefab(Add<Pickup>("ScreamPickup", null, "ScreamPickup").gameObject).transform;
+        protos.screamV.gameObject.AddComponent<Rigidbody>();   // thrown by generators
 
         // Game's Awake sets Game.game; its Start (the stage flow) is left out.
         game = Add<Game>("Game");
         game.enabled = false;
+        game.explosionProto = Host.MakePrefab(New("Explosion")).transform;
+        game.explosionBombMinionProto = Host.MakePrefab(New("ExplosionBombMinion")).transform;
 
         // The level: castle and its baked constructs.
         Atlases atlases = Add<Atlases>("Atlases");
@@ -185,6 +190,13 @@ public class CastleFixture
         Add<MegaScream>("MegaScream");
 
         trapMeta = Add<TrapMeta>("TrapMeta");
+        // Influence tuning by Character.Inf (chill: share of speed kept; fire, poison, shock: damage
+        // per second), tint colours, and the effects a burning or shocked hero wears.
+        trapMeta.coefs = new float[] { 0.5f, 5, 5, 0, 0, 0, 0 };
+        trapMeta.colors = new Color[7];
+        trapMeta.fireParticleSystemProto = Host.MakePrefab(New("FireParticleSystem")).transform;
+        protos.shockV = Host.MakePrefab(New("Shock")).transform;
+        protos.shockMinionV = Host.MakePrefab(New("ShockMinion")).transform;
         if (prefabs != null) prefabs(this);
         trapMeta.traps = traps;
         trapMeta.projectiles = projectiles;

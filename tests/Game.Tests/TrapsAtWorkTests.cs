@@ -155,4 +155,185 @@ public class TrapsAtWorkTests
         Assert.Equal(60, spun.attackable.healthNow);
         Assert.Empty(Host.Exceptions);
     }
+
+    // A hero standing on a tile (his speed held at 0), as the physics step finds him there.
+    static Character Standing(Coords at)
+    {
+        Character hero = HeroTests.Hero(at);
+        hero.Go();
+        hero.speed = 0;
+        return hero;
+    }
+
+    [Fact]
+    public void TeslaCoilAcToxicVentAndTentaclesStrikeHeroesOnTheirTiles()
+    {
+        CastleFixture f = Night(p =>
+        {
+            p.TrapPrefab(TrapType.TeslaCoil, VerticalPlacement.floor, Trap<Zapper>(z =>
+            {
+                z.damage = 10; z.chainCount = 2; z.cooldown = 5;
+                z.origin = z.transform;
+                z.electricity = CastleFixture.New("Electricity", z.transform);
+                z.arcProto = CastleFixture.New("Arc", z.transform).transform;
+            }));
+            p.TrapPrefab(TrapType.AC, VerticalPlacement.floor, Trap<AC>(a =>
+            {
+                a.duration = 2;
+                CastleFixture.Add<ParticleSystem>("Frost", a.transform);
+            }));
+            p.TrapPrefab(TrapType.ToxicVent, VerticalPlacement.floor, Trap<ToxicVent>(v => { v.damage = 10; v.duration = 2; }));
+            p.TrapPrefab(TrapType.Tentacles, VerticalPlacement.ceiling, Trap<Tentacles>(t =>
+            {
+                t.damage = 25; t.cooldown = 1;
+                t.grip = CastleFixture.New("Grip", t.transform).transform;
+            }));
+        }, TrapType.TeslaCoil, TrapType.AC, TrapType.ToxicVent, TrapType.Tentacles);
+        Placed<Zapper>(f, TrapType.TeslaCoil, new Coords(2, 2));
+        Placed<AC>(f, TrapType.AC, new Coords(6, 2));
+        Placed<ToxicVent>(f, TrapType.ToxicVent, new Coords(7, 2));
+        Tentacles tentacles = Placed<Tentacles>(f, TrapType.Tentacles, new Coords(6, 1));
+        int zaps = Challenge.challengeProg[Challenge.countAchievements], chills = Challenge.challengeProg[5];
+
+        Character zapped1 = Standing(new Coords(2, 2)), zapped2 = Standing(new Coords(2, 2));
+        Character chilled = Standing(new Coords(6, 2)), poisoned = Standing(new Coords(7, 2));
+        Character shielded = Standing(new Coords(6, 1));
+        Shield shield = null;
+        Host.BuildScene(() =>
+        {
+            shield = CastleFixture.Add<Shield>("Snorkel", shielded.transform);
+            shield.gameObject.AddComponent<Attackable>().health = 50;
+            shield.gameObject.AddComponent<Effects>().renderers = new Renderer[0];
+            shield.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        });
+        shield.Hold(shielded.attackable);
+        Host.Run(3);
+
+        Assert.Equal(90, zapped1.attackable.healthNow);   // the coil's arc chains to the second hero
+        Assert.Equal(90, zapped2.attackable.healthNow);
+        Assert.True(zapped1.HasInfluence(Character.Inf.Shock));
+        Assert.Equal(zaps + 2, Challenge.challengeProg[Challenge.countAchievements]);
+        Assert.True(chilled.HasInfluence(Character.Inf.Chill));
+        Assert.Equal(chills + 1, Challenge.challengeProg[5]);
+        Assert.True(poisoned.HasInfluence(Character.Inf.Poison));
+        Assert.True(poisoned.attackable.healthNow <= 90);
+        Assert.Same(tentacles.grip, shield.transform.parent);   // the tentacles snatch the shield first
+        Assert.False(shielded.attackable.shield);
+        Assert.Equal(100, shielded.attackable.healthNow);
+        Host.RunFor(1.1f);
+        Assert.Equal(75, shielded.attackable.healthNow);        // then whip the hero
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void DripperGeneratorIronMaidenAndTrollAtWork()
+    {
+        CastleFixture f = Night(p =>
+        {
+            p.TrapPrefab(TrapType.AcidDripper, VerticalPlacement.ceiling, Trap<Dripper>(d =>
+            {
+                d.speed = 1; d.dripDelay = 0.5f;
+                GameObject puddle = CastleFixture.New("Puddle");
+                puddle.AddComponent<Construct>();
+                d.puddleProto = Host.MakePrefab(puddle).transform;
+            }));
+            p.ProjectilePrefab(TrapMeta.ProjType.AcidDrip, go =>
+            {
+                go.GetComponent<Rigidbody>().useGravity = true;
+                go.AddComponent<Drip>().damage = 20;
+            });
+            p.TrapPrefab(TrapType.Generator, VerticalPlacement.floor, Trap<Generator>(g => { g.cyclesPerScream = 1; g.verticalSpeed = 5; }));
+            p.TrapPrefab(TrapType.IronMaiden, VerticalPlacement.floor, Trap<IronMaiden>(m => { m.damage = 30; m.screams = 2; m.cooldown = 5; }));
+            p.TrapPrefab(TrapType.FatTroll, VerticalPlacement.floor, Trap<Troll>(t =>
+            {
+                t.hitTime = 0.5f;
+                foreach (string clip in new[] { "idleA", "idleB", "lowHit", "highHit", "settle", "explode" })
+                    t.animation.AddClip(new AnimationClip(), clip);
+            }));
+        }, TrapType.AcidDripper, TrapType.Generator, TrapType.IronMaiden, TrapType.FatTroll);
+        Placed<Dripper>(f, TrapType.AcidDripper, new Coords(2, 1));
+        Placed<Generator>(f, TrapType.Generator, new Coords(7, 1));
+        IronMaiden maiden = Placed<IronMaiden>(f, TrapType.IronMaiden, new Coords(6, 2));
+        Troll troll = Placed<Troll>(f, TrapType.FatTroll, new Coords(2, 0));
+        int generating = Challenge.challengeProg[12];
+        Host.RunFor(1.5f);   // they settle; the generator runs its first cycle
+        Assert.Equal(generating + 1, Challenge.challengeProg[12]);
+
+        Character dripped = Standing(new Coords(2, 1));
+        Character caught = Standing(new Coords(6, 2));
+        Host.RunFor(1.3f);
+        Assert.True(dripped.attackable.healthNow <= 80, "a drop fell on him");
+        Assert.Equal(Character.State.doorDelay, caught.state);   // held inside the maiden
+        Host.RunFor(1.5f);
+        Assert.Equal(70, caught.attackable.healthNow);   // released, hurt, and screams thrown out
+        Assert.Equal(Character.State.run, caught.state);
+        Assert.True(UnityEngine.Object.FindObjectsOfType(typeof(Pickup)).Length >= 3, "the maiden's two and the generator's");
+
+        caught.transform.position = Castle.GetFloorCenter(new Coords(7, 2));   // he has gone on
+        maiden.GetComponent<Attackable>().Hit(1000, caught.gameObject);
+        Host.Step();
+        Assert.False(maiden);
+        Assert.Equal(70, caught.attackable.healthNow);   // a maiden broken later does not hurt him again
+
+        Attackable trollHealth = troll.GetComponent<Attackable>();
+        trollHealth.Hit(30, dripped.gameObject);
+        Assert.True(troll.animation.IsPlaying("lowHit"));
+        trollHealth.Hit(80, dripped.gameObject);
+        Assert.True(troll.animation.IsPlaying("explode"));
+        Host.RunFor(1.2f);
+        Assert.False(troll);
+        Assert.False(Castle.GetConstruct(new Coords(2, 0), VerticalPlacement.floor));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void ADecoyPrincessBlowsUpHerCarrierAndATiltedBoulderRollsIntoAHero()
+    {
+        CastleFixture f = Night(p =>
+        {
+            p.TrapPrefab(TrapType.DecoyPrincess, VerticalPlacement.floor, go =>
+            {
+                go.AddComponent<Animation>().wrapMode = WrapMode.ClampForever;
+                go.AddComponent<Goal>().type = Goal.Type.decoy;
+                DecoyPrincess decoy = go.AddComponent<DecoyPrincess>();
+                decoy.countdown = 1; decoy.range = 5; decoy.damage = 50;
+                decoy.skull = CastleFixture.New("Skull", go.transform).transform;
+                decoy.numbers = new Transform[0];
+            });
+            p.TrapPrefab(TrapType.Boulder, VerticalPlacement.floor, go =>
+            {
+                go.tag = "Boulder";
+                go.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+                Boulder b = go.AddComponent<Boulder>();
+                b.transform = go.transform;
+                b.rigidbody = go.AddComponent<Rigidbody>();
+                b.rigidbody.useGravity = false;
+                b.gfx = CastleFixture.New("Gfx", go.transform).transform;
+                b.animator = CastleFixture.Add<Animator>("Animator", b.gfx);
+                b.particles = CastleFixture.New("Particles", go.transform);
+                b.audioClipRoll = new AudioClip[3];
+                b.accel = 10; b.speedMax = 8; b.speedMinForDamage = 1; b.damageMax = 40;
+                b.hitsLeft = 2; b.hitsPerCrack = 1;
+            });
+        }, TrapType.DecoyPrincess, TrapType.Boulder);
+        DecoyPrincess decoy = Placed<DecoyPrincess>(f, TrapType.DecoyPrincess, new Coords(6, 2));
+        Character carrier = Hero(new Coords(7, 2));
+        for (int i = 0; i < 180 && !carrier.carriedGoal; i++) Host.Step();
+        Assert.Same(decoy.GetComponent<Goal>(), carrier.carriedGoal);   // he takes her for the princess
+        Host.RunFor(1f);
+        Assert.False(decoy);
+        Assert.Null(carrier.carriedGoal);
+        Assert.Equal(50, carrier.attackable.healthNow);
+
+        Character rolledOver = Standing(new Coords(5, 0));
+        Input.acceleration = new Vector3(1, 0, 0);   // the device tilted to the right
+        Boulder boulder = Placed<Boulder>(f, TrapType.Boulder, new Coords(4, 0));
+        int rolls = Challenge.challengeProg[52];
+        Host.RunFor(1f);
+        Input.acceleration = Vector3.zero;
+        Assert.True(boulder.rigidbody.velocity.x > 0);
+        Assert.True(rolledOver.attackable.healthNow < 100);
+        Assert.Equal(rolls + 1, Challenge.challengeProg[52]);
+        Assert.Empty(Host.Exceptions);
+    }
 }
