@@ -48,6 +48,13 @@ public class Princess : MonoBehaviour
 
 		// Out of the machine: the goal follows her; a hero taking her out of the castle wins.
 		Coords c = Castle.GetCoords(transform.position);
+		// Dropped: she lands on a floor as a hero does, and waits there.
+		if (rigidbody && rigidbody.velocity.y < 0 && transform.position.y <= Castle.GetFloorCenter(c).y && Castle.IsWalkable(c))
+		{
+			rigidbody.velocity = Vector3.zero;
+			rigidbody.useGravity = false;
+			transform.position = new Vector3(transform.position.x, Castle.GetFloorCenter(c).y, transform.position.z);
+		}
 		bool inCastle = Castle.IsInBounds(c) && Castle.IsInCastle(c);
 		if (inCastle)
 			GetComponent<Goal>().SetCoords(c);

@@ -467,7 +467,7 @@ public class SparkMinion : MonoBehaviour
 		Character character = other.GetComponent<Character>();
 		// The ShockMinion influence is applied with a duration of -1, so each character is shocked
 		// once by this check.
-		if(character.isShockable && !character.HasInfluence(Character.Inf.ShockMinion))
+		if(character && character.isShockable && !character.HasInfluence(Character.Inf.ShockMinion))
 		{
 			character.Influence(Character.Inf.ShockMinion, -1);
 			character.GetComponent<Attackable>().Hit(damage, gameObject, 0, true);

@@ -92,6 +92,7 @@ public class CastleFixture
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
         Persistent.Load(false, 0, 0, 0, 0); // what Game.OnEnable does on scene start
+        Challenge.Initialize();             // the night's own challenge state, as Game.LoadCastle starts it
         Game.stage = stage;
         Game.floorsPlayable = 3;
         Game.down = false;

@@ -103,7 +103,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void ADroppedPrincessFallsWhereSheIsAndHeroesHeadThere()
+    public void ADroppedPrincessFallsToTheFloorWhereSheIsAndHeroesHeadThere()
     {
         CastleFixture f = CastleFixture.Build();
         Princess p = PrincessAtMachine(f);
@@ -112,10 +112,15 @@ public class HeroTests
         hero.transform.position = Castle.GetFloorCenter(new Coords(6, 2));
         Host.Step();
         p.GetComponent<Goal>().Drop();
+        Object.DestroyImmediate(hero.gameObject);   // her carrier is gone
         Assert.Null(p.transform.parent);
         Assert.True(p.rigidbody.useGravity);
         Host.Step();
         Assert.Equal(Coords.zero, Navigation.f.GetMove(new Coords(6, 2)));
         Assert.Equal(new Coords(1, 0), Navigation.f.GetMove(new Coords(3, 2)));
+        Host.RunFor(1f);   // she lands on the floor under her and waits there
+        Assert.False(p.rigidbody.useGravity);
+        Assert.Equal(Castle.GetFloorCenter(new Coords(6, 2)).y, p.transform.position.y);
+        Assert.Equal(Coords.zero, Navigation.f.GetMove(new Coords(6, 2)));
     }
 }

@@ -107,7 +107,7 @@ public class PowerupTests
         Host.BuildScene(() =>
         {
             FlyingMonkey proto = CastleFixture.Add<FlyingMonkey>("FlyingMonkey");
-            proto.gameObject.AddComponent<Rigidbody>();
+            proto.gameObject.AddComponent<Rigidbody>().useGravity = false;
             proto.startX = 40;
             proto.speed = 60;
             Protos.flyingMonkey = Host.MakePrefab(proto.gameObject).transform;
@@ -120,12 +120,9 @@ public class PowerupTests
         Assert.Equal(0, globalData.Decryptionnum(Game.evilness));
 
         // The monkey flies (the engine moves it by its velocity): past her, off screen, back to the machine.
-        FlyingMonkey monkey = Object.FindObjectOfType(typeof(FlyingMonkey)) as FlyingMonkey;
+        Assert.True(Object.FindObjectOfType(typeof(FlyingMonkey)));
         for (int i = 0; i < 600 && !p.inMachine; i++)
-        {
-            monkey.transform.position += monkey.rigidbody.velocity * Time.fixedDeltaTime;
-            Host.Step(Time.fixedDeltaTime);
-        }
+            Host.Step();
         Assert.True(p.inMachine);
         Assert.Null(p.transform.parent);
     }

@@ -66,6 +66,7 @@ public class ServicesTests
         });
         globalData.numid = "";
         RunUntil(() => globalData.numid != "");
+        System.IO.File.AppendAllText("/tmp/stab-t.txt", Time.time + "\n");
     }
 
     static PopupExtras Extras()

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 7: traps at work on heroes (the engine's trigger messages sent as it would send them).
+// Job 7: traps at work on heroes (the engine's physics step sends the trigger messages).
 public class TrapTests
 {
     // A trap as placed in the castle: Construct at the tile, health, tap handle, effects, trigger.
@@ -35,11 +35,6 @@ public class TrapTests
         return hero;
     }
 
-    static void Touch(Component a, Component b)
-    {
-        Host.SendMessageTo(a.gameObject, "OnTriggerStay", b.GetComponent<Collider>());
-    }
-
     [Fact]
     public void SpikesStrikeTheHeroOnThemOncePerCooldown()
     {
@@ -48,14 +43,9 @@ public class TrapTests
         Trap spikes = Place<Trap>(new Coords(6, 3));
         spikes.damage = 30;
         spikes.cooldown = 1;
-        Host.Step();
-        Touch(spikes, hero);
-        Host.Step();
-        Touch(hero, spikes);
+        Host.Run(3);   // the engine's trigger messages: enter, then stay (hero near), then the strike
         Assert.Equal(70, hero.attackable.healthNow);
-        Touch(spikes, hero);
-        Host.Step();
-        Touch(hero, spikes);
+        Host.RunFor(0.5f);
         Assert.Equal(70, hero.attackable.healthNow);
     }
 
@@ -91,7 +81,7 @@ public class TrapTests
         mill.duration = 1;
         Host.Step();
         int onMills = Challenge.challengeProg[20];
-        Touch(mill, hero);
+        Host.Step();
         Assert.Equal(Character.State.treadmill, hero.state);
         Assert.Equal(onMills + 1, Challenge.challengeProg[20]);
         Host.RunFor(1.2f);
@@ -108,14 +98,15 @@ public class TrapTests
         TrapDoor door = Place<TrapDoor>(new Coords(6, 4));
         Host.Step();
         int fallen = Challenge.challengeProg[15];
-        Touch(door, hero);
+        Host.Step();
         Assert.True(door.isOpen);
         Assert.Equal(Character.State.trapDoorFall, hero.state);
         Assert.Equal(fallen + 1, Challenge.challengeProg[15]);
-        Host.RunFor(1f);
+        Host.RunFor(0.2f);
         Assert.True(door.isOpen);   // kept open while he falls through it
-        hero.transform.position = Castle.GetFloorCenter(new Coords(6, 3));
         Host.RunFor(1f);
+        Assert.NotEqual(Character.State.trapDoorFall, hero.state);   // landed on the floor below
+        Assert.Equal(3, Castle.GetCoords(hero.transform.position).y);
         Assert.False(door.isOpen);
     }
 

@@ -4,8 +4,11 @@ using Xunit;
 
 // Job 7: traps and minions at work on heroes in a night: dragged from the shelf onto the castle,
 // tapped as a player taps them, and touched by heroes (the engine's trigger messages).
-public class TrapsAtWorkTests
+public class TrapsAtWorkTests : IDisposable
 {
+    // Leaves no progress behind (stages won, challenge tallies) for the tests after it.
+    public void Dispose() { Persistent.ResetData(); Challenge.Initialize(); }
+
     // A trap prefab's parts as TrapMeta's inspector holds them: health, effects, trigger, clips
     // that hold their last pose, then the trap's own component.
     static Action<GameObject> Trap<T>(Action<T> setup = null) where T : Component
@@ -75,9 +78,9 @@ public class TrapsAtWorkTests
         Host.Step();
     }
 
-    static void Touch(Component trap, Component hero, string message = "OnTriggerEnter")
+    static void Touch(Component trap, Component hero)
     {
-        Host.SendMessageTo(trap.gameObject, message, hero.GetComponent<Collider>());
+        Host.SendMessageTo(trap.gameObject, "OnTriggerEnter", hero.GetComponent<Collider>());
     }
 
     [Fact]
@@ -121,34 +124,30 @@ public class TrapsAtWorkTests
             });
         }, TrapType.Boot, TrapType.PirateCannon, TrapType.Laser, TrapType.SlotMachine);
         Boot boot = Placed<Boot>(f, TrapType.Boot, new Coords(2, 2));
-        Placed<Cannon>(f, TrapType.PirateCannon, new Coords(2, 1));
-        Laser laser = Placed<Laser>(f, TrapType.Laser, new Coords(6, 1));
+        Placed<Cannon>(f, TrapType.PirateCannon, new Coords(7, 1));
+        Placed<Laser>(f, TrapType.Laser, new Coords(2, 1));
         Placed<SlotMachine>(f, TrapType.SlotMachine, new Coords(5, 0));
         Host.RunFor(1.5f);   // they settle
         Character kicked = Hero(new Coords(2, 2));
-        Character shot = Hero(new Coords(4, 1));
+        Character shot = Standing(new Coords(6, 1));
         Character spun = Hero(new Coords(4, 0));
-        int boots = Challenge.challengeProg[21];
+        int boots = Challenge.challengeProg[21], lasered = Challenge.challengeProg[25];
 
         Tap(f, new Coords(2, 2));
         Host.RunFor(0.5f);
-        Touch(boot, kicked);   // the kick lands 0.46 s into its clip
+        Touch(boot, kicked);   // the swinging boot meets him 0.46 s into its clip
         Assert.Equal(70, kicked.attackable.healthNow);
         Assert.Equal(boots + 1, Challenge.challengeProg[21]);
 
-        Tap(f, new Coords(2, 1));
-        Host.RunFor(0.3f);
-        Projectile ball = UnityEngine.Object.FindObjectOfType(typeof(Projectile)) as Projectile;
-        Assert.True(ball.transform.position.x < Castle.GetWallCenter(new Coords(2, 1)).x + 3, "fired along the floor");
-        Touch(ball, shot);
-        Host.Step();
+        Tap(f, new Coords(7, 1));   // the cannon at the right end fires its ball left along the floor
+        Host.RunFor(0.5f);
         Assert.Equal(80, shot.attackable.healthNow);
-        Assert.False(ball);
+        Assert.False(UnityEngine.Object.FindObjectOfType(typeof(Projectile)));
 
-        for (int i = 0; i < 4; i++) Tap(f, new Coords(6, 1));   // three charges, the fourth tap is refused
-        Assert.Equal(3, UnityEngine.Object.FindObjectsOfType(typeof(LaserBullet)).Length);
-        Touch(UnityEngine.Object.FindObjectOfType(typeof(LaserBullet)) as LaserBullet, shot);
-        Assert.Equal(65, shot.attackable.healthNow);
+        for (int i = 0; i < 4; i++) Tap(f, new Coords(2, 1));   // three charges, the fourth tap is refused
+        Host.RunFor(1f);   // the bolts cross the floor to him
+        Assert.Equal(35, shot.attackable.healthNow);
+        Assert.Equal(lasered + 3, Challenge.challengeProg[25]);
 
         Tap(f, new Coords(5, 0));
         Host.RunFor(0.6f);
@@ -303,7 +302,9 @@ public class TrapsAtWorkTests
             p.TrapPrefab(TrapType.Boulder, VerticalPlacement.floor, go =>
             {
                 go.tag = "Boulder";
-                go.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+                BoxCollider box = go.AddComponent<BoxCollider>();
+                box.size = new Vector3(3, 3, 3);   // a tile wide
+                box.isTrigger = true;
                 Boulder b = go.AddComponent<Boulder>();
                 b.transform = go.transform;
                 b.rigidbody = go.AddComponent<Rigidbody>();
@@ -312,7 +313,7 @@ public class TrapsAtWorkTests
                 b.animator = CastleFixture.Add<Animator>("Animator", b.gfx);
                 b.particles = CastleFixture.New("Particles", go.transform);
                 b.audioClipRoll = new AudioClip[3];
-                b.accel = 10; b.speedMax = 8; b.speedMinForDamage = 1; b.damageMax = 40;
+                b.accel = 30; b.speedMax = 8; b.speedMinForDamage = 1; b.damageMax = 40;
                 b.hitsLeft = 2; b.hitsPerCrack = 1;
             });
         }, TrapType.DecoyPrincess, TrapType.Boulder);
@@ -320,7 +321,7 @@ public class TrapsAtWorkTests
         Character carrier = Hero(new Coords(7, 2));
         for (int i = 0; i < 180 && !carrier.carriedGoal; i++) Host.Step();
         Assert.Same(decoy.GetComponent<Goal>(), carrier.carriedGoal);   // he takes her for the princess
-        Host.RunFor(1f);
+        Host.RunFor(1.1f);   // her countdown runs out
         Assert.False(decoy);
         Assert.Null(carrier.carriedGoal);
         Assert.Equal(50, carrier.attackable.healthNow);
@@ -332,8 +333,63 @@ public class TrapsAtWorkTests
         Host.RunFor(1f);
         Input.acceleration = Vector3.zero;
         Assert.True(boulder.rigidbody.velocity.x > 0);
-        Assert.True(rolledOver.attackable.healthNow < 100);
+        Assert.True(rolledOver.attackable.healthNow <= 60, "hit at full speed");
         Assert.Equal(rolls + 1, Challenge.challengeProg[52]);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    // A minion prefab (TrapMeta's inspector): its clips in slot order, body, health, the map
+    // registrar it turns on when landed.
+    static GameObject MinionPrefab(CastleFixture p, TrapType type, Minion.Type kind, string[] clips, Action<GameObject> more = null)
+    {
+        GameObject go = CastleFixture.New(type.ToString(), null, kind == Minion.Type.spark ? "SparkMinion" : null);
+        Animation anim = go.AddComponent<Animation>();
+        foreach (string clip in clips) anim.AddClip(new AnimationClip(), clip);
+        go.AddComponent<Rigidbody>().useGravity = false;
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        go.AddComponent<Attackable>().health = 50;
+        go.AddComponent<Effects>().renderers = new Renderer[0];
+        Minion m = go.AddComponent<Minion>();
+        m.type = kind; m.damage = 20; m.atkDelay = 0.3f; m.speedRun = 3; m.speedWalk = 1; m.accel = 10;
+        go.AddComponent<MinionMapRegistrar>().enabled = false;
+        if (more != null) more(go);
+        go.SetActive(false);
+        p.traps[(int)type] = go;
+        return Host.MakePrefab(go);
+    }
+
+    [Fact]
+    public void ADroppedMinionFightsAHeroAndASparkMinionShocksOne()
+    {
+        CastleFixture f = Night(p =>
+        {
+            MinionPrefab(p, TrapType.Minion, Minion.Type.basic, new[] { "hold", "run", "walk", "idle", "alert", "attack", "settle", "fall" });
+            MinionPrefab(p, TrapType.SparkMinion, Minion.Type.spark, new[] { "settle", "run", "walk", "idle", "alert", "attack", "land", "fall" }, go =>
+            {
+                // Its trigger reaches from the surface it runs on up into the heroes' walking plane.
+                go.GetComponent<BoxCollider>().size = new Vector3(1, 5, 4);
+                SparkMinion spark = go.AddComponent<SparkMinion>();
+                spark.speed = 6;
+                spark.bigSpark = CastleFixture.New("BigSpark", go.transform);
+                spark.eyeSpark = CastleFixture.New("EyeSpark", go.transform);
+                spark.bigSpark.SetActive(false);
+                spark.eyeSpark.SetActive(false);
+            });
+        }, TrapType.Minion, TrapType.SparkMinion);
+        Character fought = Standing(new Coords(7, 1));
+        Host.Step();
+        int minionHits = Challenge.challengeProg[6];
+        f.DragToTile(TrapType.Minion, new Coords(6, 1));
+        Assert.Equal(1, UnityEngine.Object.FindObjectsOfType(typeof(Minion)).Length);
+        Host.RunFor(4f);   // it drops, lands, spots him, runs over and strikes
+        Assert.True(fought.attackable.healthNow < 100);
+        Assert.True(Challenge.challengeProg[6] > minionHits);
+
+        Character shocked = Standing(new Coords(2, 2));   // where the spark lands
+        f.DragToTile(TrapType.SparkMinion, new Coords(2, 2));
+        for (int i = 0; i < 300 && !shocked.HasInfluence(Character.Inf.ShockMinion); i++) Host.Step();
+        Assert.True(shocked.HasInfluence(Character.Inf.ShockMinion));
+        Assert.Equal(60, shocked.attackable.healthNow);
         Assert.Empty(Host.Exceptions);
     }
 }
