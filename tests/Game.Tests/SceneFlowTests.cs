@@ -37,7 +37,8 @@ public class SceneFlowTests
             }
         };
         Application.LoadLevel("Boot");
-        for (int i = 0; i < 1200 && globalData.numid == ""; i++) { Host.Step(); System.Threading.Thread.Sleep(2); }
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();   // the stand-ins answer in wall time
+        while (globalData.numid == "" && clock.Elapsed.TotalSeconds < 30) { Host.Step(); System.Threading.Thread.Sleep(2); }
 
         Assert.Equal("TitleScreen", Application.loadedLevelName);
         Assert.NotEqual("", PlayerPrefs.GetString("aid"));

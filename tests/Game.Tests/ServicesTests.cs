@@ -17,10 +17,10 @@ public class ServicesTests
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
         Environment.SetEnvironmentVariable("UNISDK_UID", "svc" + (++users) + "-" + Guid.NewGuid().ToString("N").Substring(0, 6));
         Environment.SetEnvironmentVariable("UNISDK_FEATURES", null);
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "svc-tests-" + Environment.ProcessId));
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "svc-tests-" + Guid.NewGuid().ToString("N")));
         Host.Reset();
         globalData.serverurl = "0";
-        Assert.NotNull(SceneMeta.completed);   // loads the save first: a first Save() that touches SceneMeta fails
+        Persistent.Load(false, 0, 0, 0, 0);      // a new install: no progress kept from earlier tests
     }
 
     // ---- helpers: the objects a scene would hold, wired as the inspector would ----
@@ -40,9 +40,11 @@ public class ServicesTests
         return go;
     }
 
+    // Frames run while the stand-ins answer; bounded by wall time, as a busy machine answers slowly.
     static void RunUntil(Func<bool> done)
     {
-        for (int i = 0; i < 1200 && !done(); i++) { Host.Step(); System.Threading.Thread.Sleep(2); }
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && clock.Elapsed.TotalSeconds < 30) { Host.Step(); System.Threading.Thread.Sleep(2); }
         Assert.True(done());
     }
 
@@ -66,7 +68,6 @@ public class ServicesTests
         });
         globalData.numid = "";
         RunUntil(() => globalData.numid != "");
-        System.IO.File.AppendAllText("/tmp/stab-t.txt", Time.time + "\n");
     }
 
     static PopupExtras Extras()
@@ -408,8 +409,9 @@ public class ServicesTests
         Assert.False(sales.isShow);
 
         button.mailConfirm.SetActive(false);
+        globalData.packageList = "old";
         icon.SendMessage("OnClick");                     // f = 1: value pack 1 through the purchase path
-        RunUntil(() => sales.gameObject.activeSelf);
+        RunUntil(() => sales.gameObject.activeSelf && globalData.packageList != "old");
         SdkU3d.PayNextOrder = true;
         button.SendMessage("OnClick");
         RunUntil(() => button.mailConfirm.activeSelf);
@@ -436,8 +438,8 @@ public class ServicesTests
         Assert.Equal(evil + 50, Evil());
 
         ApplifierImpactMobile.skipVideo = true;
-        Host.RunFor(3.5f);
-        Assert.Equal("watch", ad.textLabel.text);
+        Host.Step();                                     // the label shows the last ask's answer
+        RunUntil(() => ad.textLabel.text == "watch");   // asked again: the next ask is 3 s away
         ad.SendMessage("OnClick");
         ApplifierImpactMobile.skipVideo = false;
         Host.Step();
