@@ -9,7 +9,6 @@ public class Doomsday : MonoBehaviour
 	[HideInInspector] public bool active;
 	public float delay = 1f;
 	public float damage = 9999f;
-	public AudioClip fireClip;
 
 	float delayNow;
 
@@ -19,7 +18,6 @@ public class Doomsday : MonoBehaviour
 		delayNow = delay;
 		if (animation)
 			animation.Play("fire");
-		Audio.Play(fireClip);
 	}
 
 	void FixedUpdate()

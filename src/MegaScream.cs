@@ -9,7 +9,6 @@ public class MegaScream : MonoBehaviour
 	public static MegaScream megaScream;
 
 	[HideInInspector] public bool active;
-	public AudioClip screamClip;
 
 	void Awake()
 	{
@@ -21,6 +20,5 @@ public class MegaScream : MonoBehaviour
 		active = true;
 		if (animation)
 			animation.Play("scream");
-		Audio.Play(screamClip);
 	}
 }

@@ -70,7 +70,7 @@ public class PlacementOverlay : MonoBehaviour {
 			SetCoords(c.GetOrigin());
 			return;
 		}
-		// below shifts the overlay down one construct height, wall keeps it, anything else shifts
+		// floor shifts the overlay down one construct height, wall keeps it, anything else shifts
 		// it up one.
 		int extraVertical = c.verticalPlacement == VerticalPlacement.floor ? -1 : c.verticalPlacement == VerticalPlacement.wall ? 0 : 1;
 		Coords coords = c.GetOrigin();

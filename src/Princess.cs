@@ -16,7 +16,6 @@ public class Princess : MonoBehaviour
 	[HideInInspector] public bool inMachine;
 	public bool beach;                        // a beach princess screams screamCountPerScreamBeach
 	public float screamTime = 1f;             // seconds between screams
-	public AudioClip screamClip;
 
 	float screamTimeNow;
 	Vector3 scaleNatural;

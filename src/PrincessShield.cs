@@ -13,7 +13,6 @@ public class PrincessShield : MonoBehaviour
 	static List<PrincessShield> shields = new List<PrincessShield>();
 
 	[HideInInspector] public bool active;
-	public AudioClip deployClip;
 
 	void Awake()
 	{
@@ -51,7 +50,6 @@ public class PrincessShield : MonoBehaviour
 		activated = true;
 		GetComponent<Attackable>().ResetHealth();
 		Show(true);
-		Audio.Play(deployClip);
 	}
 
 	void Show(bool show)

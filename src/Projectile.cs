@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A shot from a trap (harpoon, fireball, laser, cannon ball, acid drip): it flies along its own x
-/// axis and hits the heroes it meets with damage (critChance) and, by infChance, its influence;
-/// it stops at the first hero unless it pierces, and is gone past range.
+/// axis and hits the first hero it meets with damage (critChance) and, by infChance, its
+/// influence; it is gone past range.
 /// </summary>
 public class Projectile : MonoBehaviour
 {
@@ -12,7 +12,6 @@ public class Projectile : MonoBehaviour
 	public float critChance;
 	public Character.Inf influence = Character.Inf.None;
 	public float infChance = 1f;
-	public bool pierce;
 	public float range = 40f;
 	public float explodeRange = 3f;
 	[HideInInspector] public GameObject firer;
@@ -48,10 +47,7 @@ public class Projectile : MonoBehaviour
 			Game.Explosion(c.transform.position);
 			Game.ExplosionDamage(c.transform.position, explodeRange, damage, gameObject, influence == Character.Inf.Fire);
 		}
-		if (!pierce)
-		{
-			spent = true;
-			Destroy(gameObject);
-		}
+		spent = true;
+		Destroy(gameObject);
 	}
 }

@@ -13,8 +13,6 @@ public class SlotMachine : MonoBehaviour
 	public float range = 6f;
 	public float spinTime = 1f;
 	public float cooldown;
-	public AudioClip spinClip;
-	public AudioClip winClip;
 	public GameObject tapMe;
 
 	float cooldownNow;
@@ -37,7 +35,6 @@ public class SlotMachine : MonoBehaviour
 		{
 			animation.Play("spin");
 			spinNow = spinTime;
-			Audio.Play(spinClip);
 			tapMe.SetActive(false);
 		}
 		else
@@ -62,7 +59,6 @@ public class SlotMachine : MonoBehaviour
 		if (Random.value < winChance * luck)
 		{
 			animation.Play("win");
-			Audio.Play(winClip);
 			Game.ExplosionDamage(GetComponent<Construct>().center, range, damage, gameObject);
 		}
 	}

@@ -10,7 +10,6 @@ public class Stomper : MonoBehaviour
 	[HideInInspector] public float cooldownNow;
 	public float damage;
 	public float stompTime = 0.3f;
-	public AudioClip attackClip;
 	public GameObject tapMe;
 
 	float stompNow = -1f;
@@ -38,7 +37,6 @@ public class Stomper : MonoBehaviour
 			animation.Play("attack");
 			cooldownNow = cooldown;
 			stompNow = stompTime;
-			Audio.Play(attackClip);
 			tapMe.SetActive(false);
 		}
 		else

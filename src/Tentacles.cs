@@ -12,7 +12,6 @@ public class Tentacles : MonoBehaviour
 	public float critChance;
 	public float poisonChance;
 	public Transform grip;
-	public AudioClip attackClip;
 
 	float cooldownNow;
 	Character target;
@@ -36,7 +35,6 @@ public class Tentacles : MonoBehaviour
 		cooldownNow = cooldown;
 		if (animation)
 			animation.Play("attack");
-		Audio.Play(attackClip);
 
 		Attackable shield = c.attackable.shield;
 		if (shield && shield.GetComponent<Shield>())

@@ -8,7 +8,6 @@ public class ToxicVent : MonoBehaviour
 {
 	public float damage;
 	public float duration = 1f;
-	public AudioClip attackClip;
 
 	void Start()
 	{
@@ -26,7 +25,6 @@ public class ToxicVent : MonoBehaviour
 		{
 			c.attackable.Hit(damage, gameObject);
 			c.Influence(Character.Inf.Poison, duration);
-			Audio.Play(attackClip);
 		}
 	}
 

@@ -17,7 +17,6 @@ public class Trap : MonoBehaviour
 	public bool fires;
 	public TrapMeta.ProjType projectile;
 	public Transform muzzle;
-	public AudioClip attackClip;
 	[HideInInspector] public bool attacked;
 
 	float cooldownNow;
@@ -50,7 +49,6 @@ public class Trap : MonoBehaviour
 	{
 		if (animation)
 			animation.Play("attack");
-		Audio.Play(attackClip);
 		bool explode = Random.value < explodeChance;
 		if (fires)
 		{
@@ -64,10 +62,7 @@ public class Trap : MonoBehaviour
 			proj.firer = gameObject;
 			proj.explode = explode;
 			if (hitInf != Character.Inf.None)
-			{
 				proj.influence = hitInf;
-				proj.infChance = 1f;
-			}
 			return;
 		}
 		attacked = true;

@@ -9,7 +9,6 @@ public class TrapDoor : MonoBehaviour
 {
 	public float openTime = 0.5f;
 	public float cooldown = 5f;
-	public AudioClip openClip;
 	[HideInInspector] public bool isOpen;
 
 	float openNow;
@@ -56,7 +55,6 @@ public class TrapDoor : MonoBehaviour
 			isOpen = true;
 			if (animation)
 				animation.Play("open");
-			Audio.Play(openClip);
 		}
 		KeepOpen();
 		c.TrapDoorFall();

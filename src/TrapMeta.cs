@@ -1335,8 +1335,6 @@ public class TrapMeta : MonoBehaviour {
 			protos[(int) TrapType.Crossbow].GetComponent<Trap>().cooldown = arg;
 			break;
 		case U.AttackSpeed_FireballCannon:
-			// Mend: this case and several below wrote to the traps prefab, not to the prototype that
-			// tonight's traps are cloned from, so the upgrade only showed in a later scene.
 			protos[(int) TrapType.FireballCannon].GetComponent<Trap>().cooldown = arg;
 			break;
 		case U.AttackSpeed_Tentacles:

@@ -274,7 +274,7 @@ public class TrapShelf : MonoBehaviour {
 		// not enough are owned.
 		int minPeaceful = Mathf.Min(maxPeaceful, Mathf.RoundToInt(spaces*(1f-proportionDamagingForRandomize)));
 		int minDamaging = Mathf.Max(spaces-minPeaceful, Mathf.RoundToInt(spaces*proportionDamagingForRandomize));
-		// Mend: never more damaging traps than are owned; peaceful ones fill the rest of the shelf.
+		// Never more damaging traps than are owned; peaceful ones fill the rest of the shelf.
 		if (minDamaging > damaging.Count) { minDamaging = damaging.Count; minPeaceful = Mathf.Min(peaceful.Count, spaces-minDamaging); }
 		
 		// When fewer traps are owned than wanted, the loops grow the counts toward the list sizes.

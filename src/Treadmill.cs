@@ -14,7 +14,6 @@ public class Treadmill : MonoBehaviour
 	public float explodeRange = 3f;
 	public float cooldown = 1f;
 	public Vector3 throwVelocity = new Vector3(4f, 6f, 0f);
-	public AudioClip attackClip;
 
 	Character runner;
 	float timeNow;
@@ -51,7 +50,6 @@ public class Treadmill : MonoBehaviour
 		timeNow = duration;
 		c.state = Character.State.treadmill;
 		Challenge.ReportTreadmill(false);
-		Audio.Play(attackClip);
 		if (Random.value < shockChance)
 			c.Influence(Character.Inf.Shock);
 	}

@@ -23,7 +23,7 @@ public class Zapper : MonoBehaviour {
    public int chainCount = 1;
 
    /// <summary>
-   /// Attack length comes from the shared trap table, indexed by this trap type.
+   /// Attack length comes from the shared influence durations, at the shock entry.
    /// </summary>
    float shockTime { get { return TrapMeta.durations [(int)Character.Inf.Shock]; } }
 

@@ -68,10 +68,10 @@ public class globalData : MonoBehaviour {
 		foreach (string part in str.Split(',')) {
 			string s = part;
 			int start = s.LastIndexOf("{");
-			int end = s.IndexOf("}");
 			if (start >= 0) {
 				s = s.Remove(0, start + 1);
 			}
+			int end = s.IndexOf("}");
 			if (end >= 0) {
 				s = s.Remove(end);
 			}

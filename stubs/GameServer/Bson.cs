@@ -1,5 +1,5 @@
 // Stand-in for the game's own server: the BSON documents of the RPC side (flat documents of strings and
-// numbers, as the game's mbclient writes them from a Hashtable with Newtonsoft's BsonWriter and reads them back).
+// integers, as the game's mbclient writes them from a Hashtable with Newtonsoft's BsonWriter and reads them back).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,12 +19,8 @@ namespace GameServer
                 string key = CString(r);
                 switch (type)
                 {
-                    case 0x01: d[key] = r.ReadDouble(); break;
                     case 0x02: d[key] = Encoding.UTF8.GetString(r.ReadBytes(r.ReadInt32())).TrimEnd('\0'); break;
-                    case 0x08: d[key] = r.ReadByte() != 0; break;
-                    case 0x0A: d[key] = null; break;
                     case 0x10: d[key] = (long)r.ReadInt32(); break;
-                    case 0x12: d[key] = r.ReadInt64(); break;
                     default: throw new InvalidDataException("BSON type " + type + " not handled (key " + key + ")");
                 }
             }

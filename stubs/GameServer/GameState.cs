@@ -1,5 +1,5 @@
 // Stand-in for the game's own server: the state it keeps (accounts, the daily sign-in event,
-// mailboxes, gift codes, the sales-package state, orders, pay logs, uploaded save records).
+// mailboxes, gift codes, the sales-package state, uploaded save records).
 // Plain and in memory: no real accounts or payments. Callers hold Lock while they use it.
 using System;
 using System.Collections.Generic;
@@ -10,8 +10,6 @@ namespace GameServer
     {
         public string Aid;
         public string SdkUid;
-        public string Channel;
-        public string Token;
         public string NumId;
         public int SignCombo;             // days of the sign-in event already claimed (0..5)
         public DateTime LastSign = DateTime.MinValue;
@@ -54,7 +52,6 @@ namespace GameServer
 
     public class GiftCode
     {
-        public string Code;
         public Reward Reward;
         public bool SingleUse;            // true: one player only; false: once per player
         public DateTime Expires;
@@ -78,8 +75,6 @@ namespace GameServer
         public readonly Dictionary<string, Account> AccountsByNumId = new Dictionary<string, Account>();
         public readonly Dictionary<string, GiftCode> GiftCodes = new Dictionary<string, GiftCode>();
         public readonly Dictionary<string, SaveRecord> Records = new Dictionary<string, SaveRecord>(); // key: aid + "/" + platform
-        public readonly List<string> Orders = new List<string>();
-        public readonly List<string> PayLogs = new List<string>();
 
         // Texts use full-width punctuation: the game splits replies on ASCII ',' and ':'.
         // The daily sign-in event: five days of rewards, running from yesterday for a week.
@@ -103,18 +98,16 @@ namespace GameServer
 
         void AddGiftCode(string code, bool singleUse, DateTime expires, Reward reward)
         {
-            GiftCodes[code] = new GiftCode { Code = code, SingleUse = singleUse, Expires = expires, Reward = reward };
+            GiftCodes[code] = new GiftCode { SingleUse = singleUse, Expires = expires, Reward = reward };
         }
 
         // A new account: ids, and a mailbox with a welcome gift, notices and rewards (7 mails: two pages).
-        public Account CreateAccount(string aid, string sdkUid, string channel)
+        public Account CreateAccount(string aid, string sdkUid)
         {
             int n = nextAccount++;
             Account a = new Account();
             a.Aid = aid ?? (100000 + n).ToString();
             a.SdkUid = sdkUid ?? a.Aid;
-            a.Channel = channel;
-            a.Token = Guid.NewGuid().ToString("N");
             a.NumId = (800000 + n).ToString();
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             AddMail(a, 1, now - 3600, "欢迎来到魔王城堡", "欢迎你，新的魔王！\n这是见面礼，请收下。", new Reward().With("gold", 1000).With("soul", 10));

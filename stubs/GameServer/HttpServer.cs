@@ -100,9 +100,8 @@ namespace GameServer
                 return Json.Obj("s", 1, "d", "");
             Account a;
             if (!state.AccountsBySdkUid.TryGetValue(uid, out a))
-                a = state.CreateAccount(null, uid, q["l"]);
-            a.Token = Guid.NewGuid().ToString("N");
-            return Json.Obj("s", 0, "d", Json.Base64(Json.Obj("aid", a.Aid, "sdkUid", a.SdkUid, "token", a.Token)));
+                a = state.CreateAccount(null, uid);
+            return Json.Obj("s", 0, "d", Json.Base64(Json.Obj("aid", a.Aid, "sdkUid", a.SdkUid, "token", Guid.NewGuid().ToString("N"))));
         }
 
         // GetNubId?u=aid -> {s, d = numid}. Carrier channels skip Login and use the device id as
@@ -112,25 +111,21 @@ namespace GameServer
             string aid = q["u"];
             if (Missing(aid))
                 return Json.Obj("s", 1, "d", "");
-            Account a = state.FindAid(aid) ?? state.CreateAccount(aid, aid, "carrier");
+            Account a = state.FindAid(aid) ?? state.CreateAccount(aid, aid);
             return Json.Obj("s", 0, "d", a.NumId);
         }
 
         // GenOrder?u=UIN&n=name&p=price -> {s, d = order id}
         string GenOrder(NameValueCollection q)
         {
-            Account a;
-            if (Missing(q["u"]) || !state.AccountsBySdkUid.TryGetValue(q["u"], out a))
+            if (Missing(q["u"]) || !state.AccountsBySdkUid.ContainsKey(q["u"]))
                 return Json.Obj("s", 1, "d", "");
-            string id = state.NewOrderId();
-            state.Orders.Add(id + " " + a.Aid + " " + q["n"] + " " + q["p"]);
-            return Json.Obj("s", 0, "d", id);
+            return Json.Obj("s", 0, "d", state.NewOrderId());
         }
 
-        // PayLog?... : kept, answered with s only (the game only logs the reply).
+        // PayLog?... -> {s} (the game only logs the reply).
         string PayLog(NameValueCollection q)
         {
-            state.PayLogs.Add(q.ToString());
             return Json.Obj("s", 0);
         }
 

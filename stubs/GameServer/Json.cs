@@ -41,8 +41,7 @@ namespace GameServer
         static string Value(object v)
         {
             if (v is string s) return Str(s);
-            if (v is IFormattable f) return f.ToString(null, System.Globalization.CultureInfo.InvariantCulture);
-            return Str(Convert.ToString(v));
+            return ((IFormattable)v).ToString(null, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         static string Str(string s)

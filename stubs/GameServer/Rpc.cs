@@ -33,7 +33,6 @@ namespace GameServer
         readonly GameState state;
         readonly TcpListener listener;
         readonly Dictionary<string, Avatar> avatars = new Dictionary<string, Avatar>();
-        readonly Dictionary<string, string> progress = new Dictionary<string, string>(); // udid -> "c r n"
 
         public RpcServer(GameState state, int port)
         {
@@ -161,7 +160,7 @@ namespace GameServer
                     }
                     Account a;
                     if (!state.AccountsBySdkUid.TryGetValue(uid, out a))
-                        a = state.CreateAccount(null, uid, Str(p, "l"));
+                        a = state.CreateAccount(null, uid);
                     s.Player = a;
                     Reply(s, id, "login_ret", "s", 0, "d", Json.Base64(Json.Obj("aid", a.Aid, "sdkUid", a.SdkUid, "numid", a.NumId)));
                     return;
@@ -191,7 +190,7 @@ namespace GameServer
                     return;
                 }
                 case "save_record_test":
-                    SaveProgress(s, id, p);
+                    SaveProgress(s, id);
                     return;
             }
             Console.WriteLine("RPC ClientAccount has no method " + method);
@@ -206,10 +205,10 @@ namespace GameServer
                     Reply(s, id, "ping_aft_login_suc");
                     return;
                 case "get_support_token":
-                    Reply(s, id, "get_support_token_ret", "s", 0, "d", Guid.NewGuid().ToString("N"));
+                    Reply(s, id, "get_support_token_ret", "d", Guid.NewGuid().ToString("N"));
                     return;
                 case "save_record_test":
-                    SaveProgress(s, id, p);
+                    SaveProgress(s, id);
                     return;
                 // save_record {d: base64 save, v: platform, s: sn, l: soul, g: gold, c: completed} -> {s: 0 | 1 no data}
                 case "save_record":
@@ -245,9 +244,8 @@ namespace GameServer
         }
 
         // save_record_test {c: completed, r: crowned, n: night, u: udid} -> {s: 0}
-        void SaveProgress(Session s, string id, Dictionary<string, object> p)
+        void SaveProgress(Session s, string id)
         {
-            progress[Str(p, "u")] = Num(p, "c") + " " + Num(p, "r") + " " + Num(p, "n");
             Reply(s, id, "save_record_test_ret", "s", 0);
         }
 

@@ -6,9 +6,7 @@ public class UISprite : UIWidget
 	public enum Type
 	{
 		Simple,
-		Sliced,
 		Tiled,
-		Filled,
 	}
 
 	UIAtlas mAtlas;

@@ -40,9 +40,7 @@ namespace BrivoRix.Unity3d
 
         static double Num(JsonData v)
         {
-            if (v == null) return 0;
             if (v.IsDouble) return (double)v;
-            if (v.IsLong) return (long)v;
             if (v.IsInt) return (int)v;
             return 0;
         }

@@ -1,8 +1,7 @@
 // Stand-in for the Unity 4 engine's legacy animation (UnityEngine.Animation, AnimationState, AnimationClip,
-// WrapMode, TrackedReference): states are made on demand by name (taking their clip's wrapMode), enabled states
-// advance their time by deltaTime*speed each frame (Host.Step), and a Once/Default state stops at its length,
-// ClampForever holds, Loop wraps; with playAutomatically the clip plays when the object first wakes. Nothing is
-// animated; only the timing is kept.
+// WrapMode, TrackedReference): states are made on demand by name (AddClip gives one its clip's length and
+// wrapMode), enabled states advance their time by deltaTime*speed each frame (Host.Step), and a Default state
+// stops at its length, ClampForever holds, Loop wraps. Nothing is animated; only the timing is kept.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,10 +11,7 @@ namespace UnityEngine
 	public enum WrapMode
 	{
 		Default = 0,
-		Once = 1,
-		Clamp = 1,
 		Loop = 2,
-		PingPong = 4,
 		ClampForever = 8
 	}
 
@@ -75,7 +71,6 @@ namespace UnityEngine
 					if (time > len) time = len;
 					break;
 				case WrapMode.Loop:
-				case WrapMode.PingPong:
 					if (len > 0f && time >= len) time %= len;
 					break;
 				default:
@@ -93,10 +88,7 @@ namespace UnityEngine
 	public sealed class Animation : Behaviour, IEnumerable
 	{
 		readonly List<AnimationState> m_States = new List<AnimationState>();
-		public AnimationClip clip;
 		public WrapMode wrapMode;
-		public bool playAutomatically = true;
-		bool m_AutoPlayed;
 
 		public AnimationState this[string name]
 		{
@@ -117,8 +109,6 @@ namespace UnityEngine
 			s = new AnimationState();
 			s.m_Animation = this;
 			s.name = name;
-			s.clip = clip != null && clip.name == name ? clip : null;
-			if (s.clip != null) s.wrapMode = s.clip.wrapMode;
 			m_States.Add(s);
 			return s;
 		}
@@ -148,8 +138,7 @@ namespace UnityEngine
 
 		public bool Play()
 		{
-			if (clip == null) return m_States.Count > 0 && Play(m_States[0].name);
-			return Play(clip.name);
+			return m_States.Count > 0 && Play(m_States[0].name);
 		}
 
 		public bool Play(string animation)
@@ -167,9 +156,6 @@ namespace UnityEngine
 			target.weight = 1f;
 			return true;
 		}
-
-		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 
 		public void Stop()
 		{
@@ -193,15 +179,6 @@ namespace UnityEngine
 		public void Sample() { }
 
 		public IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
-
-		// Once, when the object is first active (Host.Step, before Start): plays the clip with playAutomatically,
-		// unless a script's Awake already played something.
-		internal void AutoPlay()
-		{
-			if (m_AutoPlayed) return;
-			m_AutoPlayed = true;
-			if (playAutomatically && clip != null && !isPlaying) Play(clip.name);
-		}
 
 		internal void Tick(float dt)
 		{

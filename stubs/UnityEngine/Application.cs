@@ -11,20 +11,6 @@ namespace UnityEngine
 	{
 		internal bool m_Done;
 		public bool isDone { get { return m_Done; } }
-		public float progress { get { return m_Done ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
-		public int priority;
-	}
-
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13
 	}
 
 	public static class Application
@@ -40,14 +26,7 @@ namespace UnityEngine
 		static string s_PersistentDataPath;
 
 		public static string loadedLevelName { get; internal set; } = "";
-		public static int loadedLevel { get; internal set; }
-		public static int levelCount { get { return Host.Levels.Count; } }
-		public static bool isLoadingLevel { get { return s_Pending.Count > 0; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static bool runInBackground { get; set; }
 
 		public static string persistentDataPath
 		{
@@ -67,18 +46,11 @@ namespace UnityEngine
 		// The game's own data folder (read-only assets); the host's working folder here.
 		public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Data"); } }
 
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-
 		internal static void ResetPaths() { s_PersistentDataPath = null; }
 
 		public static void LoadLevel(string name) { Queue(name, false); }
-		public static void LoadLevel(int index) { Queue(Host.LevelName(index), false); }
-		public static void LoadLevelAdditive(string name) { Queue(name, true); }
-		public static void LoadLevelAdditive(int index) { Queue(Host.LevelName(index), true); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Queue(name, false); }
-		public static AsyncOperation LoadLevelAsync(int index) { return Queue(Host.LevelName(index), false); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Queue(name, true); }
-		public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Queue(Host.LevelName(index), true); }
 
 		static AsyncOperation Queue(string name, bool additive)
 		{

@@ -88,18 +88,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void StopAll(MonoBehaviour owner)
-		{
-			foreach (Coroutine c in running.ToArray())
-			{
-				if (ReferenceEquals(c.owner, owner))
-				{
-					c.done = true;
-					running.Remove(c);
-				}
-			}
-		}
-
 		// Resumes, after Update, every routine whose wait is over; one waiting on a nested routine that ends in this
 		// pass resumes in the same frame.
 		internal static void Tick()

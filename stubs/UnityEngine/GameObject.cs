@@ -32,12 +32,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
 		public string tag
 		{
@@ -60,12 +54,6 @@ namespace UnityEngine
 				}
 				return true;
 			}
-		}
-
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
 		}
 
 		public void SetActive(bool value)
@@ -99,14 +87,6 @@ namespace UnityEngine
 			foreach (Component c in m_Components)
 				if (!c.m_Destroyed && c is T) return (T)(object)c;
 			return default(T);
-		}
-
-		public T[] GetComponents<T>()
-		{
-			List<T> list = new List<T>();
-			foreach (Component c in m_Components)
-				if (!c.m_Destroyed && c is T) list.Add((T)(object)c);
-			return list.ToArray();
 		}
 
 		public T GetComponentInChildren<T>()
@@ -153,18 +133,12 @@ namespace UnityEngine
 
 		// ---- messages ----
 
-		public void SendMessage(string methodName) { Send(methodName, null, false, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { Send(methodName, value, true, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { Send(methodName, value, true, options); }
-		public void SendMessage(string methodName, SendMessageOptions options) { Send(methodName, null, false, options); }
+		public void SendMessage(string methodName) { Send(methodName, null, false); }
+		public void SendMessage(string methodName, object value) { Send(methodName, value, true); }
 
-		public void BroadcastMessage(string methodName) { Broadcast(methodName, null, false, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { Broadcast(methodName, parameter, true, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { Broadcast(methodName, parameter, true, options); }
+		public void BroadcastMessage(string methodName) { Broadcast(methodName, null, false); }
 
-		public void SendMessageUpwards(string methodName) { Upwards(methodName, null, false, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { Upwards(methodName, value, true, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { Upwards(methodName, value, true, options); }
+		public void SendMessageUpwards(string methodName, object value) { Upwards(methodName, value, true); }
 
 		// Messages reach the scripts of an active GameObject (enabled or not), as in Unity.
 		internal bool Deliver(string methodName, object value, bool hasArg)
@@ -180,14 +154,14 @@ namespace UnityEngine
 			return received;
 		}
 
-		void Send(string methodName, object value, bool hasArg, SendMessageOptions options)
+		void Send(string methodName, object value, bool hasArg)
 		{
-			if (!Deliver(methodName, value, hasArg)) NoReceiver(methodName, options);
+			if (!Deliver(methodName, value, hasArg)) NoReceiver(methodName);
 		}
 
-		void Broadcast(string methodName, object value, bool hasArg, SendMessageOptions options)
+		void Broadcast(string methodName, object value, bool hasArg)
 		{
-			if (!BroadcastTree(methodName, value, hasArg)) NoReceiver(methodName, options);
+			if (!BroadcastTree(methodName, value, hasArg)) NoReceiver(methodName);
 		}
 
 		bool BroadcastTree(string methodName, object value, bool hasArg)
@@ -198,18 +172,17 @@ namespace UnityEngine
 			return received;
 		}
 
-		void Upwards(string methodName, object value, bool hasArg, SendMessageOptions options)
+		void Upwards(string methodName, object value, bool hasArg)
 		{
 			bool received = false;
 			for (Transform t = m_Transform; t != null; t = t.m_Parent)
 				if (t.m_GameObject.Deliver(methodName, value, hasArg)) received = true;
-			if (!received) NoReceiver(methodName, options);
+			if (!received) NoReceiver(methodName);
 		}
 
-		void NoReceiver(string methodName, SendMessageOptions options)
+		void NoReceiver(string methodName)
 		{
-			if (options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
+			Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
 		}
 
 		// ---- finds ----
@@ -242,8 +215,6 @@ namespace UnityEngine
 				if (!go.m_Destroyed && go.m_Tag == tag && go.activeInHierarchy) return go;
 			return null;
 		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{

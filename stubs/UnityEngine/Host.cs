@@ -15,7 +15,7 @@ namespace UnityEngine
 
 		// Called with the level's name when a level loads, inside BuildScene: create that level's objects.
 		public static Action<string> LevelBuilder;
-		// Level names in build order (index = Application.loadedLevel); names not listed are added on first load.
+		// Level names in build order (index = the OnLevelWasLoaded argument); names not listed are added on first load.
 		public static readonly List<string> Levels = new List<string>();
 		public static readonly List<string> OpenedUrls = new List<string>();
 		public static bool QuitRequested;
@@ -36,7 +36,6 @@ namespace UnityEngine
 			Coroutines.running.Clear();
 			Application.s_Pending.Clear();
 			Application.loadedLevelName = "";
-			Application.loadedLevel = 0;
 			Application.ResetPaths();
 			Time.Reset();
 			Physics.Reset();
@@ -76,13 +75,6 @@ namespace UnityEngine
 			else go.SendMessage(msg, arg);
 		}
 
-		// Sends a message to every active script, e.g. "OnApplicationPause" with true.
-		public static void SendToAll(string msg, object arg = null)
-		{
-			foreach (MonoBehaviour mb in Behaviours())
-				if (!mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) Messages.Call(mb, msg, arg, arg != null);
-		}
-
 		public static void Run(int frames, float dt = 1f / 60f)
 		{
 			for (int i = 0; i < frames; i++) Step(dt);
@@ -98,13 +90,11 @@ namespace UnityEngine
 		public static void Step(float dt = 1f / 60f)
 		{
 			Time.frameCount++;
-			Time.unscaledDeltaTime = dt;
 			Time.deltaTime = dt * Time.timeScale;
 			Time.time += Time.deltaTime;
 			Time.realtimeSinceStartup += dt;
 
 			FlushDeferred();
-			AutoPlay();
 			RunStarts();
 			Call("FixedUpdate");
 			Physics.Step();
@@ -121,21 +111,6 @@ namespace UnityEngine
 			Coroutines.Tick();
 			Call("LateUpdate");
 			EndOfFrame();
-		}
-
-		// An Animation plays its clip when it first wakes, if playAutomatically is set.
-		static void AutoPlay()
-		{
-			for (int i = 0; i < s_GameObjects.Count; i++)
-			{
-				GameObject go = s_GameObjects[i];
-				if (go.m_Destroyed || !go.activeInHierarchy) continue;
-				foreach (Component c in go.m_Components)
-				{
-					Animation a = c as Animation;
-					if (a != null && !a.m_Destroyed && a.m_Enabled) a.AutoPlay();
-				}
-			}
 		}
 
 		static void RunStarts()
@@ -201,11 +176,6 @@ namespace UnityEngine
 
 		// ---- levels ----
 
-		internal static string LevelName(int index)
-		{
-			return index >= 0 && index < Levels.Count ? Levels[index] : index.ToString();
-		}
-
 		static int LevelIndex(string name)
 		{
 			for (int i = 0; i < Levels.Count; i++)
@@ -223,7 +193,6 @@ namespace UnityEngine
 				foreach (GameObject go in s_GameObjects.ToArray())
 					if (!go.m_Destroyed && go.transform.m_Parent == null && !go.m_DontDestroyOnLoad && !go.m_IsPrefab) DestroyGameObject(go);
 				Application.loadedLevelName = canonical;
-				Application.loadedLevel = index;
 				Time.levelLoadTime = Time.time;
 			}
 			Action<string> builder = LevelBuilder;

@@ -33,11 +33,6 @@ namespace UnityEngine
 			return found;
 		}
 
-		internal static bool Has(MonoBehaviour mb, string name)
-		{
-			return Candidates(mb.GetType(), name).Length > 0;
-		}
-
 		static MethodInfo Pick(MethodInfo[] candidates, bool hasArg, object arg)
 		{
 			MethodInfo none = null, one = null;

@@ -60,22 +60,16 @@ namespace UnityEngine
 		}
 
 		public static void SetFloat(string key, float value) { Set(key, "float", value.ToString("R", CultureInfo.InvariantCulture)); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue)
+		public static float GetFloat(string key)
 		{
 			string v = Get(key, "float");
-			return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture);
+			return v == null ? 0f : float.Parse(v, CultureInfo.InvariantCulture);
 		}
 
 		public static void SetString(string key, string value) { Set(key, "string", value ?? ""); }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue)
-		{
-			return Get(key, "string") ?? defaultValue;
-		}
+		public static string GetString(string key) { return Get(key, "string") ?? ""; }
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); }
 
 		public static void Save()

@@ -6,7 +6,6 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static float realtimeSinceStartup { get; internal set; }
@@ -16,7 +15,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			time = 0f; deltaTime = 0f; unscaledDeltaTime = 0f; fixedDeltaTime = 0.02f; timeScale = 1f;
+			time = 0f; deltaTime = 0f; fixedDeltaTime = 0.02f; timeScale = 1f;
 			realtimeSinceStartup = 0f; frameCount = 0; levelLoadTime = 0f;
 		}
 	}

@@ -39,12 +39,6 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value.x, value.y, value.z); }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return ToEuler(m_LocalRotation); }
-			set { m_LocalRotation = Quaternion.Euler(value.x, value.y, value.z); }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return m_Parent == null ? m_LocalScale : Scale(m_Parent.lossyScale, m_LocalScale); }
@@ -71,13 +65,6 @@ namespace UnityEngine
 		{
 			m_LocalRotation = Mul(m_LocalRotation, Quaternion.Euler(xAngle, yAngle, zAngle));
 		}
-
-		public void Translate(Vector3 translation)
-		{
-			position = position + Rotate(rotation, translation);
-		}
-
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 
 		// ---- hierarchy ----
 
@@ -123,16 +110,7 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount { get { return m_Children.Count; } }
-
 		public Transform GetChild(int index) { return m_Children[index]; }
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t.m_Parent)
-				if (t == parent) return true;
-			return false;
-		}
 
 		public Transform Find(string name)
 		{

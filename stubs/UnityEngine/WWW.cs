@@ -18,11 +18,10 @@ namespace UnityEngine
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 	}
 
-	public sealed class WWW : IDisposable
+	public sealed class WWW
 	{
 		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
-		readonly string m_Url;
 		readonly Task m_Task;
 		byte[] m_Bytes = new byte[0];
 		string m_Error;
@@ -31,15 +30,11 @@ namespace UnityEngine
 
 		public WWW(string url, WWWForm form)
 		{
-			m_Url = url;
 			m_Task = Task.Run(() => Fetch(url, form));
 		}
 
-		public string url { get { return m_Url; } }
 		public bool isDone { get { return m_Task.IsCompleted; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 
-		public byte[] bytes { get { Wait(); return m_Bytes; } }
 		public string text { get { Wait(); return Encoding.UTF8.GetString(m_Bytes); } }
 		public string error { get { Wait(); return m_Error; } }
 
@@ -86,9 +81,5 @@ namespace UnityEngine
 			if (url.StartsWith("file://", StringComparison.Ordinal)) return url.Substring("file://".Length);
 			return null;
 		}
-
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-
-		public void Dispose() { }
 	}
 }

@@ -3,13 +3,12 @@
 // animationCompleteDelegate when it ends.
 using UnityEngine;
 
-public class tk2dAnimatedSprite : tk2dSprite
+public class tk2dAnimatedSprite : tk2dBaseSprite
 {
 	public delegate void AnimationCompleteDelegate(tk2dAnimatedSprite sprite, int clipId);
 
 	public AnimationCompleteDelegate animationCompleteDelegate;
 
-	public int clipId = 0;
 	public float clipLength = 1f;
 	public bool playAutomatically = false;
 
@@ -18,13 +17,7 @@ public class tk2dAnimatedSprite : tk2dSprite
 
 	void Start()
 	{
-		if (playAutomatically) Play();
-	}
-
-	public void Play()
-	{
-		clipTime = 0f;
-		playing = true;
+		playing = playAutomatically;
 	}
 
 	void Update()
@@ -34,7 +27,7 @@ public class tk2dAnimatedSprite : tk2dSprite
 		if (clipTime >= clipLength)
 		{
 			playing = false;
-			if (animationCompleteDelegate != null) animationCompleteDelegate(this, clipId);
+			if (animationCompleteDelegate != null) animationCompleteDelegate(this, 0);
 		}
 	}
 }

@@ -250,12 +250,7 @@ public class CastleFixture
 
     Tutorial BuildTutorial()
     {
-        Evilstein stein = Add<Evilstein>("Evilstein", null, "Evilstein");
-        stein.evilstein = Clips(Add<Animation>("Body", stein.transform));
-        stein.desk = Clips(Add<Animation>("Desk", stein.transform));
-        stein.deskGlow = Clips(Add<Animation>("DeskGlow", stein.transform));
-        stein.redFlash = New("RedFlash", stein.transform);
-        game.evilstein = stein;
+        game.evilstein = Villain(null, "Evilstein", 1f);
 
         Tutorial tut = Add<Tutorial>("Tutorial");
         tut.game = game;
@@ -279,11 +274,72 @@ public class CastleFixture
         return tut;
     }
 
-    static Animation Clips(Animation anim)
+    // The villain: body, desk and desk glow, each with a clip of clipLength seconds per state.
+    public static Evilstein Villain(Transform parent, string tag, float clipLength)
+    {
+        Evilstein stein = Add<Evilstein>("Evilstein", parent, tag);
+        stein.evilstein = Clips(Add<Animation>("Body", stein.transform), clipLength);
+        stein.desk = Clips(Add<Animation>("Desk", stein.transform), clipLength);
+        stein.deskGlow = Clips(Add<Animation>("DeskGlow", stein.transform), clipLength);
+        stein.redFlash = New("RedFlash", stein.transform);
+        return stein;
+    }
+
+    static Animation Clips(Animation anim, float length)
     {
         foreach (Evilstein.State s in Enum.GetValues(typeof(Evilstein.State)))
-            anim.AddClip(new AnimationClip(), s.ToString());
+            anim.AddClip(new AnimationClip { length = length }, s.ToString());
         return anim;
+    }
+
+    // The popup a completed challenge shows.
+    public static Challenge ChallengePopup()
+    {
+        Challenge popup = Add<Challenge>("ChallengePopup");
+        popup.gameObject.AddComponent<Animation>();
+        popup.icon = Add<UISprite>("Icon", popup.transform);
+        popup.description = Add<UILabel>("Description", popup.transform);
+        popup.header = Add<UILabel>("Header", popup.transform);
+        popup.badge = Add<UISprite>("Badge", popup.transform);
+        return popup;
+    }
+
+    // The store popup (one button group per Popup.Show) and its referrer.
+    public static Popup BuildPopup(Transform root)
+    {
+        Popup popup = Add<Popup>("Popup", root);
+        popup.gameObject.AddComponent<Animation>();
+        popup.header = Add<UILabel>("Header", popup.transform);
+        popup.description = Add<UILabel>("Description", popup.transform);
+        popup.buttonGroups = new GameObject[6];
+        for (int i = 0; i < 6; i++) popup.buttonGroups[i] = New(((Popup.Show)i).ToString(), popup.transform);
+        popup.toShopButton = New("ToShop", popup.transform);
+        popup.needGroup = New("Need", popup.transform);
+        popup.iap = New("IAP", root);
+        Add<PopupReferrer>("PopupReferrer", root, "PopupReferrer").popup = popup;
+        popup.gameObject.SetActive(false);
+        return popup;
+    }
+
+    // The second-confirm dialog and its referrer.
+    public static SecondConfirm BuildSecondConfirm()
+    {
+        SecondConfirm confirm = Add<SecondConfirm>("SecondConfirm");
+        confirm.description = Add<UILabel>("Description", confirm.transform);
+        confirm.OkButton = Add<SecondConfirmButton>("Ok", confirm.transform);
+        confirm.gameObject.SetActive(false);
+        Add<SecondConfirmReferrer>("Referrer", null, "SecondConfirmReferrer").secondconfirm = confirm;
+        return confirm;
+    }
+
+    // The flying monkey's prefab (Protos.flyingMonkey).
+    public static void FlyingMonkeyProto()
+    {
+        FlyingMonkey monkey = Add<FlyingMonkey>("FlyingMonkey");
+        monkey.gameObject.AddComponent<Rigidbody>().useGravity = false;
+        monkey.startX = 40;
+        monkey.speed = 60;
+        Protos.flyingMonkey = Host.MakePrefab(monkey.gameObject).transform;
     }
 
     // Screen point whose drag lands a lifted trap on the tile (Construct.Tick raises it 1.5 units

@@ -10,12 +10,7 @@ public class ChallengeTests
         Challenge popup = null;
         Host.BuildScene(() =>
         {
-            popup = CastleFixture.Add<Challenge>("ChallengePopup");
-            popup.gameObject.AddComponent<Animation>();
-            popup.icon = CastleFixture.Add<UISprite>("Icon", popup.transform);
-            popup.description = CastleFixture.Add<UILabel>("Description", popup.transform);
-            popup.header = CastleFixture.Add<UILabel>("Header", popup.transform);
-            popup.badge = CastleFixture.Add<UISprite>("Badge", popup.transform);
+            popup = CastleFixture.ChallengePopup();
             EvilnessReward reward = CastleFixture.Add<EvilnessReward>("EvilnessReward");
             reward.speed = 50;
             reward.acceleration = 50;

@@ -13,23 +13,6 @@ public class FullNightTests : IDisposable
 
     static GameObject Prefab(GameObject go) { return Host.MakePrefab(go); }
 
-    static Evilstein Villain(Transform parent)
-    {
-        Evilstein stein = CastleFixture.Add<Evilstein>("Evilstein", parent);
-        stein.evilstein = Clips(CastleFixture.Add<Animation>("Body", stein.transform));
-        stein.desk = Clips(CastleFixture.Add<Animation>("Desk", stein.transform));
-        stein.deskGlow = Clips(CastleFixture.Add<Animation>("DeskGlow", stein.transform));
-        stein.redFlash = CastleFixture.New("RedFlash", stein.transform);
-        return stein;
-    }
-
-    static Animation Clips(Animation anim)
-    {
-        foreach (Evilstein.State s in Enum.GetValues(typeof(Evilstein.State)))
-            anim.AddClip(new AnimationClip { length = 1.5f }, s.ToString());
-        return anim;
-    }
-
     // A hero prototype as CharProtos holds it (HeroTests.Hero's parts, kept as a prefab).
     static Character HeroProto()
     {
@@ -83,7 +66,7 @@ public class FullNightTests : IDisposable
             castleTop.ani = CastleFixture.Add<Animation>("Master", top.transform);
             castleTop.ceiling = CastleFixture.New("Ceiling", top.transform).transform;
             castleTop.t1 = 0.2f; castleTop.t2 = 0.6f;
-            Villain(castleTop.ani.transform);
+            CastleFixture.Villain(castleTop.ani.transform, null, 1.5f);
             Protos.castleTop = Prefab(top).transform;
             Protos.standardBackground = Prefab(CastleFixture.New("Background")).transform;
             Protos.doorway = Prefab(CastleFixture.New("Doorway")).transform;
@@ -121,11 +104,7 @@ public class FullNightTests : IDisposable
             floorAdd.dustP = floorAdd.woodChunk1P = floorAdd.woodChunk2P = Prefab(CastleFixture.New("Dust")).transform;
             floorAdd.xStart = 6; floorAdd.speed = 12; floorAdd.accel2 = 40; floorAdd.delaySlide = 0.2f; floorAdd.delayClear = 0.2f;
 
-            FlyingMonkey monkey = CastleFixture.Add<FlyingMonkey>("FlyingMonkey");
-            monkey.gameObject.AddComponent<Rigidbody>().useGravity = false;
-            monkey.startX = 40;
-            monkey.speed = 60;
-            Protos.flyingMonkey = Prefab(monkey.gameObject).transform;
+            CastleFixture.FlyingMonkeyProto();
 
             CharProtos charProtos = CastleFixture.Add<CharProtos>("CharProtos");
             charProtos.protos = new Character[18];
@@ -228,11 +207,7 @@ public class FullNightTests : IDisposable
         Host.BuildScene(() =>
         {
             wipe = CastleFixture.Add<Wipe>("Wipe");
-            confirm = CastleFixture.Add<SecondConfirm>("SecondConfirm");
-            confirm.description = CastleFixture.Add<UILabel>("Description", confirm.transform);
-            confirm.OkButton = CastleFixture.Add<SecondConfirmButton>("Ok", confirm.transform);
-            confirm.gameObject.SetActive(false);
-            CastleFixture.Add<SecondConfirmReferrer>("Referrer", null, "SecondConfirmReferrer").secondconfirm = confirm;
+            confirm = CastleFixture.BuildSecondConfirm();
             skip = SkipRetry(results, wipe, confirm, true);
             retry = SkipRetry(results, wipe, confirm, false);
 
@@ -344,22 +319,8 @@ public class FullNightTests : IDisposable
             close.purchasedSpinner = CastleFixture.New("Spinner");
             buy = CastleFixture.Add<PowerupBuyButton>("Buy", close.powerupStore.transform);
             buy.powerup = Powerup.doomsday; buy.count = 1; buy.cost = 10;
-            popup = CastleFixture.Add<Popup>("Popup");
-            popup.gameObject.AddComponent<Animation>();
-            popup.header = CastleFixture.Add<UILabel>("Header", popup.transform);
-            popup.description = CastleFixture.Add<UILabel>("Description", popup.transform);
-            popup.buttonGroups = new GameObject[6];
-            for (int i = 0; i < 6; i++) popup.buttonGroups[i] = CastleFixture.New("Group" + i, popup.transform);
-            popup.needGroup = CastleFixture.New("Need", popup.transform);
-            popup.toShopButton = CastleFixture.New("ToShop", popup.transform);
-            popup.iap = CastleFixture.New("IAP");
-            popup.gameObject.SetActive(false);
-            CastleFixture.Add<PopupReferrer>("PopupReferrer", null, "PopupReferrer").popup = popup;
-            confirm = CastleFixture.Add<SecondConfirm>("SecondConfirm");
-            confirm.description = CastleFixture.Add<UILabel>("Description", confirm.transform);
-            confirm.OkButton = CastleFixture.Add<SecondConfirmButton>("Ok", confirm.transform);
-            confirm.gameObject.SetActive(false);
-            CastleFixture.Add<SecondConfirmReferrer>("Referrer", null, "SecondConfirmReferrer").secondconfirm = confirm;
+            popup = CastleFixture.BuildPopup(null);
+            confirm = CastleFixture.BuildSecondConfirm();
         });
         Host.Step();
         Game.evilness = globalData.Encryptnum(4);

@@ -104,14 +104,7 @@ public class PowerupTests
         NightTests.NightScene(f);
         Princess p = HeroTests.PrincessAtMachine(f);
         f.game.state = Game.State.playing;
-        Host.BuildScene(() =>
-        {
-            FlyingMonkey proto = CastleFixture.Add<FlyingMonkey>("FlyingMonkey");
-            proto.gameObject.AddComponent<Rigidbody>().useGravity = false;
-            proto.startX = 40;
-            proto.speed = 60;
-            Protos.flyingMonkey = Host.MakePrefab(proto.gameObject).transform;
-        });
+        Host.BuildScene(CastleFixture.FlyingMonkeyProto);
         Character hero = HeroTests.Hero(new Coords(6, 2));
         p.GetComponent<Goal>().Grab(hero);
         Game.evilness = globalData.Encryptnum(5);

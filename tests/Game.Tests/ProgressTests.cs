@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static CastleFixture;
 
 // Jobs 2 and 3: stage select with its locks and starting a stage; saving and loading progress,
 // reset data, and the sound and music toggles. Plus the lock rules and the save's error paths.
@@ -19,13 +20,6 @@ public class ProgressTests
         Persistent.Load(false, 0, 0, 0, 0);
     }
 
-    static T Make<T>(string name, GameObject parent = null) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        if (parent != null) go.transform.parent = parent.transform;
-        return go.AddComponent<T>();
-    }
-
     // Fills the empty inspector fields of the engine and widget types, as the scene would.
     static T Wire<T>(T c) where T : Component
     {
@@ -33,10 +27,10 @@ public class ProgressTests
         {
             if (f.GetValue(c) as UnityEngine.Object) continue;
             if (f.FieldType == typeof(GameObject)) f.SetValue(c, new GameObject(f.Name));
-            if (f.FieldType == typeof(Animation)) f.SetValue(c, Make<Animation>(f.Name));
-            if (f.FieldType == typeof(Camera)) f.SetValue(c, Make<Camera>(f.Name));
-            if (f.FieldType == typeof(UISprite)) f.SetValue(c, Make<UISprite>(f.Name));
-            if (f.FieldType == typeof(UILabel)) f.SetValue(c, Make<UILabel>(f.Name));
+            if (f.FieldType == typeof(Animation)) f.SetValue(c, Add<Animation>(f.Name));
+            if (f.FieldType == typeof(Camera)) f.SetValue(c, Add<Camera>(f.Name));
+            if (f.FieldType == typeof(UISprite)) f.SetValue(c, Add<UISprite>(f.Name));
+            if (f.FieldType == typeof(UILabel)) f.SetValue(c, Add<UILabel>(f.Name));
         }
         return c;
     }
@@ -45,7 +39,7 @@ public class ProgressTests
     {
         GameObject a = new GameObject("Audio");
         a.AddComponent<AudioSource>();
-        Make<AudioSource>("MusicSource", a);
+        Add<AudioSource>("MusicSource", a.transform);
         return a.AddComponent<Audio>();
     }
 
@@ -55,9 +49,9 @@ public class ProgressTests
         MakeAudio();
         Host.BuildScene(() =>
         {
-            Wire(Make<TitleScreen>("TitleScreen")).wipe = Make<Wipe>("Wipe");
+            Wire(Add<TitleScreen>("TitleScreen")).wipe = Add<Wipe>("Wipe");
             GameObject icon = new GameObject("StageIcon");
-            Make<Animation>("anim", icon).gameObject.AddComponent<AnimationIntroToLoop>();
+            Add<Animation>("anim", icon.transform).gameObject.AddComponent<AnimationIntroToLoop>();
             Wire(icon.AddComponent<StageIcon>());
             GameObject grid = new GameObject("StageSelectGroup");
             grid.SetActive(false);
@@ -78,7 +72,7 @@ public class ProgressTests
     [Fact]
     public void StageSelect_LockedStageDoesNotStart_CompletedOneOpensTheNext()
     {
-        Host.LevelBuilder = level => { if (level == "LoadingScreen") Make<LoadingScreen>("LoadingScreen"); };
+        Host.LevelBuilder = level => { if (level == "LoadingScreen") Add<LoadingScreen>("LoadingScreen"); };
         Transform grid = StageGrid(0);
         grid.GetChild(1).SendMessage("OnClick");
         Host.Run(60);
@@ -128,7 +122,7 @@ public class ProgressTests
         Assert.Equal("acc-1", Persistent.aid);
 
         MakeAudio();
-        Make<ResetDataButton>("Reset").SendMessage("OnClick");
+        Add<ResetDataButton>("Reset").SendMessage("OnClick");
         Persistent.Load(false, 0, 0, 0, 0);
         Assert.Equal(new[] { 0, 0, 1000, 4, 0, 0 }, Progress());
         Assert.False(TrapMeta.IsPurchased(TrapType.FireballCannon));

@@ -17,28 +17,22 @@ public class SceneFlowTests
         globalData.numid = "";
     }
 
-    static T Make<T>(string name) where T : Component
-    {
-        return new GameObject(name).AddComponent<T>();
-    }
-
     [Fact]
     public void BootChain_ReachesTitleScreen_SdkInitialisedAndLoggedIn()
     {
         Host.LevelBuilder = level =>
         {
-            if (level == "Boot") Make<DeviceSetup>("DeviceSetup");
-            if (level == "TitleCard_Mirenix") Make<Animation>("TitleCard").gameObject.AddComponent<TitleCard>().animation.Play("TitleCard");
+            if (level == "Boot") CastleFixture.Add<DeviceSetup>("DeviceSetup");
+            if (level == "TitleCard_Mirenix") CastleFixture.Add<Animation>("TitleCard").gameObject.AddComponent<TitleCard>().animation.Play("TitleCard");
             if (level == "UniSDK")
             {
-                Make<globalData>("globalData").gameObject.AddComponent<DontDestroy>();
-                Make<BrivoRix.Unity3d.SdkU3dCallbackMessage>("Cube");
-                Make<UniSDKLogin>("UniSDK");
+                CastleFixture.Add<globalData>("globalData").gameObject.AddComponent<DontDestroy>();
+                CastleFixture.Add<BrivoRix.Unity3d.SdkU3dCallbackMessage>("Cube");
+                CastleFixture.Add<UniSDKLogin>("UniSDK");
             }
         };
         Application.LoadLevel("Boot");
-        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();   // the stand-ins answer in wall time
-        while (globalData.numid == "" && clock.Elapsed.TotalSeconds < 30) { Host.Step(); System.Threading.Thread.Sleep(2); }
+        ServerFixture.RunUntil(() => globalData.numid != "");
 
         Assert.Equal("TitleScreen", Application.loadedLevelName);
         Assert.NotEqual("", PlayerPrefs.GetString("aid"));

@@ -47,6 +47,14 @@ public sealed class ServerFixture : IDisposable
         lock (Requests) return Requests.Exists(r => match(r));
     }
 
+    // Frames run while the stand-ins answer; bounded by wall time, as a busy machine answers slowly.
+    public static void RunUntil(Func<bool> done)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!done() && clock.Elapsed.TotalSeconds < 30) { UnityEngine.Host.Step(); Thread.Sleep(2); }
+        Assert.True(done());
+    }
+
     public static int FreePort()
     {
         TcpListener l = new TcpListener(IPAddress.Loopback, 0);

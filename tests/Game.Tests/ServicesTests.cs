@@ -3,6 +3,7 @@ using System.IO;
 using BrivoRix.Unity3d;
 using UnityEngine;
 using Xunit;
+using static ServerFixture;
 
 // Jobs 13-17 against the game-server stand-in, the SDK stand-in and the ad stand-in.
 [Collection("server")]
@@ -38,14 +39,6 @@ public class ServicesTests
         if (parent != null) go.transform.parent = parent.transform;
         go.SetActive(active);
         return go;
-    }
-
-    // Frames run while the stand-ins answer; bounded by wall time, as a busy machine answers slowly.
-    static void RunUntil(Func<bool> done)
-    {
-        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!done() && clock.Elapsed.TotalSeconds < 30) { Host.Step(); System.Threading.Thread.Sleep(2); }
-        Assert.True(done());
     }
 
     static int Gold() { return globalData.Decryptionnum(Game.shekels); }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static CastleFixture;
 
 // Job 11: the shop of the Game scene (the host's part: the trap scroller with one card per trap
 // by category, the unlock/equip and upgrade buttons under it, the shelf-slot buttons, the popup
@@ -26,16 +27,6 @@ public class ShopTests
         public TrapShelfUpgradeButton slot;
         public RandomizeShelfButton randomize;
         public Popup popup;
-    }
-
-    static T Add<T>(string name, Transform parent, string tag = null) where T : Component
-    {
-        return CastleFixture.Add<T>(name, parent, tag);
-    }
-
-    static GameObject New(string name, Transform parent)
-    {
-        return CastleFixture.New(name, parent);
     }
 
     // slot (what the scroller moves) / Anchor (the card: its animations, "Name") / Back (ScrollIcon).
@@ -67,22 +58,6 @@ public class ShopTests
         Transform[] slots = new Transform[types.Length];
         for (int i = 0; i < types.Length; i++) slots[i] = Card(types[i], parent);
         return slots;
-    }
-
-    static Popup BuildPopup(Transform root)
-    {
-        Popup popup = Add<Popup>("Popup", root);
-        popup.gameObject.AddComponent<Animation>();
-        popup.header = Add<UILabel>("Header", popup.transform);
-        popup.description = Add<UILabel>("Description", popup.transform);
-        popup.buttonGroups = new GameObject[6];
-        for (int i = 0; i < 6; i++) popup.buttonGroups[i] = New(((Popup.Show)i).ToString(), popup.transform);
-        popup.toShopButton = New("ToShop", popup.transform);
-        popup.needGroup = New("Need", popup.transform);
-        popup.iap = New("IAP", root);
-        Add<PopupReferrer>("PopupReferrer", root, "PopupReferrer").popup = popup;
-        popup.gameObject.SetActive(false);
-        return popup;
     }
 
     static Shop Open(int stage = 8, System.Action<CastleFixture> prefabs = null)

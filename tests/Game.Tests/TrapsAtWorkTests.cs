@@ -37,16 +37,7 @@ public class TrapsAtWorkTests : IDisposable
         f.ShelveForNight(shelf);
         Game.screams = 5000;
         HeroTests.PrincessAtMachine(f);
-        Host.BuildScene(() =>
-        {
-            // The challenge popup a completed challenge shows.
-            Challenge popup = CastleFixture.Add<Challenge>("ChallengePopup");
-            popup.gameObject.AddComponent<Animation>();
-            popup.icon = CastleFixture.Add<UISprite>("Icon", popup.transform);
-            popup.description = CastleFixture.Add<UILabel>("Description", popup.transform);
-            popup.header = CastleFixture.Add<UILabel>("Header", popup.transform);
-            popup.badge = CastleFixture.Add<UISprite>("Badge", popup.transform);
-        });
+        Host.BuildScene(() => CastleFixture.ChallengePopup());
         Challenge.Initialize();
         Control.control.cameraAndPickingEnabled = true;
         return f;
@@ -59,9 +50,9 @@ public class TrapsAtWorkTests : IDisposable
         return Castle.GetConstruct(at, f.traps[(int)type].GetComponent<Construct>().verticalPlacement).GetComponent<T>();
     }
 
-    static Character Hero(Coords at, float health = 100)
+    static Character Hero(Coords at)
     {
-        Character hero = HeroTests.Hero(at, health);
+        Character hero = HeroTests.Hero(at);
         hero.Go();
         Host.Step();
         return hero;

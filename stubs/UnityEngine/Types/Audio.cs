@@ -1,5 +1,5 @@
 // Stand-in for the engine's audio: UnityEngine.AudioClip (a named asset with a length) and UnityEngine.AudioSource
-// (keeps its clip and whether it is playing; no sound is made).
+// (keeps its clip; no sound is made).
 namespace UnityEngine
 {
 	public class AudioClip : Object
@@ -11,11 +11,9 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool isPlaying { get; private set; }
 
 		public void Play()
 		{
-			isPlaying = clip != null;
 		}
 
 		public void PlayOneShot(AudioClip clip)
@@ -24,7 +22,6 @@ namespace UnityEngine
 
 		public void Stop()
 		{
-			isPlaying = false;
 		}
 	}
 }

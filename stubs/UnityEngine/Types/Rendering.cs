@@ -13,12 +13,6 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		public Texture2D(int width, int height)
-		{
-			this.width = width;
-			this.height = height;
-		}
-
 		// Shelf-packs the textures into this one (as large as needed, a power of two up to maxSize on each side;
 		// halves every texture while they do not fit) and returns each texture's place in 0..1 units.
 		public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize, bool makeNoLongerReadable)
@@ -83,13 +77,6 @@ namespace UnityEngine
 			name = source.name + " (Instance)";
 			mainTexture = source.mainTexture;
 			colors = new Dictionary<string, Color>(source.colors);
-		}
-
-		// The "_Color" colour.
-		public Color color
-		{
-			get { Color c; return colors.TryGetValue("_Color", out c) ? c : Color.white; }
-			set { colors["_Color"] = value; }
 		}
 
 		public void SetColor(string propertyName, Color color)

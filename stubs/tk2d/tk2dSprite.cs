@@ -1,6 +1,0 @@
-// Stand-in for 2D Toolkit's tk2dSprite: the plain sprite.
-using UnityEngine;
-
-public class tk2dSprite : tk2dBaseSprite
-{
-}
