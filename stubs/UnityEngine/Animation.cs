@@ -1,7 +1,8 @@
 // Stand-in for the Unity 4 engine's legacy animation (UnityEngine.Animation, AnimationState, AnimationClip,
 // WrapMode, TrackedReference): states are made on demand by name (AddClip gives one its clip's length and
-// wrapMode), enabled states advance their time by deltaTime*speed each frame (Host.Step), and a Default state
-// stops at its length, ClampForever holds, Loop wraps. Nothing is animated; only the timing is kept.
+// wrapMode), enabled states advance their time by deltaTime*speed each frame (Host.Step); a Default state stops
+// at its length, while a Loop or ClampForever state's time keeps growing past it, as in the engine. The default
+// `clip` plays when the object becomes active (playAutomatically). Nothing is animated; only the timing is kept.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -64,23 +65,11 @@ namespace UnityEngine
 		{
 			if (!enabled) return;
 			time += dt * speed;
-			float len = length;
-			switch (EffectiveWrap)
+			if (EffectiveWrap == WrapMode.Default && (time >= length || time < 0f))
 			{
-				case WrapMode.ClampForever:
-					if (time > len) time = len;
-					break;
-				case WrapMode.Loop:
-					if (len > 0f && time >= len) time %= len;
-					break;
-				default:
-					if (time >= len || time < 0f)
-					{
-						enabled = false;
-						time = 0f;
-						weight = 0f;
-					}
-					break;
+				enabled = false;
+				time = 0f;
+				weight = 0f;
 			}
 		}
 	}
@@ -89,6 +78,8 @@ namespace UnityEngine
 	{
 		readonly List<AnimationState> m_States = new List<AnimationState>();
 		public WrapMode wrapMode;
+		public AnimationClip clip;
+		public bool playAutomatically = true;
 
 		public AnimationState this[string name]
 		{
@@ -138,7 +129,15 @@ namespace UnityEngine
 
 		public bool Play()
 		{
-			return m_States.Count > 0 && Play(m_States[0].name);
+			if (clip == null) return m_States.Count > 0 && Play(m_States[0].name);
+			if (Find(clip.name) == null) AddClip(clip, clip.name);
+			return Play(clip.name);
+		}
+
+		// The object became active (Host): the default clip starts.
+		internal void PlayAutomatically()
+		{
+			if (playAutomatically && clip != null && m_Enabled) Play();
 		}
 
 		public bool Play(string animation)

@@ -79,6 +79,7 @@ namespace UnityEngine
 			m_Components.Add(c);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null && activeInHierarchy) Host.Awaken(mb);
+			if (c is Animation && activeInHierarchy) Host.Awaken((Animation)c);
 			return c;
 		}
 

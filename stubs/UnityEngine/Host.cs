@@ -11,7 +11,9 @@ namespace UnityEngine
 		internal static readonly List<GameObject> s_GameObjects = new List<GameObject>();
 		static readonly List<(Object obj, float due)> s_PendingDestroys = new List<(Object, float)>();
 		static readonly List<MonoBehaviour> s_Deferred = new List<MonoBehaviour>();
+		static readonly List<Animation> s_DeferredAnimations = new List<Animation>();
 		static int s_DeferDepth;
+		static float s_FixedTime;
 
 		// Called with the level's name when a level loads, inside BuildScene: create that level's objects.
 		public static Action<string> LevelBuilder;
@@ -32,7 +34,9 @@ namespace UnityEngine
 			s_GameObjects.Clear();
 			s_PendingDestroys.Clear();
 			s_Deferred.Clear();
+			s_DeferredAnimations.Clear();
 			s_DeferDepth = 0;
+			s_FixedTime = 0f;
 			Coroutines.running.Clear();
 			Application.s_Pending.Clear();
 			Application.loadedLevelName = "";
@@ -86,18 +90,24 @@ namespace UnityEngine
 			while (Time.realtimeSinceStartup < end) Step();
 		}
 
-		// One frame.
+		// One frame: as many fixed steps (FixedUpdate, physics; deltaTime is fixedDeltaTime there) as fit in the
+		// game time elapsed, then Update, animations, coroutines, LateUpdate.
 		public static void Step(float dt = 1f / 60f)
 		{
 			Time.frameCount++;
-			Time.deltaTime = dt * Time.timeScale;
-			Time.time += Time.deltaTime;
+			Time.time += dt * Time.timeScale;
 			Time.realtimeSinceStartup += dt;
 
 			FlushDeferred();
 			RunStarts();
-			Call("FixedUpdate");
-			Physics.Step();
+			while (s_FixedTime + Time.fixedDeltaTime <= Time.time)
+			{
+				s_FixedTime += Time.fixedDeltaTime;
+				Time.deltaTime = Time.fixedDeltaTime;
+				Call("FixedUpdate");
+				Physics.Step();
+			}
+			Time.deltaTime = dt * Time.timeScale;
 			Call("Update");
 			foreach (GameObject go in s_GameObjects.ToArray())
 			{
@@ -218,6 +228,13 @@ namespace UnityEngine
 			else Messages.Activate(mb);
 		}
 
+		// An Animation made active: its default clip plays once its fields are set (after a build or a clone).
+		internal static void Awaken(Animation a)
+		{
+			if (s_DeferDepth > 0) s_DeferredAnimations.Add(a);
+			else a.PlayAutomatically();
+		}
+
 		internal static void BeginDefer() { s_DeferDepth++; }
 		internal static void EndDefer() { s_DeferDepth--; if (s_DeferDepth == 0) FlushDeferred(); }
 
@@ -230,6 +247,9 @@ namespace UnityEngine
 				foreach (MonoBehaviour mb in list)
 					if (!mb.m_Destroyed && !mb.m_Awoken && mb.m_GameObject.activeInHierarchy) Messages.Activate(mb);
 			}
+			foreach (Animation a in s_DeferredAnimations.ToArray())
+				if (!a.m_Destroyed && a.m_GameObject.activeInHierarchy) a.PlayAutomatically();
+			s_DeferredAnimations.Clear();
 		}
 
 		// A GameObject became active or inactive in the hierarchy: Awake/OnEnable or OnDisable down the tree.
@@ -237,6 +257,8 @@ namespace UnityEngine
 		{
 			foreach (Component c in go.m_Components.ToArray())
 			{
+				Animation anim = c as Animation;
+				if (anim != null && nowActive && !anim.m_Destroyed) Awaken(anim);
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.m_Destroyed) continue;
 				if (nowActive)

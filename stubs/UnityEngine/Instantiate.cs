@@ -79,6 +79,7 @@ namespace UnityEngine
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb != null) Host.Awaken(mb);
+				if (c is Animation) Host.Awaken((Animation)c);
 			}
 			return go;
 		}

@@ -73,7 +73,7 @@ public class FullNightTests : IDisposable
             Protos.ground = Prefab(CastleFixture.New("Ground")).transform;
             GameObject door = CastleFixture.New("FrontDoor", null, "FrontDoor");
             door.AddComponent<Construct>();
-            door.AddComponent<Attackable>().health = 1;
+            door.AddComponent<Attackable>().health = 12;   // three blows
             door.AddComponent<Rigidbody>().isKinematic = true;
             FrontDoor frontDoor = door.AddComponent<FrontDoor>();
             frontDoor.sprite = CastleFixture.Add<Animation>("Sprite", door.transform).transform;
@@ -170,7 +170,6 @@ public class FullNightTests : IDisposable
 
         Host.RunFor(2f);
         results.Next();
-        results.campWinCrown.animation.Play("Intro");
         Host.RunFor(2f);
         Host.SendMessageTo(results.nextButton.gameObject, "OnClick");   // on to the next stage's shop
         Assert.Equal(9, Game.stage);

@@ -43,7 +43,7 @@ public class HeroTests
             GameObject go = CastleFixture.New("Hero");
             go.layer = 10;
             Animation anim = go.AddComponent<Animation>();
-            for (int i = 0; i < 12; i++) anim.AddClip(new AnimationClip(), "clip" + i);
+            for (int i = 0; i < 12; i++) anim.AddClip(new AnimationClip { wrapMode = WrapMode.Loop }, "clip" + i);   // run, attack and the rest loop
             Rigidbody body = go.AddComponent<Rigidbody>();
             go.AddComponent<CapsuleCollider>();
             Attackable a = go.AddComponent<Attackable>();

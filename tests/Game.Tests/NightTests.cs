@@ -72,9 +72,7 @@ public class NightTests
                 intro.name = "Intro";
                 intro.length = 1.5f;
                 intro.wrapMode = WrapMode.ClampForever;
-                Animation panelAnim = p.gameObject.AddComponent<Animation>();
-                panelAnim.AddClip(intro, "Intro");
-                panelAnim["Intro"].wrapMode = WrapMode.ClampForever;
+                p.gameObject.AddComponent<Animation>().clip = intro;   // played when the panel shows
                 p.gameObject.SetActive(false);
             }
             results.campLose = r.Find("CampLose");
@@ -141,7 +139,6 @@ public class NightTests
         Assert.Equal(Results.State.challenge, results.state);
         results.Next();
         Assert.True(results.campWinCrown.gameObject.activeSelf);
-        results.campWinCrown.animation.Play("Intro");   // the panel's own intro (the engine plays it on enable)
         Host.RunFor(2f);  // the crown bonus is paid, then next / retry / exit show
         Assert.Equal(Results.State.result, results.state);
         Assert.Empty(Host.Exceptions);

@@ -113,7 +113,9 @@ public class PowerupTests
         Assert.Equal(0, globalData.Decryptionnum(Game.evilness));
 
         // The monkey flies (the engine moves it by its velocity): past her, off screen, back to the machine.
-        Assert.True(Object.FindObjectOfType(typeof(FlyingMonkey)));
+        FlyingMonkey monkey = Object.FindObjectOfType(typeof(FlyingMonkey)) as FlyingMonkey;
+        Host.RunFor(0.3f);
+        Assert.InRange(monkey.transform.position.x, 40 - 60 * 0.3f - 1.3f, 40 - 60 * 0.3f + 0.1f);
         for (int i = 0; i < 600 && !p.inMachine; i++)
             Host.Step();
         Assert.True(p.inMachine);

@@ -197,7 +197,7 @@ public class TrapsAtWorkTests : IDisposable
             shield.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         });
         shield.Hold(shielded.attackable);
-        Host.Run(3);
+        Host.Run(4);
 
         Assert.Equal(90, zapped1.attackable.healthNow);   // the coil's arc chains to the second hero
         Assert.Equal(90, zapped2.attackable.healthNow);
@@ -223,6 +223,7 @@ public class TrapsAtWorkTests : IDisposable
             p.TrapPrefab(TrapType.AcidDripper, VerticalPlacement.ceiling, Trap<Dripper>(d =>
             {
                 d.speed = 1; d.dripDelay = 0.5f;
+                d.animation.AddClip(new AnimationClip { wrapMode = WrapMode.Loop }, "attack");   // a drip each loop
                 GameObject puddle = CastleFixture.New("Puddle");
                 puddle.AddComponent<Construct>();
                 d.puddleProto = Host.MakePrefab(puddle).transform;
@@ -232,11 +233,17 @@ public class TrapsAtWorkTests : IDisposable
                 go.GetComponent<Rigidbody>().useGravity = true;
                 go.AddComponent<Drip>().damage = 20;
             });
-            p.TrapPrefab(TrapType.Generator, VerticalPlacement.floor, Trap<Generator>(g => { g.cyclesPerScream = 1; g.verticalSpeed = 5; }));
+            p.TrapPrefab(TrapType.Generator, VerticalPlacement.floor, Trap<Generator>(g =>
+            {
+                g.cyclesPerScream = 2; g.verticalSpeed = 5;
+                g.animation.AddClip(new AnimationClip { length = 0.5f, wrapMode = WrapMode.Loop }, "idle");
+            }));
             p.TrapPrefab(TrapType.IronMaiden, VerticalPlacement.floor, Trap<IronMaiden>(m => { m.damage = 30; m.screams = 2; m.cooldown = 5; }));
             p.TrapPrefab(TrapType.FatTroll, VerticalPlacement.floor, Trap<Troll>(t =>
             {
                 t.hitTime = 0.5f;
+                t.GetComponent<Construct>().blocks = true;   // heroes must break him to pass
+                t.GetComponent<Attackable>().health = 90;
                 foreach (string clip in new[] { "idleA", "idleB", "lowHit", "highHit", "settle", "explode" })
                     t.animation.AddClip(new AnimationClip(), clip);
             }));
@@ -246,18 +253,19 @@ public class TrapsAtWorkTests : IDisposable
         IronMaiden maiden = Placed<IronMaiden>(f, TrapType.IronMaiden, new Coords(6, 2));
         Troll troll = Placed<Troll>(f, TrapType.FatTroll, new Coords(2, 0));
         int generating = Challenge.challengeProg[12];
-        Host.RunFor(1.5f);   // they settle; the generator runs its first cycle
+        Host.RunFor(2f);   // they settle; the generator's idle loops twice and it throws a scream
         Assert.Equal(generating + 1, Challenge.challengeProg[12]);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(Pickup)));
 
         Character dripped = Standing(new Coords(2, 1));
         Character caught = Standing(new Coords(6, 2));
         Host.RunFor(1.3f);
-        Assert.True(dripped.attackable.healthNow <= 80, "a drop fell on him");
         Assert.Equal(Character.State.doorDelay, caught.state);   // held inside the maiden
         Host.RunFor(1.5f);
+        Assert.True(dripped.attackable.healthNow <= 60, "a drop fell on him each loop");
         Assert.Equal(70, caught.attackable.healthNow);   // released, hurt, and screams thrown out
         Assert.Equal(Character.State.run, caught.state);
-        Assert.True(UnityEngine.Object.FindObjectsOfType(typeof(Pickup)).Length >= 3, "the maiden's two and the generator's");
+        Assert.Equal(4, UnityEngine.Object.FindObjectsOfType(typeof(Pickup)).Length);   // the maiden's two, the generator's second
 
         caught.transform.position = Castle.GetFloorCenter(new Coords(7, 2));   // he has gone on
         maiden.GetComponent<Attackable>().Hit(1000, caught.gameObject);
@@ -265,10 +273,15 @@ public class TrapsAtWorkTests : IDisposable
         Assert.False(maiden);
         Assert.Equal(70, caught.attackable.healthNow);   // a maiden broken later does not hurt him again
 
-        Attackable trollHealth = troll.GetComponent<Attackable>();
-        trollHealth.Hit(30, dripped.gameObject);
+        Character blocked = Hero(new Coords(2, 0));   // the troll stands in his way: a blow each attack loop
+        blocked.damage = 30;
+        blocked.atkDelay = 0.2f;
+        Host.RunFor(0.25f);
+        Assert.Equal(60, troll.GetComponent<Attackable>().healthNow);
         Assert.True(troll.animation.IsPlaying("lowHit"));
-        trollHealth.Hit(80, dripped.gameObject);
+        Host.RunFor(1.25f);
+        Assert.Equal(30, troll.GetComponent<Attackable>().healthNow);
+        Host.RunFor(1f);
         Assert.True(troll.animation.IsPlaying("explode"));
         Host.RunFor(1.2f);
         Assert.False(troll);
@@ -335,7 +348,8 @@ public class TrapsAtWorkTests : IDisposable
     {
         GameObject go = CastleFixture.New(type.ToString(), null, kind == Minion.Type.spark ? "SparkMinion" : null);
         Animation anim = go.AddComponent<Animation>();
-        foreach (string clip in clips) anim.AddClip(new AnimationClip(), clip);
+        foreach (string clip in clips)   // run, walk, idle and attack loop
+            anim.AddClip(new AnimationClip { wrapMode = Array.IndexOf(new[] { "run", "walk", "idle", "attack" }, clip) >= 0 ? WrapMode.Loop : WrapMode.Default }, clip);
         go.AddComponent<Rigidbody>().useGravity = false;
         go.AddComponent<BoxCollider>().isTrigger = true;
         go.AddComponent<Attackable>().health = 50;
@@ -372,8 +386,8 @@ public class TrapsAtWorkTests : IDisposable
         int minionHits = Challenge.challengeProg[6];
         f.DragToTile(TrapType.Minion, new Coords(6, 1));
         Assert.Equal(1, UnityEngine.Object.FindObjectsOfType(typeof(Minion)).Length);
-        Host.RunFor(4f);   // it drops, lands, spots him, runs over and strikes
-        Assert.True(fought.attackable.healthNow < 100);
+        Host.RunFor(6f);   // it drops, lands, spots him, runs over and strikes again and again
+        Assert.True(fought.attackable.healthNow <= 40);
         Assert.True(Challenge.challengeProg[6] > minionHits);
 
         Character shocked = Standing(new Coords(2, 2));   // where the spark lands
