@@ -100,7 +100,12 @@ public class DragIcon : MonoBehaviour {
 	
 	void Lift() {
 		lifting = this;
-		liftedTrap = TrapMeta.Instantiate(type);
+		if (type == TrapType.SparkMinion) {
+			// A spark is dragged as its minion, which becomes the trap when it lands (Minion).
+			liftedTrap = Instantiate(Protos.sparkMinion.gameObject) as GameObject;
+			liftedTrap.SetActive(true);
+		} else
+			liftedTrap = TrapMeta.Instantiate(type);
 		Minion minion = liftedTrap.GetComponent<Minion>();
 		if (minion)
 			Minion.Lift(minion);

@@ -83,6 +83,8 @@ public class Score
 
 	public static void ResetData()
 	{
+		all = new Scores();
+		Initialize();
 	} // ResetData()
 
 	public static void ReportScore()

@@ -21,6 +21,7 @@ public class CastleFixture
     public PlacementOverlay overlay;
     public Camera camera;
     public Transform ingame;
+    public Protos protos;
     public readonly GameObject[] traps = new GameObject[TrapMeta.countTraps];
     public readonly GameObject[] projectiles = new GameObject[5];   // by TrapMeta.ProjType
 
@@ -123,7 +124,7 @@ public class CastleFixture
         New("BLAnchor", ingame, "BLAnchor").transform.localPosition = new Vector3(-480, -320, 0);
         New("BRAnchor", ingame, "BRAnchor").transform.localPosition = new Vector3(480, -320, 0);
         New("TLAnchor", ingame, "TLAnchor").transform.localPosition = new Vector3(-480, 320, 0);
-        Protos protos = Add<Protos>("Protos");
+        protos = Add<Protos>("Protos");
         protos.notificationV = Host.MakePrefab(Add<Notification>("Notification").gameObject).transform;
         protos.notificationV.gameObject.AddComponent<Animation>();
         protos.tapMeV = Host.MakePrefab(Add<TapMe>("TapMe").gameObject).transform;

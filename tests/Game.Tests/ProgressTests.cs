@@ -93,12 +93,13 @@ public class ProgressTests
         TrapShelf.spaces = spaces;
         Challenge.challengeProg[3] = stock;
         PowerupStocks.stocks[1] = stock;
+        Score.all = shekels > 0 ? new Score.Scores { kills = 23, nights = 9, floors = 4 } : new Score.Scores();
     }
 
     static int[] Progress()
     {
         return new[] { SceneMeta.countCompleted, SceneMeta.countCrowned, globalData.Decryptionnum(Game.shekels),
-            TrapShelf.spaces, Challenge.challengeProg[3], PowerupStocks.stocks[1] };
+            TrapShelf.spaces, Challenge.challengeProg[3], PowerupStocks.stocks[1], Score.all.kills, Score.all.nights, Score.all.floors };
     }
 
     [Fact]
@@ -117,14 +118,14 @@ public class ProgressTests
         SetProgress(0, 5, 0);
         Persistent.aid = "none";
         Persistent.Load(false, 0, 0, 0, 0);
-        Assert.Equal(new[] { 2, 1, 4321, 6, 3, 3 }, Progress());
+        Assert.Equal(new[] { 2, 1, 4321, 6, 3, 3, 23, 9, 4 }, Progress());
         Assert.True(TrapMeta.IsPurchased(TrapType.FireballCannon) && IAP.hasDoubler);
         Assert.Equal("acc-1", Persistent.aid);
 
         MakeAudio();
         Add<ResetDataButton>("Reset").SendMessage("OnClick");
         Persistent.Load(false, 0, 0, 0, 0);
-        Assert.Equal(new[] { 0, 0, 1000, 4, 0, 0 }, Progress());
+        Assert.Equal(new[] { 0, 0, 1000, 4, 0, 0, 0, 0, 0 }, Progress());
         Assert.False(TrapMeta.IsPurchased(TrapType.FireballCannon));
         Assert.Equal("acc-1", Persistent.aid);
     }
@@ -156,14 +157,14 @@ public class ProgressTests
         SetProgress(4321, 6, 3);
         File.Delete(Persistent.path);
         Persistent.Load(false, 0, 0, 0, 0);
-        Assert.Equal(new[] { 0, 0, 1000, 4, 0, 0 }, Progress());
+        Assert.Equal(new[] { 0, 0, 1000, 4, 0, 0, 0, 0, 0 }, Progress());
 
         SetProgress(4321, 6, 3);
         Persistent.Save();
         byte[] file = File.ReadAllBytes(Persistent.path);
         File.WriteAllBytes(Persistent.path, file[..(file.Length - 6)]);   // cut inside the powerup stocks
         Persistent.Load(false, 0, 0, 0, 0);
-        Assert.Equal(new[] { 2, 1, 4321, 6, 3, 0 }, Progress());
+        Assert.Equal(new[] { 2, 1, 4321, 6, 3, 0, 23, 9, 4 }, Progress());
     }
 
     [Fact]
@@ -179,7 +180,7 @@ public class ProgressTests
         old.Write(file, stages + SceneMeta.crowned.Length, file.Length - stages - SceneMeta.crowned.Length - 12);
         File.WriteAllBytes(Persistent.path, old.ToArray());
         Persistent.Load(true, 0, 0, 0, 1);
-        Assert.Equal(new[] { 2, 1, 4321, 6, 3, 0 }, Progress());
+        Assert.Equal(new[] { 2, 1, 4321, 6, 3, 0, 23, 9, 4 }, Progress());
     }
 
     // ---- the lock rules ----

@@ -342,11 +342,11 @@ public class TrapsAtWorkTests : IDisposable
         Assert.Empty(Host.Exceptions);
     }
 
-    // A minion prefab (TrapMeta's inspector): its clips in slot order, body, health, the map
-    // registrar it turns on when landed.
-    static GameObject MinionPrefab(CastleFixture p, TrapType type, Minion.Type kind, string[] clips, Action<GameObject> more = null)
+    // A minion prefab (TrapMeta's inspector, or Protos' draggable spark): its clips in slot order,
+    // body, health, the map registrar it turns on when landed.
+    public static GameObject MinionPrefab(TrapType type, Minion.Type kind, string[] clips)
     {
-        GameObject go = CastleFixture.New(type.ToString(), null, kind == Minion.Type.spark ? "SparkMinion" : null);
+        GameObject go = CastleFixture.New(type.ToString());
         Animation anim = go.AddComponent<Animation>();
         foreach (string clip in clips)   // run, walk, idle and attack loop
             anim.AddClip(new AnimationClip { wrapMode = Array.IndexOf(new[] { "run", "walk", "idle", "attack" }, clip) >= 0 ? WrapMode.Loop : WrapMode.Default }, clip);
@@ -357,9 +357,7 @@ public class TrapsAtWorkTests : IDisposable
         Minion m = go.AddComponent<Minion>();
         m.type = kind; m.damage = 20; m.atkDelay = 0.3f; m.speedRun = 3; m.speedWalk = 1; m.accel = 10;
         go.AddComponent<MinionMapRegistrar>().enabled = false;
-        if (more != null) more(go);
         go.SetActive(false);
-        p.traps[(int)type] = go;
         return Host.MakePrefab(go);
     }
 
@@ -368,18 +366,23 @@ public class TrapsAtWorkTests : IDisposable
     {
         CastleFixture f = Night(p =>
         {
-            MinionPrefab(p, TrapType.Minion, Minion.Type.basic, new[] { "hold", "run", "walk", "idle", "alert", "attack", "settle", "fall" });
-            MinionPrefab(p, TrapType.SparkMinion, Minion.Type.spark, new[] { "settle", "run", "walk", "idle", "alert", "attack", "land", "fall" }, go =>
-            {
-                // Its trigger reaches from the surface it runs on up into the heroes' walking plane.
-                go.GetComponent<BoxCollider>().size = new Vector3(1, 5, 4);
-                SparkMinion spark = go.AddComponent<SparkMinion>();
-                spark.speed = 6;
-                spark.bigSpark = CastleFixture.New("BigSpark", go.transform);
-                spark.eyeSpark = CastleFixture.New("EyeSpark", go.transform);
-                spark.bigSpark.SetActive(false);
-                spark.eyeSpark.SetActive(false);
-            });
+            p.traps[(int)TrapType.Minion] = MinionPrefab(TrapType.Minion, Minion.Type.basic, new[] { "hold", "run", "walk", "idle", "alert", "attack", "settle", "fall" });
+            p.protos.sparkMinionV = MinionPrefab(TrapType.SparkMinion, Minion.Type.spark, new[] { "settle", "run", "walk", "idle", "alert", "attack", "land", "fall" }).transform;
+            // The spark trap that the landed minion becomes: it settles as it appears, then runs.
+            GameObject go = CastleFixture.New("SparkMinion", null, "SparkMinion");
+            go.AddComponent<Animation>().clip = new AnimationClip { name = "settle" };
+            BoxCollider box = go.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(1, 5, 4);   // from the surface it runs on up into the heroes' walking plane
+            SparkMinion spark = go.AddComponent<SparkMinion>();
+            spark.speed = 6;
+            spark.hitsLeft = 2;
+            spark.bigSpark = CastleFixture.New("BigSpark", go.transform);
+            spark.eyeSpark = CastleFixture.New("EyeSpark", go.transform);
+            spark.bigSpark.SetActive(false);
+            spark.eyeSpark.SetActive(false);
+            go.SetActive(false);
+            p.traps[(int)TrapType.SparkMinion] = Host.MakePrefab(go);
         }, TrapType.Minion, TrapType.SparkMinion);
         Character fought = Standing(new Coords(7, 1));
         Host.Step();
@@ -390,9 +393,13 @@ public class TrapsAtWorkTests : IDisposable
         Assert.True(fought.attackable.healthNow <= 40);
         Assert.True(Challenge.challengeProg[6] > minionHits);
 
-        Character shocked = Standing(new Coords(2, 2));   // where the spark lands
-        f.DragToTile(TrapType.SparkMinion, new Coords(2, 2));
-        for (int i = 0; i < 300 && !shocked.HasInfluence(Character.Inf.ShockMinion); i++) Host.Step();
+        Character shocked = Standing(new Coords(6, 2));   // where the spark lands, far from its path's start at (2,0)
+        f.DragToTile(TrapType.SparkMinion, new Coords(6, 2));
+        Host.RunFor(1.2f);   // it lands and becomes the trap, which settles
+        SparkMinion landed = UnityEngine.Object.FindObjectOfType(typeof(SparkMinion)) as SparkMinion;
+        Assert.Equal(new Coords(6, 2), Castle.GetCoords(landed.transform.position));
+        Host.RunFor(0.8f);   // settled, it runs along the floor from its own tile
+        Assert.Equal(new Coords(5, 2), Castle.GetCoords(landed.transform.position));
         Assert.True(shocked.HasInfluence(Character.Inf.ShockMinion));
         Assert.Equal(60, shocked.attackable.healthNow);
         Assert.Empty(Host.Exceptions);

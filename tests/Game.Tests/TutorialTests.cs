@@ -18,8 +18,10 @@ public class TutorialTests
         {
             p.TrapPrefab(TrapType.Spikes, VerticalPlacement.floor);
             p.TrapPrefab(TrapType.Crossbow, VerticalPlacement.wall);
+            p.game.sceneMeta = CastleFixture.Add<SceneMeta>("SceneMeta");
         });
-        Game.screams = 1000;
+        HeroTests.PrincessAtMachine(f);
+        f.game.Begin2();   // the castle is in: the night's own screams
         return f;
     }
 
@@ -35,6 +37,13 @@ public class TutorialTests
 
         Assert.True(Castle.GetConstruct(new Coords(4, 0)));
         Assert.Contains("点击或拖拽", f.tutorial.label.text); // p1o6: "well done, place another"
+
+        Host.RunFor(TrapMeta.cooldowns[(int)TrapType.Spikes]);   // the icon's cooldown
+        f.DragToTile(TrapType.Spikes, new Coords(5, 0));   // paid from what is left: accrual is still locked
+        Host.Step();
+        Assert.True(Castle.GetConstruct(new Coords(5, 0)));
+        Assert.Contains("尖叫", f.tutorial.label.text);     // p1o7a: the scream machine
+        Assert.Equal(0, Game.screams);
         Assert.Empty(Host.Exceptions);
     }
 
@@ -75,19 +84,8 @@ public class TutorialTests
     [Fact]
     public void SparkMinionRefusedForTooManySparksGetsItsNag()
     {
-        CastleFixture f = CastleFixture.Build(8, p =>
-        {
-            GameObject m = CastleFixture.New("SparkMinion");
-            m.AddComponent<Attackable>();
-            Animation anim = m.AddComponent<Animation>();
-            for (int i = 0; i < 8; i++) anim.AddClip(new AnimationClip(), "clip" + i);
-            m.AddComponent<Rigidbody>();
-            m.AddComponent<BoxCollider>();
-            m.AddComponent<MinionMapRegistrar>().enabled = false;
-            m.AddComponent<Minion>().type = Minion.Type.spark;
-            m.SetActive(false);
-            p.traps[(int)TrapType.SparkMinion] = Host.MakePrefab(m);
-        });
+        CastleFixture f = CastleFixture.Build(8, p => p.protos.sparkMinionV = TrapsAtWorkTests.MinionPrefab(TrapType.SparkMinion,
+            Minion.Type.spark, new[] { "settle", "run", "walk", "idle", "alert", "attack", "land", "fall" }).transform);
         for (int i = 0; i < 6; i++) CastleFixture.New("Spark" + i, null, "SparkMinion");
         f.ShelveForNight(TrapType.SparkMinion);
         Game.screams = 1000;
