@@ -1,8 +1,10 @@
 // Stand-in for the Unity 4 engine's player loop (not a Unity type): the host program or a test drives frames
 // with Step/Run/RunFor, builds each level's objects through LevelBuilder, and reads what the code asked of the
-// engine (OpenedUrls, QuitRequested, Exceptions thrown by scripts).
+// engine (OpenedUrls, QuitRequested, Exceptions thrown by scripts). It also holds the project's script execution
+// order (a Unity project's settings, see ExecutionOrder).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -14,6 +16,21 @@ namespace UnityEngine
 		static readonly List<Animation> s_DeferredAnimations = new List<Animation>();
 		static int s_DeferDepth;
 		static float s_FixedTime;
+
+		// The project's script execution order settings. Each physics step CharMap empties the unit maps and Goal
+		// refreshes the goals that heroes walk to; LifeguardMapRegistrar, then Character and MinionMapRegistrar
+		// register the units again (a hero's own FixedUpdate looks for lifeguards); then the traps and minions read
+		// them. Scripts not named here run after these, in the order their objects were made. Every event (Awake,
+		// OnEnable, Start, FixedUpdate, Update, LateUpdate) keeps this order.
+		static readonly Dictionary<string, int> ExecutionOrder = new Dictionary<string, int>
+		{
+			{ "CharMap", -3 }, { "Goal", -3 }, { "LifeguardMapRegistrar", -2 }, { "Character", -1 }, { "MinionMapRegistrar", -1 },
+		};
+
+		static List<MonoBehaviour> InOrder(IEnumerable<MonoBehaviour> scripts)
+		{
+			return scripts.OrderBy(mb => { int order; return ExecutionOrder.TryGetValue(mb.GetType().Name, out order) ? order : 0; }).ToList();
+		}
 
 		// Called with the level's name when a level loads, inside BuildScene: create that level's objects.
 		public static Action<string> LevelBuilder;
@@ -160,7 +177,7 @@ namespace UnityEngine
 					if (mb != null && !mb.m_Destroyed) list.Add(mb);
 				}
 			}
-			return list;
+			return InOrder(list);
 		}
 
 		static void EndOfFrame()
@@ -242,7 +259,7 @@ namespace UnityEngine
 		{
 			while (s_Deferred.Count > 0)
 			{
-				MonoBehaviour[] list = s_Deferred.ToArray();
+				List<MonoBehaviour> list = InOrder(s_Deferred);
 				s_Deferred.Clear();
 				foreach (MonoBehaviour mb in list)
 					if (!mb.m_Destroyed && !mb.m_Awoken && mb.m_GameObject.activeInHierarchy) Messages.Activate(mb);
@@ -255,21 +272,32 @@ namespace UnityEngine
 		// A GameObject became active or inactive in the hierarchy: Awake/OnEnable or OnDisable down the tree.
 		internal static void ActiveChanged(GameObject go, bool nowActive)
 		{
+			List<MonoBehaviour> scripts = new List<MonoBehaviour>();
+			CollectScripts(go, nowActive, scripts);
+			foreach (MonoBehaviour mb in InOrder(scripts))
+			{
+				if (mb.m_Destroyed) continue;
+				if (nowActive)
+				{
+					if (!mb.m_GameObject.activeInHierarchy) continue;   // turned off again by a script woken before it
+					if (!mb.m_Awoken) Awaken(mb);
+					else if (mb.m_Enabled) Messages.Call(mb, "OnEnable");
+				}
+				else if (mb.m_Awoken && mb.m_Enabled) Messages.Call(mb, "OnDisable");
+			}
+		}
+
+		static void CollectScripts(GameObject go, bool nowActive, List<MonoBehaviour> scripts)
+		{
 			foreach (Component c in go.m_Components.ToArray())
 			{
 				Animation anim = c as Animation;
 				if (anim != null && nowActive && !anim.m_Destroyed) Awaken(anim);
 				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb == null || mb.m_Destroyed) continue;
-				if (nowActive)
-				{
-					if (!mb.m_Awoken) Awaken(mb);
-					else if (mb.m_Enabled && go.activeInHierarchy) Messages.Call(mb, "OnEnable");
-				}
-				else if (mb.m_Awoken && mb.m_Enabled) Messages.Call(mb, "OnDisable");
+				if (mb != null && !mb.m_Destroyed) scripts.Add(mb);
 			}
 			foreach (Transform child in go.transform.m_Children.ToArray())
-				if (child.m_GameObject.m_ActiveSelf && !child.m_Destroyed) ActiveChanged(child.m_GameObject, nowActive);
+				if (child.m_GameObject.m_ActiveSelf && !child.m_Destroyed) CollectScripts(child.m_GameObject, nowActive, scripts);
 		}
 
 		internal static void QueueDestroy(Object obj, float t)

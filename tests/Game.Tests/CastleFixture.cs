@@ -113,6 +113,7 @@ public class CastleFixture
         camera.orthographicSize = 26;
         camera.transform.position = new Vector3(0, -16, -50);
         Add<Control>("Control");
+        Add<CharMap>("CharMap");   // clears the tile maps each physics step
 
         AudioSource source = Add<AudioSource>("Audio");
         Add<AudioSource>("MusicSource", source.transform);

@@ -38,8 +38,6 @@ public class HeroTests
                 for (int i = 0; i < 18; i++)
                     Audio.audioIns.characterSubs[i] = CastleFixture.Add<CharacterAudioSub>("Sounds" + i, Audio.audioIns.transform);
             }
-            if (!Object.FindObjectOfType(typeof(CharMap)))
-                CastleFixture.Add<CharMap>("CharMap");   // clears the tile map each physics step, before heroes register
             GameObject go = CastleFixture.New("Hero");
             go.layer = 10;
             Animation anim = go.AddComponent<Animation>();

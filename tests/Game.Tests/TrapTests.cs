@@ -50,11 +50,11 @@ public class TrapTests
     }
 
     [Fact]
-    public void ATappedStomperSmashesTheHeroUnderItThenCoolsDown()
+    public void AStomperPlacedBeforeTheHeroSmashesHimWhenTappedThenCoolsDown()
     {
         CastleFixture f = CastleFixture.Build();
-        Character hero = RunningHero(f, new Coords(6, 3));
         Stomper stomper = Place<Stomper>(new Coords(6, 3), VerticalPlacement.ceiling);
+        Character hero = RunningHero(f, new Coords(6, 3));
         stomper.damage = 40;
         stomper.cooldown = 10;
         Host.Step();

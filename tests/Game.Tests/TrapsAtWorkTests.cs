@@ -384,11 +384,10 @@ public class TrapsAtWorkTests : IDisposable
             go.SetActive(false);
             p.traps[(int)TrapType.SparkMinion] = Host.MakePrefab(go);
         }, TrapType.Minion, TrapType.SparkMinion);
-        Character fought = Standing(new Coords(7, 1));
-        Host.Step();
         int minionHits = Challenge.challengeProg[6];
         f.DragToTile(TrapType.Minion, new Coords(6, 1));
         Assert.Equal(1, UnityEngine.Object.FindObjectsOfType(typeof(Minion)).Length);
+        Character fought = Standing(new Coords(7, 1));   // he comes after the minion is in
         Host.RunFor(6f);   // it drops, lands, spots him, runs over and strikes again and again
         Assert.True(fought.attackable.healthNow <= 40);
         Assert.True(Challenge.challengeProg[6] > minionHits);
