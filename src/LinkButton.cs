@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 public class LinkButton : MonoBehaviour {
 
@@ -10,12 +11,12 @@ public class LinkButton : MonoBehaviour {
 	public bool rateOurGame;
 	public PopupExtras popup;
 	
-	void OnClick() {
+	IEnumerator OnClick() {
 		
 		if (globalData.login_channel == "zenvalor") {//go to zenvalor
 			url = string.Format("{0}/GetSupToken?u={1}",globalData.serverurl,globalData.aid);
 			WWW www = new WWW(url);
-			while (!www.isDone) {}
+			yield return www;
 			
 			string returnText = www.text;
 			string text = "";
@@ -41,7 +42,7 @@ public class LinkButton : MonoBehaviour {
 					break;
 				}
 			}
-			string fUrl = string.Format("http://support.example/cgi-bin/csa/guide_csa.py?act=do_login_with_token&token={0}&refer=/submit_question.html",text);
+			string fUrl = string.Format("https://support.example/cgi-bin/csa/guide_csa.py?act=do_login_with_token&token={0}&refer=/submit_question.html",System.Uri.EscapeDataString(text));
 			Application.OpenURL(fUrl);
 		}
 		else {//go qa

@@ -51,6 +51,9 @@ public class MailBox : MonoBehaviour {
             rightButton.gameObject.SetActive(false);
         }
         else {
+            page.gameObject.SetActive(true);
+            leftButton.gameObject.SetActive(true);
+            rightButton.gameObject.SetActive(true);
             // Page count rounds up, e.g. 12 mails give 12/5 = 2.4, which becomes 3 pages.
             int maxPage = Mathf.CeilToInt(Convert.ToSingle(mailArray.Length / 5d));
             page.text = "1" + "/" + maxPage;

@@ -44,10 +44,13 @@ public class MailContent : MonoBehaviour {
             if (end >= 0) {
                 s = s.Remove(end);
             }
-            // Splitting on ':' keeps only the first two parts. A value containing ':' or ',' is
-            // cut short, a piece without ':' throws, and a duplicate key throws on Add.
-            string[] keys = s.Split(':');
-            tb.Add(keys[0].Trim(), keys[1].Trim());
+            // Only the first ':' splits, so a value keeps its ':'. A value containing ',' is still
+            // cut short there (a piece without ':' is skipped); a repeated key keeps the last.
+            string[] keys = s.Split(new char[] { ':' }, 2);
+            if (keys.Length < 2) {
+                continue;
+            }
+            tb[keys[0].Trim()] = keys[1].Trim();
         }
 
 		sender.text = globalData.unicodeToChinese(Convert.ToString(tb["sender"]));
@@ -79,6 +82,7 @@ public class MailContent : MonoBehaviour {
         // The page count comes from the text list. The figures computed above do not affect it.
         max = splitPage;
         page.text = "1" + "/" + max;
+        current = 1;
         roll();
 		
 		// Convert.ToInt32 of a missing key (null) gives 0, so absent rewards count as none.

@@ -19,7 +19,7 @@ public class SignInIcon : MonoBehaviour {
         StartCoroutine(toSignIn());
 	}
     IEnumerator toSignIn() {
-        StartCoroutine(getSignIn());
+        yield return StartCoroutine(getSignIn());
         yield return new WaitForSeconds(0.2f);
         signIn.SetActive(true);
     }

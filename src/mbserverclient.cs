@@ -134,8 +134,12 @@ public class mbserverclient : MonoBehaviour
                     {
                         v = v.Remove(e);
                     }
-                    string[] keyValue = v.Split(':');
-                    resultParams.Add(keyValue[0].Trim(), keyValue[1].Trim());
+                    string[] keyValue = v.Split(new char[] { ':' }, 2);
+                    if (keyValue.Length < 2)
+                    {
+                        continue;
+                    }
+                    resultParams[keyValue[0].Trim()] = keyValue[1].Trim();
                 }
                 return resultParams;
             }
@@ -268,7 +272,7 @@ public class mbserverclient : MonoBehaviour
                 break;
             }
         }
-        string supportUrl = string.Format("http://support.example/cgi-bin/csa/guide_csa.py?act=do_login_with_token&token={0}&refer=/submit_question.html", support_token);
+        string supportUrl = string.Format("https://support.example/cgi-bin/csa/guide_csa.py?act=do_login_with_token&token={0}&refer=/submit_question.html", System.Uri.EscapeDataString(support_token));
         return supportUrl;
     }
 

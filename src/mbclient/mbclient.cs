@@ -67,7 +67,7 @@ namespace mbclient
 		uuid = new Newtonsoft.Json.Bson.BsonObjectId(Guid.NewGuid().ToByteArray().Take(12).ToArray());
 		proto = (prototype)(config.ContainsKey("proto") ? (int)(config["proto"]) : 0);
 		enforce_encryption = (config.ContainsKey("enforce_encryption") ? (0 != System.Convert.ToInt32(config["enforce_encryption"])):false);
-		loginkeypath = (config.ContainsKey("loginkeypath") ? Encoding.Convert(Encoding.Unicode, Encoding.UTF8 , Encoding.Unicode.GetBytes((string)(config["loginkeypath"]))):null);
+		loginkeypath = (config.ContainsKey("loginkeypath") ? Encoding.Convert(Encoding.Unicode, Encoding.UTF8 , Encoding.Unicode.GetBytes((string)(config["loginkeypath"]) + "\0")):null);
 		key_content = (config.ContainsKey("loginkeycontent") ? Encoding.Convert(Encoding.Unicode, Encoding.UTF8 , Encoding.Unicode.GetBytes((string)(config["loginkeycontent"]))):null);
 		use_keyczar = (config.ContainsKey("use_keyczar") ? (0 != System.Convert.ToInt32(config["use_keyczar"])):false);
 		zipped_enable = (config.ContainsKey("zipped_channel") ? (0 != System.Convert.ToInt32(config["zipped_channel"])) : false);
@@ -198,8 +198,10 @@ namespace mbclient
 					acctkv = acctkv.Remove(0, index+1);
 				if(index1 >= 0)
 					acctkv = acctkv.Remove(index1);
-				string[] temps = acctkv.Split(':');
-				_content.Add(temps[0].Trim(), temps[1].Trim());
+				string[] temps = acctkv.Split(new char[] {':'}, 2);
+				if(temps.Length < 2)
+					continue;
+				_content[temps[0].Trim()] = temps[1].Trim();
 			}
 			string _event = (string)_content["event"];
 
@@ -236,7 +238,7 @@ namespace mbclient
 
 	public void setOwnerID(string ownerid)
 	{
-		setOwnerID(_handle, Encoding.Convert(Encoding.Unicode, Encoding.UTF8 , Encoding.Unicode.GetBytes(ownerid)));
+		setOwnerID(_handle, Encoding.Convert(Encoding.Unicode, Encoding.UTF8 , Encoding.Unicode.GetBytes(ownerid + "\0")));
 	}
 
 	public void setCompressor()
@@ -246,7 +248,7 @@ namespace mbclient
 
 	void setLoginKeyEncrypter(string loginkeypath)
 	{
-		setLoginKeyEncrypter(_handle, Encoding.Convert(Encoding.Unicode, Encoding.UTF8 , Encoding.Unicode.GetBytes(loginkeypath)));
+		setLoginKeyEncrypter(_handle, Encoding.Convert(Encoding.Unicode, Encoding.UTF8 , Encoding.Unicode.GetBytes(loginkeypath + "\0")));
 	}
 
 	public void connect_server()

@@ -269,10 +269,17 @@ public class ServicesTests
         icon.gameObject.SetActive(true);
         RunUntil(() => globalData.mailList != "");
         Assert.True(icon.exclamation.activeSelf);
+        string mails = globalData.mailList;
+        globalData.mailList = mails.Substring(0, mails.IndexOf(','));   // one mail: no pages
+        box.gameObject.SetActive(true);
+        Assert.False(box.page.gameObject.activeSelf);
+        box.gameObject.SetActive(false);
+        globalData.mailList = mails;
 
         icon.SendMessage("OnClick");
         RunUntil(() => box.gameObject.activeSelf);
         Assert.Equal("1/2", box.page.text);
+        Assert.True(box.page.gameObject.activeSelf && box.rightButton.activeSelf);
         Assert.Equal("欢迎来到魔王城堡", box.buttonGroups[0].transform.Find("title").GetComponent<UILabel>().text);
         right.SendMessage("OnClick");
         Assert.Equal("2/2", box.page.text);
@@ -296,6 +303,29 @@ public class ServicesTests
         RunUntil(() => receive.mailConfirm.activeSelf);
         Assert.Equal("领取失败", receive.confirmTitle.text);
         Assert.Equal(gold + 1000, Gold());
+    }
+
+    [Fact]
+    public void MailContent_NextMailOpensOnPageOne_ValuesWithColonAndComma()
+    {
+        ToMailConfirmButton receive;
+        MailContent c = MailView(Go("MailConfirm", null, false), out receive);
+        c.GetComponent<UITextList>().maxHeight = 1;     // a line a page
+        c.btn_left.mailContent = c.btn_right.mailContent = c;
+        c.btn_right.style = MailContentSelect.Style.Right;
+        c.mail = "{\"sn\": 1, \"sender\": \"a\", \"time\": 0, \"head\": \"one\", \"msg\": \"1\\n2\"}";
+        c.gameObject.SetActive(true);
+        Host.Step();
+        c.btn_right.SendMessage("OnClick");
+        Assert.Equal("2/2", c.page.text);
+        c.gameObject.SetActive(false);
+
+        c.mail = "{\"sn\": 2, \"sender\": \"a\", \"time\": 0, \"head\": \"Closed: 02:00\", \"msg\": \"1\\n2, sorry\", \"gold\": 100}";
+        c.gameObject.SetActive(true);
+        Assert.Equal("1/2", c.page.text);
+        Assert.False(c.btn_left.gameObject.activeSelf);
+        Assert.Equal("Closed: 02:00", c.theme.text);
+        Assert.Equal("100", c.gold.transform.Find("num").GetComponent<UILabel>().text);
     }
 
     GiftExchange Gift()
@@ -471,8 +501,11 @@ public class ServicesTests
         LogIn();
         LinkButton link = Make<LinkButton>("Support");
         link.popup = Extras();
+        int opened = Host.OpenedUrls.Count;
         link.SendMessage("OnClick");
-        Assert.Matches("token=[0-9a-f]{32}&", Host.OpenedUrls[Host.OpenedUrls.Count - 1]);
+        Assert.Equal(opened, Host.OpenedUrls.Count);     // the click does not hold the frame for the reply
+        RunUntil(() => Host.OpenedUrls.Count > opened);
+        Assert.Matches("^https://.*token=[0-9a-f]{32}&", Host.OpenedUrls[Host.OpenedUrls.Count - 1]);
 
         globalData.login_channel = "wo_app";
         link.SendMessage("OnClick");
