@@ -1177,7 +1177,7 @@ public class TrapMeta : MonoBehaviour {
 				// from the first one's material.
 				ResolutionAdjust[] ras		= Jive.GetComponentsInChildrenRecursive<ResolutionAdjust>(protos[i].gameObject);
 				Material mat = null; string name = string.Empty;
-				int ex = 0;
+				int ex = -1;
 				try {
 					mat	 = ras[0].renderer.material;
 					name = mat.mainTexture.name;
@@ -1187,11 +1187,12 @@ public class TrapMeta : MonoBehaviour {
 				} catch (System.Exception e) {
 					print("UPGRADE GFX DUN GOOF'D:");
 					print(trap);
-					print(mat.name);
-					Debug.Log(mat.mainTexture, mat.mainTexture);
+					if (mat) {
+						print(mat.name);
+						Debug.Log(mat.mainTexture, mat.mainTexture);
+					}
 				}
-				// ex only stays 0 when the try block threw before IndexOf. In that case the swap
-				// below still runs with an empty name.
+				// ex stays -1 when the try block threw before IndexOf, so the swap is skipped.
 				if (ex != -1) {
 					// Builds the name from the part before "_upgrade" plus the next graphic level.
 					// Example: "spikes_upgrade_01_atlas" at graphicLevel 2 becomes
@@ -1380,9 +1381,7 @@ public class TrapMeta : MonoBehaviour {
 			protos[(int) TrapType.PirateCannon].GetComponent<Cannon>().cooldown = arg;
 			break;
 		case U.ReuseTime_SlotMachine:
-			// This case sets luck and not a reuse time, so the Slot Machine's ReuseTime value
-			// lands in luck until a later SlotMachineLuck entry replaces it.
-			protos[(int) TrapType.SlotMachine].GetComponent<SlotMachine>().luck = arg;
+			protos[(int) TrapType.SlotMachine].GetComponent<SlotMachine>().cooldown = arg;
 			break;
 		case U.ReuseTime_Stomper:
 			protos[(int) TrapType.Stomper].GetComponent<Stomper>().cooldown = arg;

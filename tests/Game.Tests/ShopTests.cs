@@ -42,6 +42,8 @@ public class ShopTests
         s.type = type;
         s.name = name;
         s.icon = Add<UISprite>("Icon", card);
+        s.icon.atlas = s.icon.gameObject.AddComponent<UIAtlas>();
+        s.icon.spriteName = type + "_image";
         s.lvl = Add<UISprite>("Lvl", card);
         s.lockChains = Add<UISprite>("LockChains", card);
         s.lockGold = Add<UISprite>("LockGold", card);
@@ -261,6 +263,34 @@ public class ShopTests
         Assert.Equal(TrapMeta.upgradeLevels, TrapMeta.GetUpgradeLevel(TrapType.Generator));
         Assert.Equal(2000 - (100 + 200 + 300 + 400 + 500), Shekels);
         Assert.True(s.upgrade.check.enabled);
+    }
+
+    [Fact]
+    public void UpgradesWithANewLookOrReuseTimeReachTheNightsTraps()
+    {
+        // The spikes' first upgrade brings a new look to a trap that has no textured renderers;
+        // the slot machine's second one is its reuse time.
+        Shop s = Open(8, p =>
+        {
+            p.TrapPrefab(TrapType.Spikes, VerticalPlacement.floor, go => go.AddComponent<Trap>());
+            p.TrapPrefab(TrapType.SlotMachine, VerticalPlacement.floor, go => go.AddComponent<SlotMachine>().cooldown = 15);
+        });
+        TrapMeta.Purchase(TrapType.SlotMachine);
+        Shekels = 1000;
+        FocusOn(TrapType.Spikes);
+        Click(s.upgrade);
+        Host.RunFor(1.1f);
+        s.scroller.SetCategory(Category.manual);
+        FocusOn(TrapType.SlotMachine);
+        Click(s.upgrade);
+        Host.RunFor(1.1f);
+        Click(s.upgrade);
+
+        Assert.Empty(Host.Exceptions);
+        Assert.Equal(1000 - 100 - 300 - 400, Shekels);
+        SlotMachine slot = TrapMeta.Instantiate(TrapType.SlotMachine).GetComponent<SlotMachine>();
+        Assert.Equal(11f, slot.cooldown);
+        Assert.Equal(1.2f, slot.luck);
     }
 
     [Fact]
