@@ -12,6 +12,7 @@ public class Arrow : MonoBehaviour
 	
 	public void Fire(Attackable target, GameObject firer, float facing)
 	{
+		this.firer = firer;
 		Vector3 euler = this.transform.eulerAngles;
 		// Facing -1 mirrors the angle as 180 minus z. Any other value shifts it by 180 degrees.
 		euler.z = (facing == -1f ? 180f - euler.z : euler.z - 180f);
@@ -45,8 +46,9 @@ public class Arrow : MonoBehaviour
 			if (Vector3.Dot(delta, velocity) <= 0)
 			{
 				Destroy(this.gameObject);
+				enabled = false;
 				var attackTarget = (targetC ? targetC.GetComponent<Attackable>() : targetM.GetComponent<Attackable>());
-				attackTarget.Hit(damage, attackTarget.gameObject, 0f, true);
+				attackTarget.Hit(damage, firer, 0f, true);
 			}
 		}
 		else Destroy(this.gameObject);

@@ -141,6 +141,8 @@ public class Boulder : MonoBehaviour {
 			
 			if (hitsLeft <= 0) {
 				// fall apart
+				rolling = false;
+				damage = 0;
 				animator.gameObject.SetActive(false);
 				particles.SetActive(true);
 				if (Game.playing)Audio.Play(audioClipCrumble);

@@ -89,6 +89,9 @@ public class DecoyPrincess : MonoBehaviour {
 	}
 
 	void Detonate() {
+		// Once only: the object stays until the end of the frame, through more physics steps.
+		if (!enabled) return;
+		enabled = false;
 			
 		Vector3 p = transform.position;
 		Vector3 p2 = p;

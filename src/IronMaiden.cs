@@ -30,7 +30,7 @@ public class IronMaiden : MonoBehaviour {
 	
 	void OnDie() {
 		// A captured target is released and damaged even when the trap dies mid-capture.
-		if (target) {
+		if (target && state == State.work) {
 			target.ExitMaiden();
 			target.attackable.Hit(damage, gameObject, 0, true);
 		}

@@ -489,7 +489,7 @@ public class Minion : MonoBehaviour, Center {
 				foreach (Minion minion in CharMap.GetMinions(coords)) {
 					float dist = Mathf.Abs(minion.transform.position.x - pos.x);
 					Attackable att = minion.GetComponent<Attackable>();
-					if (!att.isFullHealth && dist < distBest) {
+					if (minion != this && !att.isFullHealth && dist < distBest) {
 						atkBest = att;
 						distBest = dist;
 						isFound = true;
@@ -566,6 +566,7 @@ public class Minion : MonoBehaviour, Center {
 			if (Jive.IsFinished(anims[attack])) {
 				Explode();
 				Destroy(gameObject);
+				enabled = false;
 			}
 		} else {
 			// A non-bomb minion hits whenever TickDelay reports its delay elapsed; a bomb minion

@@ -176,6 +176,7 @@ public class SparkMinion : MonoBehaviour
 		for (int i = 0; i < parts.Count; i++)
 		{
 			int nextIndex = parts[i].nextIndex;
+			if(nextIndex == -1) continue;
 			SpacePart part = parts[nextIndex];
 			part.lastIndex = i;
 			parts[nextIndex] = part;
@@ -467,7 +468,7 @@ public class SparkMinion : MonoBehaviour
 		Character character = other.GetComponent<Character>();
 		// The ShockMinion influence is applied with a duration of -1, so each character is shocked
 		// once by this check.
-		if(character && character.isShockable && !character.HasInfluence(Character.Inf.ShockMinion))
+		if(character && hitsLeft > 0 && character.isShockable && !character.HasInfluence(Character.Inf.ShockMinion))
 		{
 			character.Influence(Character.Inf.ShockMinion, -1);
 			character.GetComponent<Attackable>().Hit(damage, gameObject, 0, true);

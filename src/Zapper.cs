@@ -77,9 +77,8 @@ public class Zapper : MonoBehaviour {
                   Transform arc = Instantiate(arcProto, (lastPos + target) * 0.5f,
                         Quaternion.Euler(0f, 180f, angle))
                      as Transform;
-                  // Scale uses squared distance over squared arcLength, e.g. 10 units gives 100 /
-                  // 25 = 4, and 5 units gives 1.
-                  float scale = direction.sqrMagnitude / (arcLength * arcLength);
+                  // Scale is distance over arcLength, e.g. 10 units gives 2, and 5 units gives 1.
+                  float scale = direction.magnitude / arcLength;
                   arc.localScale = new Vector3 (scale, scale, 1f);
 
                   // Find next target
@@ -124,12 +123,11 @@ public class Zapper : MonoBehaviour {
             CharMapICP<Character> chars = CharMap.GetCharacters(c);
 
             foreach (Character ch in chars) {
-               // Distance is measured from this zapper on x, not from t, so chained picks prefer
-               // victims nearest the trap.
-               float dist = Mathf.Abs (transform.position.x -
-                     ch.transform.position.x);
-
                if (ch && ch.isShockable) {
+                  // Distance is measured from this zapper on x, not from t, so chained picks prefer
+                  // victims nearest the trap.
+                  float dist = Mathf.Abs (transform.position.x -
+                        ch.transform.position.x);
                   if (best == null || dist < minDist) {
                      if (!Shocked(ch,i)) {
                         best = ch;

@@ -111,6 +111,26 @@ public class TrapTests
     }
 
     [Fact]
+    public void AnArchersArrowHitsTheTrapOnceInHisName()
+    {
+        CastleFixture f = CastleFixture.Build();
+        Attackable spikes = Place<Trap>(new Coords(6, 3)).GetComponent<Attackable>();
+        GameObject archer = CastleFixture.New("Archer");
+        Host.Step();
+        GameObject hitter = null;
+        spikes.onHit = (damage, by) => hitter = by;   // what the trap's hit handler is told
+        Arrow arrow = CastleFixture.Add<Arrow>("Arrow");
+        arrow.damage = 10;
+        arrow.speed = 20;
+        arrow.transform.position = Castle.GetWallCenter(new Coords(8, 3));
+        arrow.Fire(spikes, archer, 1);   // facing 1 turns it to fly left, at the trap
+        Host.Run(20, 0.04f);   // frames of two physics steps, as a device under 50 fps runs them
+        Assert.False(arrow);
+        Assert.Equal(90, spikes.healthNow);
+        Assert.Same(archer, hitter);
+    }
+
+    [Fact]
     public void AProjectileHitsTheFirstHeroItMeetsAndIsGone()
     {
         CastleFixture f = CastleFixture.Build();

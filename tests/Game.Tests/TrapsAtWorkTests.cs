@@ -290,6 +290,22 @@ public class TrapsAtWorkTests : IDisposable
     }
 
     [Fact]
+    public void AnIronMaidenBrokenWhileReachingForAHeroLeavesHimBe()
+    {
+        CastleFixture f = Night(p => p.TrapPrefab(TrapType.IronMaiden, VerticalPlacement.floor, Trap<IronMaiden>(m => m.damage = 30)), TrapType.IronMaiden);
+        IronMaiden maiden = Placed<IronMaiden>(f, TrapType.IronMaiden, new Coords(6, 2));
+        Host.RunFor(1.5f);   // it settles
+        Character hero = Standing(new Coords(6, 2));
+        Host.RunFor(0.3f);   // it swings for him; its grab lands only at the end of the clip
+        Character.State state = hero.state;
+        maiden.GetComponent<Attackable>().Hit(1000, hero.gameObject);
+        Host.Step();
+        Assert.False(maiden);
+        Assert.Equal(100, hero.attackable.healthNow);
+        Assert.Equal(state, hero.state);
+    }
+
+    [Fact]
     public void ADecoyPrincessBlowsUpHerCarrierAndATiltedBoulderRollsIntoAHero()
     {
         CastleFixture f = Night(p =>
@@ -325,7 +341,8 @@ public class TrapsAtWorkTests : IDisposable
         Character carrier = Hero(new Coords(7, 2));
         for (int i = 0; i < 180 && !carrier.carriedGoal; i++) Host.Step();
         Assert.Same(decoy.GetComponent<Goal>(), carrier.carriedGoal);   // he takes her for the princess
-        Host.RunFor(1.1f);   // her countdown runs out
+        Host.RunFor(0.9f);
+        Host.Step(0.2f);   // her countdown runs out halfway through a long frame (ten physics steps)
         Assert.False(decoy);
         Assert.Null(carrier.carriedGoal);
         Assert.Equal(50, carrier.attackable.healthNow);
@@ -339,6 +356,13 @@ public class TrapsAtWorkTests : IDisposable
         Assert.True(boulder.rigidbody.velocity.x > 0);
         Assert.True(rolledOver.attackable.healthNow <= 60, "hit at full speed");
         Assert.Equal(rolls + 1, Challenge.challengeProg[52]);
+        Character last = Standing(new Coords(6, 0)), spared = Standing(new Coords(6, 0));
+        Host.Step();
+        Touch(boulder, last);     // its last hit: it crumbles, and is removed a moment later
+        Touch(boulder, spared);
+        Assert.True(last.attackable.healthNow < 100);
+        Assert.Equal(100, spared.attackable.healthNow);
+        Assert.Equal(rolls + 2, Challenge.challengeProg[52]);
         Assert.Empty(Host.Exceptions);
     }
 
@@ -359,6 +383,53 @@ public class TrapsAtWorkTests : IDisposable
         go.AddComponent<MinionMapRegistrar>().enabled = false;
         go.SetActive(false);
         return Host.MakePrefab(go);
+    }
+
+    [Fact]
+    public void ABombMinionBlowsUpOnceInAFrameOfTwoPhysicsSteps()
+    {
+        CastleFixture f = Night(p => p.traps[(int)TrapType.BombMinion] = MinionPrefab(TrapType.BombMinion, Minion.Type.bomb, new[] { "hold", "run", "walk", "idle", "alert", "attack", "settle", "fall" }), TrapType.BombMinion);
+        f.DragToTile(TrapType.BombMinion, new Coords(6, 1));
+        Character hero = Standing(new Coords(7, 1));
+        for (int i = 0; i < 600 && hero.state != Character.State.attack; i++) Host.Step();   // it lands, spots him and runs over
+        Host.Run(40, 0.04f);   // it blows up at the end of its attack clip, in frames of two physics steps
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(Minion)));
+        Assert.Equal(80, hero.attackable.healthNow);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void AHurtMedicMinionGoesToHealAHurtMinionFartherOnItsFloor()
+    {
+        CastleFixture f = Night(p =>
+        {
+            p.traps[(int)TrapType.Minion] = MinionPrefab(TrapType.Minion, Minion.Type.basic, new[] { "hold", "run", "walk", "idle", "alert", "attack", "settle", "fall" });
+            GameObject medic = MinionPrefab(TrapType.MedicMinion, Minion.Type.medic, new[] { "hold", "run", "walk", "idle", "alert", "singStart", "settle", "fall", "sing", "singEnd" });
+            CastleFixture.Add<ParticleSystem>("Notes", medic.transform);
+            CastleFixture.Add<Animation>("Heart", medic.transform);
+            p.traps[(int)TrapType.MedicMinion] = medic;
+            p.protos.healingV = Host.MakePrefab(CastleFixture.New("Healing")).transform;
+        }, TrapType.Minion, TrapType.MedicMinion);
+        f.DragToTile(TrapType.MedicMinion, new Coords(2, 2));
+        f.DragToTile(TrapType.Minion, new Coords(7, 2));
+        Host.RunFor(1f);   // they land
+        Attackable ally = null;
+        foreach (Minion m in UnityEngine.Object.FindObjectsOfType(typeof(Minion)))
+        {
+            m.GetComponent<Attackable>().Hit(20, null);
+            if (m.type == Minion.Type.basic) ally = m.GetComponent<Attackable>();
+        }
+        Host.RunFor(12f);   // the medic spots him, runs over and sings
+        Assert.True(ally.healthNow > 30, "healed");
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void TheSparkPathsAreBuiltForACastleWithAGapAtAFloorsEnd()
+    {
+        // The way down the gap's outer side at (9,3) leads to (9,2), outside the narrow floors below.
+        CastleFixture.Build(8, p => p.castle.tilesp[3 * Castle.spaces + 9] = (int)Tile.Gap);
+        Game.InitializeAI();   // as the night's castle loads
     }
 
     [Fact]
@@ -401,6 +472,12 @@ public class TrapsAtWorkTests : IDisposable
         Assert.Equal(new Coords(5, 2), Castle.GetCoords(landed.transform.position));
         Assert.True(shocked.HasInfluence(Character.Inf.ShockMinion));
         Assert.Equal(60, shocked.attackable.healthNow);
+        Character last = Standing(new Coords(6, 0)), spared = Standing(new Coords(6, 0));
+        Host.Step();
+        Touch(landed, last);     // its last charge: it bursts, and is removed at the end of the frame
+        Touch(landed, spared);
+        Assert.Equal(60, last.attackable.healthNow);
+        Assert.Equal(100, spared.attackable.healthNow);
         Assert.Empty(Host.Exceptions);
     }
 }
