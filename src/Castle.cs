@@ -963,6 +963,7 @@ public class Castle : MonoBehaviour
             vertices.Clear();
             triangles.Clear();
             uvs.Clear();
+            normals.Clear();
         }
         Mesh all = new Mesh();
         all.vertices = vertices.ToArray();
@@ -1205,6 +1206,7 @@ public class Castle : MonoBehaviour
     /// </summary>
     public void FindFloorSections()
     {
+        sectionMap = new byte[spaces, floors];
         int wInd = -1;
         for (int y = 0; y < floors; y++)
         {

@@ -105,8 +105,8 @@ public class Spawner : Name
             // The first time the timer runs out, only a delay is drawn, so the first enemy comes
             // timeToStart plus one random delay after Begin.
             if (this.spawning && enemiesPending > 0) {
-                this.Spawn();
                 this.NextDelay();
+                this.Spawn();
             }
             else if (enemiesPending > 0) {
                 this.NextDelay();

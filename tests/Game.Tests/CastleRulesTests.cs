@@ -28,4 +28,14 @@ public class CastleRulesTests
         Assert.False(Castle.IsInBounds(new Coords(Castle.spaces, 0)));
         Assert.False(Castle.IsInBounds(new Coords(0, Castle.floors)));
     }
+
+    [Fact]
+    public void ACastleTallerThanTheLevelBeforeMapsTheSectionsOfEveryFloor()
+    {
+        Castle.floors = 5;   // left by a smaller level
+        CastleFixture.Build();
+        Assert.Empty(Host.Exceptions);
+        Assert.Equal(1, Castle.GetSection(new Coords(8, 0)));   // right of the wall at (7,0)
+        Assert.Equal(0, Castle.GetSection(new Coords(8, 8)));
+    }
 }

@@ -147,6 +147,32 @@ public class NightTests
     }
 
     [Fact]
+    public void AGroupTheSpawnerDrawsSendsItsFirstMemberAtOnce()
+    {
+        Night(out CastleFixture f, out Princess p);
+        Host.BuildScene(() =>
+        {
+            CharProtos protos = CastleFixture.Add<CharProtos>("CharProtos");
+            protos.protos = new Character[18];
+            protos.protos[(int)Character.Type.SexyKnight] = HeroTests.Hero(new Coords(-3, 0));
+            Host.MakePrefab(protos.protos[(int)Character.Type.SexyKnight].gameObject);
+        });
+        Spawner door = new Spawner { loc = SpawnerLoc.Door, delayMin = 3, delayMax = 3 };
+        door.enemies.Add(new Enemy { type = Character.Type.SexyKnight, isGroup = true, groupCount = 2, groupDelay = 10 });
+        Rank rank = new Rank();
+        rank.spawners.Add(door);
+        Wave wave = new Wave();
+        wave.ranks.Add(rank);
+        SpawnController sc = f.game.sceneMeta.GetActiveController(Game.stageNight);
+        sc.waves.Add(wave);
+        sc.delayStart = 0;
+        f.game.sceneMeta.BeginSpawning(Game.stageNight);
+        Host.RunFor(4.5f);   // the spawner's first delay of 3 s, then the group's first knight
+        Assert.Equal(1, Character.Count);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
     public void AWaveClearedBeforeTheLastFloorAddsAFloor()
     {
         Night(out CastleFixture f, out Princess p);
