@@ -1364,7 +1364,8 @@ public class Character : MonoBehaviour, Center
 			// Update position.
 			Vector3 fallPos = transform.position;
 			if (coords.y < Castle.floors) {
-				Mathf.Clamp (fallPos.x, Castle.GetStoreyLeftExtreme (coords.y), Castle.GetStoreyRightExtreme (coords.y));
+				fallPos.x = Mathf.Clamp (fallPos.x, Castle.GetStoreyLeftExtreme (coords.y), Castle.GetStoreyRightExtreme (coords.y));
+				transform.position = fallPos;
 			}
 			break;
 		case State.trapDoorFall:
@@ -1695,7 +1696,7 @@ public class Character : MonoBehaviour, Center
 			break;
 		case State.jetLand:
 			if (Jive.IsFinished (anims[jetLand])) {
-				anims[land].weight = 0;
+				anims[jetLand].weight = 0;
 				state = State.run;
 			}
 			break;
@@ -2030,10 +2031,10 @@ public class Character : MonoBehaviour, Center
 		if (rnd < doomShekelChance) {
 			Pickup.Create (transform.position, PickupType.doomShekel);
 		}
-		else if (rnd < doomShekelChance + powerupChance) {
+		else if (rnd < doomShekelChance + powerupChanceWithBonus) {
 			Pickup.Create (transform.position, PickupType.powerup);
 		}
-		else if(rnd < doomShekelChance + powerupChance + screamPickupChance) {
+		else if(rnd < doomShekelChance + powerupChanceWithBonus + screamPickupChance) {
 			Pickup.Create (transform.position, PickupType.scream);
 		}
 

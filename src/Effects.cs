@@ -60,7 +60,7 @@ public class Effects : MonoBehaviour
 
 		baseCol = color;
 		// During a flash the new base colour is applied when the flash ends.
-		if(flashTimer < 0)
+		if(flashTimer <= 0)
 			ToBaseColor();
 	}
 	

@@ -18,6 +18,7 @@ public class SiegeLadder : MonoBehaviour
 		if(!movingIn)
 		{
 			movingIn = true;
+			deltaTime = 0;
 			targetFloor = floor;
 			Transform target = left ? Castle.GetLeftWindow(targetFloor).transform : Castle.GetRightWindow(targetFloor).transform;
 			

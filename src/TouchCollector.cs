@@ -22,7 +22,7 @@ public class TouchCollector : MonoBehaviour {
 			up = true;
 		}
 		
-		if (down) {
+		if (down && Input.touches.Length > 0) {
 			touching = true;
 			
 			lastTouchPosition = Input.touches[0].position;
