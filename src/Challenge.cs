@@ -215,7 +215,7 @@ public class Challenge : MonoBehaviour
         new ChalView("icons_challenges_mailbox","不要放置陷阱或是佣兵在最低楼层上"),
         new ChalView("icons_challenges_princess","不要让公主被抓到"),
         new ChalView("icons_challenges_ac","使用冷冻机冰冻10个英雄"), //air conditioner
-        new ChalView("icons_challenges_minion","给小恶魔喂10个英雄"),
+        new ChalView("icons_challenges_minion","给小恶魔喂50个英雄"),
         new ChalView("icons_challenges_stomper","使用大秤砣碾碎10个英雄"),
 
         new ChalView("icons_challenges_candleabra","不要放置陷阱或是佣兵在红色的楼层上"),

@@ -31,8 +31,6 @@ public class FlyingMonkey : MonoBehaviour
 
 	public static bool Go(bool recapture)
 	{
-		// Set before the busy check so a forced restart uses the princess for this call.
-		princess = recapture ? Game.game.seizedPrincess : Game.game.princess;
 		if(monkey && monkey.state != State.done)
 		{
 			// A normal rescue overrides a running monkey; a recapture request is just refused.
@@ -56,6 +54,8 @@ public class FlyingMonkey : MonoBehaviour
 			return false;
 		}
 		
+		// Set after the busy check so a refused or forced call leaves the running monkey's princess.
+		princess = recapture ? Game.game.seizedPrincess : Game.game.princess;
 		Transform recent = Instantiate(Protos.flyingMonkey, Vector3.zero, Protos.flyingMonkey.rotation) as Transform;
 		recent.GetComponent<FlyingMonkey>().Begin(recapture);
 		

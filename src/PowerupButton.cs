@@ -125,6 +125,7 @@ public class PowerupButton : MonoBehaviour {
 			smallButton.enabled = false;
 		}
 		else {
+			count.enabled = true;
 			count.text = stock>0 ? ""+stock : "+";
 			smallButton.enabled = true;
 		}

@@ -112,8 +112,10 @@ public class Results : MonoBehaviour
 				{
 					open.Find("LowGroupWin/PrincessBonus/PrincessBonusCount").GetComponent<UILabel>().text = "+" + 200 * m;
 				}
-				Audio.Play(campWinCrownClip);
+				Audio.Play(endlessWinClip);
 			}
+			else
+				Audio.Play(endlessLoseClip);
 		}
 		else if (won)
 		{

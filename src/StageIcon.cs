@@ -59,7 +59,7 @@ public class StageIcon : MonoBehaviour {
 			numberLabel.text = string.Empty + (stage + 1);
 		}
 		
-		if (locked || SceneMeta.completed[scene])
+		if (locked || !SceneMeta.completed[scene])
 			completed.SetActive(false);
 		
 		backing.MakePixelPerfect();

@@ -106,7 +106,6 @@ public class TutorialShop : MonoBehaviour {
 
     private static void EnableTrapIcon(Transform icon, bool enable) {
         TintLabels(icon, enable);
-        TintLabels(icon, enable);
         Pullout(icon, enable);
         PulloutCollider(icon.Find("Anchor/Back"), enable);
     }

@@ -59,6 +59,21 @@ public class ChallengeTests
     }
 
     [Fact]
+    public void FeedingTheMinionCompletesAtTheCountItsDescriptionStates()
+    {
+        CastleFixture.Build();
+        Challenge popup = Popup();
+        Challenge.challengeActive = new[] { 6, 1, 2 };
+        Challenge.challengeComplete[6] = false;
+        Challenge.challengeProg[6] = 0;
+        int stated = int.Parse(System.Text.RegularExpressions.Regex.Match(Challenge.challengeView[6].description, "[0-9]+").Value);
+        for (int i = 0; i < stated; i++)
+            Challenge.ReportLittleMinionAttack();   // a basic minion's hit (Minion.Attack)
+        Assert.True(Challenge.challengeComplete[6]);
+        Assert.Equal(Challenge.challengeView[6].description, popup.description.text);
+    }
+
+    [Fact]
     public void AGrabbedPrincessFailsTheKeepHerSafeChallengeAtTheNightsEnd()
     {
         CastleFixture f = CastleFixture.Build();

@@ -46,6 +46,19 @@ public class PowerupTests
     }
 
     [Fact]
+    public void TheStockCountShowsAgainAfterTheTutorial()
+    {
+        CastleFixture.Build();
+        PowerupButton button = Button(Powerup.doomsday, 2);
+        PowerupButton.tutorialMode = true;
+        Host.Step();
+        PowerupButton.tutorialMode = false;
+        Host.Step();
+        Assert.True(button.count.enabled);
+        Assert.Equal("2", button.count.text);
+    }
+
+    [Fact]
     public void TheShieldGuardsTheMachineUntilItBreaks()
     {
         CastleFixture f = CastleFixture.Build();
@@ -120,5 +133,30 @@ public class PowerupTests
             Host.Step();
         Assert.True(p.inMachine);
         Assert.Null(p.transform.parent);
+    }
+
+    [Fact]
+    public void ARescueDuringARecaptureReturnsTheCarriedSecondPrincess()
+    {
+        CastleFixture f = CastleFixture.Build(45);   // chapter 4: two princesses
+        NightTests.NightScene(f);
+        Princess p = HeroTests.PrincessAtMachine(f);
+        Princess p2 = HeroTests.PrincessAtMachine(f);
+        f.game.princess = p;
+        f.game.princess2 = p2;
+        f.game.state = Game.State.playing;
+        Host.BuildScene(CastleFixture.FlyingMonkeyProto);
+        p2.GetComponent<Goal>().Grab(HeroTests.Hero(new Coords(6, 2)));
+        Game.evilness = globalData.Encryptnum(5);
+        Host.SendMessageTo((Object.FindObjectOfType(typeof(RecaptureButton)) as RecaptureButton).gameObject, "OnClick");
+        FlyingMonkey monkey = Object.FindObjectOfType(typeof(FlyingMonkey)) as FlyingMonkey;
+        for (int i = 0; i < 600 && p2.transform.parent != monkey.transform; i++)
+            Host.Step();
+        Assert.Equal(monkey.transform, p2.transform.parent);
+
+        FlyingMonkey.Go(false);   // a floor added: the rescue overrides the recapture
+        Assert.True(p2);
+        Assert.Null(p2.transform.parent);
+        Assert.True(p2.inMachine && p.inMachine);
     }
 }

@@ -52,7 +52,8 @@ public class ProgressTests
             Wire(Add<TitleScreen>("TitleScreen")).wipe = Add<Wipe>("Wipe");
             GameObject icon = new GameObject("StageIcon");
             Add<Animation>("anim", icon.transform).gameObject.AddComponent<AnimationIntroToLoop>();
-            Wire(icon.AddComponent<StageIcon>());
+            icon.AddComponent<StageIcon>().completed = New("Completed", icon.transform);   // the marker, cloned with each icon
+            Wire(icon.GetComponent<StageIcon>());
             GameObject grid = new GameObject("StageSelectGroup");
             grid.SetActive(false);
             grid.AddComponent<StageSelectGroup>().stageIconProto = Host.MakePrefab(icon);
@@ -83,6 +84,16 @@ public class ProgressTests
         RunUntil(() => Application.loadedLevelName == "Game");
         Assert.Equal("Game", Application.loadedLevelName);
         Assert.Equal(1, Game.stage);
+    }
+
+    [Fact]
+    public void StageSelect_MarksOnlyTheCompletedStages()
+    {
+        SceneMeta.completed[0] = true;
+        Transform grid = StageGrid(0);
+        Assert.True(grid.GetChild(0).GetComponent<StageIcon>().completed.activeSelf);
+        Assert.False(grid.GetChild(1).GetComponent<StageIcon>().completed.activeSelf);   // open, not completed
+        Assert.False(grid.GetChild(2).GetComponent<StageIcon>().completed.activeSelf);   // locked
     }
 
     // ---- job 3 ----
