@@ -21,11 +21,10 @@ public class MailIcon : MonoBehaviour {
         StartCoroutine(toMailBox());
 	}
     /// <summary>
-    /// The popup opens after 0.2 s regardless of whether the fresh fetch has finished, so it may
-    /// show the previous list.
+    /// The popup opens 0.2 s after the fresh fetch has finished, so it shows the new list.
     /// </summary>
     IEnumerator toMailBox() {
-        StartCoroutine(getMail());
+        yield return StartCoroutine(getMail());
         yield return new WaitForSeconds(0.2f);
         mailBox.SetActive(true);
     }

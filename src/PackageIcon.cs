@@ -26,7 +26,7 @@ public class PackageIcon : MonoBehaviour {
         
 	}
     IEnumerator toSalesPackage() {
-        StartCoroutine(getSalesPackage());
+        yield return StartCoroutine(getSalesPackage());
         yield return new WaitForSeconds(0.2f);
         salesPackage.SetActive(true);
     }
