@@ -29,7 +29,7 @@ public class IronMaiden : MonoBehaviour {
 	}
 	
 	void OnDie() {
-		// A captured target is released and damaged even when the trap dies mid-capture.
+		// A captured target (held, in work) is released and damaged even when the trap dies mid-capture.
 		if (target && state == State.work) {
 			target.ExitMaiden();
 			target.attackable.Hit(damage, gameObject, 0, true);
