@@ -163,7 +163,7 @@ namespace mbclient
 		using (BsonReader bsonReader = new BsonReader(ms)) 
 		{ 
 			var serializer = new JsonSerializer();
-			object[] parameters = new object[]{(Hashtable)serializer.Deserialize<Hashtable>(bsonReader)};
+			object[] parameters = new object[]{serializer.Deserialize<Hashtable>(bsonReader)};
 			method.Invoke(entity, parameters);
 		}
 	}
@@ -192,12 +192,12 @@ namespace mbclient
 			foreach( string kv in kvs)
 			{
 				string acctkv = kv;
-				int index = acctkv.LastIndexOf("{");
-				int index1 = acctkv.IndexOf("}");
-				if(index >= 0)
-					acctkv = acctkv.Remove(0, index+1);
-				if(index1 >= 0)
-					acctkv = acctkv.Remove(index1);
+				int start = acctkv.LastIndexOf("{");
+				int end = acctkv.IndexOf("}");
+				if(start >= 0)
+					acctkv = acctkv.Remove(0, start+1);
+				if(end >= 0)
+					acctkv = acctkv.Remove(end);
 				string[] temps = acctkv.Split(new char[] {':'}, 2);
 				if(temps.Length < 2)
 					continue;
