@@ -53,8 +53,7 @@ public class mbserverclient : MonoBehaviour
 
             if ((string)ret["event"] == "connect_reply")
             {
-                int result = System.Convert.ToInt32(ret["type"]);
-                return result;
+                return System.Convert.ToInt32(ret["type"]);
             }
 
         }
@@ -93,46 +92,46 @@ public class mbserverclient : MonoBehaviour
 
             if ((string)ret["methodname"] == "login_ret")
             {             
-                char[] encodedNameArray = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));                
-                byte[] bytes = System.Convert.FromBase64CharArray(encodedNameArray, 0, encodedNameArray.Length);                          
-                Hashtable msg1_new = new Hashtable();
+                char[] base64Chars = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));                
+                byte[] bytes = System.Convert.FromBase64CharArray(base64Chars, 0, base64Chars.Length);                          
+                Hashtable reply = new Hashtable();
 
                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream(bytes))
                 {
                     using (Newtonsoft.Json.Bson.BsonReader reader = new Newtonsoft.Json.Bson.BsonReader(ms)) {
-                        Newtonsoft.Json.JsonSerializer seiralizer= new Newtonsoft.Json.JsonSerializer();
-                        msg1_new = seiralizer.Deserialize<Hashtable>(reader);
+                        Newtonsoft.Json.JsonSerializer serializer= new Newtonsoft.Json.JsonSerializer();
+                        reply = serializer.Deserialize<Hashtable>(reader);
                     }
                 }                
 
-                Debug.Log("login_ret:" + (long)msg1_new["s"]+ "  "+(string)msg1_new["d"]);
-                if ((long)msg1_new["s"] == (long)-1)
+                Debug.Log("login_ret:" + (long)reply["s"]+ "  "+(string)reply["d"]);
+                if ((long)reply["s"] == -1)
                 {
                     return resultParams;
                 }                
                 
-                string dd = (string)msg1_new["d"];                
-                byte[] out_b64 = System.Convert.FromBase64String(dd);           
-                dd = System.Text.Encoding.UTF8.GetString(out_b64);
-                Debug.Log("get login_ret:" + dd);
+                string data = (string)reply["d"];                
+                byte[] out_b64 = System.Convert.FromBase64String(data);           
+                data = System.Text.Encoding.UTF8.GetString(out_b64);
+                Debug.Log("get login_ret:" + data);
 
-                dd = dd.Replace("\n", string.Empty);
-                dd = dd.Replace("\t", string.Empty);
-                dd = dd.Replace("\"", string.Empty);
-                string[] parts = dd.Split(',');
+                data = data.Replace("\n", string.Empty);
+                data = data.Replace("\t", string.Empty);
+                data = data.Replace("\"", string.Empty);
+                string[] parts = data.Split(',');
                 
                 foreach (string value in parts)
                 {
                     string v = value;
                     int begin = v.LastIndexOf("{");
-                    int e = v.IndexOf("}");
+                    int end = v.IndexOf("}");
                     if (begin >= 0)
                     {
                         v = v.Remove(0, begin + 1);
                     }
-                    if (e >= 0)
+                    if (end >= 0)
                     {
-                        v = v.Remove(e);
+                        v = v.Remove(end);
                     }
                     string[] keyValue = v.Split(new char[] { ':' }, 2);
                     if (keyValue.Length < 2)
@@ -163,20 +162,20 @@ public class mbserverclient : MonoBehaviour
 
             if ((string)ret["methodname"] == "set_auth_msg")
             {
-                char[] encodedNameArray = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));
-                byte[] bytes = System.Convert.FromBase64CharArray(encodedNameArray, 0, encodedNameArray.Length);                
-                Hashtable msg1_new = new Hashtable();
+                char[] base64Chars = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));
+                byte[] bytes = System.Convert.FromBase64CharArray(base64Chars, 0, base64Chars.Length);                
+                Hashtable reply = new Hashtable();
 
                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream(bytes))
                 {
                     using (Newtonsoft.Json.Bson.BsonReader reader = new Newtonsoft.Json.Bson.BsonReader(ms))
                     {
-                        Newtonsoft.Json.JsonSerializer seiralizer = new Newtonsoft.Json.JsonSerializer();
-                        msg1_new = seiralizer.Deserialize<Hashtable>(reader);
+                        Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
+                        reply = serializer.Deserialize<Hashtable>(reader);
                     }
                 }
                 
-                _auth_msg = (string)msg1_new["auth"];
+                _auth_msg = (string)reply["auth"];
                 Debug.Log("get authmsg");
             }
 
@@ -205,8 +204,7 @@ public class mbserverclient : MonoBehaviour
 
             if ((string)ret["event"] == "connect_reply")
             {
-                int result = System.Convert.ToInt32(ret["type"]);
-                return result;
+                return System.Convert.ToInt32(ret["type"]);
             }
         }
         return -2;
@@ -227,18 +225,18 @@ public class mbserverclient : MonoBehaviour
             {
                 Debug.Log("get reconnect_get_gameUid_ret");
 
-                char[] encodedNameArray = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));
-                byte[] bytes = System.Convert.FromBase64CharArray(encodedNameArray, 0, encodedNameArray.Length);
-                Hashtable msg2 = new Hashtable();
+                char[] base64Chars = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));
+                byte[] bytes = System.Convert.FromBase64CharArray(base64Chars, 0, base64Chars.Length);
+                Hashtable reply = new Hashtable();
                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream(bytes))
                 {
                     using (Newtonsoft.Json.Bson.BsonReader reader = new Newtonsoft.Json.Bson.BsonReader(ms))
                     {
-                        Newtonsoft.Json.JsonSerializer seiralizer = new Newtonsoft.Json.JsonSerializer();
-                        msg2 = seiralizer.Deserialize<Hashtable>(reader);
+                        Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
+                        reply = serializer.Deserialize<Hashtable>(reader);
                     }
                 }
-                return System.Convert.ToInt32(msg2["s"]);
+                return System.Convert.ToInt32(reply["s"]);
             }
         }
         return -2;
@@ -255,25 +253,24 @@ public class mbserverclient : MonoBehaviour
             Hashtable ret = _client.poll();
             if ((string)ret["methodname"] == "get_support_token_ret")
             {
-                char[] encodedNameArray = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));
-                byte[] bytes = System.Convert.FromBase64CharArray(encodedNameArray, 0, encodedNameArray.Length);
+                char[] base64Chars = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));
+                byte[] bytes = System.Convert.FromBase64CharArray(base64Chars, 0, base64Chars.Length);
                 
-                Hashtable msg2 = new Hashtable();
+                Hashtable reply = new Hashtable();
                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream(bytes))
                 {
                     using (Newtonsoft.Json.Bson.BsonReader reader = new Newtonsoft.Json.Bson.BsonReader(ms))
                     {
-                        Newtonsoft.Json.JsonSerializer seiralizer = new Newtonsoft.Json.JsonSerializer();
-                        msg2 = seiralizer.Deserialize<Hashtable>(reader);
+                        Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
+                        reply = serializer.Deserialize<Hashtable>(reader);
                     }
                 }
 
-                support_token = (string)msg2["d"];
+                support_token = (string)reply["d"];
                 break;
             }
         }
-        string supportUrl = string.Format("https://support.example/cgi-bin/csa/guide_csa.py?act=do_login_with_token&token={0}&refer=/submit_question.html", System.Uri.EscapeDataString(support_token));
-        return supportUrl;
+        return string.Format("https://support.example/cgi-bin/csa/guide_csa.py?act=do_login_with_token&token={0}&refer=/submit_question.html", System.Uri.EscapeDataString(support_token));
     }
 
     public static int sendProgress(int completed, int crowned, int night, string udid)
@@ -294,21 +291,21 @@ public class mbserverclient : MonoBehaviour
             {
                 Debug.Log("get save_record_test_ret");
 
-                char[] encodedNameArray = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));
-                byte[] bytes = System.Convert.FromBase64CharArray(encodedNameArray, 0, encodedNameArray.Length);
+                char[] base64Chars = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));
+                byte[] bytes = System.Convert.FromBase64CharArray(base64Chars, 0, base64Chars.Length);
                 
-                Hashtable msg2 = new Hashtable();
+                Hashtable reply = new Hashtable();
 
                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream(bytes))
                 {
                     using (Newtonsoft.Json.Bson.BsonReader reader = new Newtonsoft.Json.Bson.BsonReader(ms))
                     {
-                        Newtonsoft.Json.JsonSerializer seiralizer = new Newtonsoft.Json.JsonSerializer();
-                        msg2 = seiralizer.Deserialize<Hashtable>(reader);
+                        Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
+                        reply = serializer.Deserialize<Hashtable>(reader);
                     }
                 }
 
-                return System.Convert.ToInt32(msg2["s"]);
+                return System.Convert.ToInt32(reply["s"]);
             }
         }
         return -2;
@@ -334,19 +331,19 @@ public class mbserverclient : MonoBehaviour
             {
                 Debug.Log("get save_record_ret");
 
-                char[] encodedNameArray = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));
-                byte[] bytes = System.Convert.FromBase64CharArray(encodedNameArray, 0, encodedNameArray.Length);
+                char[] base64Chars = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));
+                byte[] bytes = System.Convert.FromBase64CharArray(base64Chars, 0, base64Chars.Length);
                 
-                Hashtable msg2 = new Hashtable();
+                Hashtable reply = new Hashtable();
                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream(bytes))
                 {
                     using (Newtonsoft.Json.Bson.BsonReader reader = new Newtonsoft.Json.Bson.BsonReader(ms))
                     {
-                        Newtonsoft.Json.JsonSerializer seiralizer = new Newtonsoft.Json.JsonSerializer();
-                        msg2 = seiralizer.Deserialize<Hashtable>(reader);
+                        Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
+                        reply = serializer.Deserialize<Hashtable>(reader);
                     }
                 }
-                return System.Convert.ToInt32(msg2["s"]);
+                return System.Convert.ToInt32(reply["s"]);
             }
         }
         return -2;
@@ -360,29 +357,29 @@ public class mbserverclient : MonoBehaviour
         Debug.Log("call get_record," + _entityId);
         _client.callServerMethod("get_record", msg, _entityId);
 
-        Hashtable msg2 = new Hashtable();
+        Hashtable noReply = new Hashtable();
         System.DateTime t = System.DateTime.Now;
         while (System.DateTime.Now.Subtract(t).TotalSeconds < 1)
         {
             Hashtable ret = _client.poll();
             if ((string)ret["methodname"] == "get_record_ret")
             {
-                char[] encodedNameArray = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"])); 
-                byte[] bytes = System.Convert.FromBase64CharArray(encodedNameArray, 0, encodedNameArray.Length);                
-                Hashtable msg1 = new Hashtable(); 
+                char[] base64Chars = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"])); 
+                byte[] bytes = System.Convert.FromBase64CharArray(base64Chars, 0, base64Chars.Length);                
+                Hashtable reply = new Hashtable(); 
 
                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream(bytes))
                 {
                     using (Newtonsoft.Json.Bson.BsonReader reader = new Newtonsoft.Json.Bson.BsonReader(ms))
                     {
-                        Newtonsoft.Json.JsonSerializer seiralizer = new Newtonsoft.Json.JsonSerializer();
-                        msg1 = seiralizer.Deserialize<Hashtable>(reader);
+                        Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
+                        reply = serializer.Deserialize<Hashtable>(reader);
                     }
                 }
-                return msg1;           
+                return reply;           
             }
         }
-        return msg2;
+        return noReply;
     }
 
     public static void sendLoginLog(Hashtable s)
@@ -402,19 +399,19 @@ public class mbserverclient : MonoBehaviour
             if ((string)ret["methodname"] == "ifGrantMoney_ret")
             {
                 Debug.Log("get ifGrantMoney_ret");
-                char[] encodedNameArray = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));
-                byte[] bytes = System.Convert.FromBase64CharArray(encodedNameArray, 0, encodedNameArray.Length);                               
-                Hashtable msg2 = new Hashtable();
+                char[] base64Chars = System.Text.Encoding.UTF8.GetChars(System.Text.Encoding.UTF8.GetBytes((string)ret["parameters"]));
+                byte[] bytes = System.Convert.FromBase64CharArray(base64Chars, 0, base64Chars.Length);                               
+                Hashtable reply = new Hashtable();
 
                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream(bytes))
                 {
                     using (Newtonsoft.Json.Bson.BsonReader reader = new Newtonsoft.Json.Bson.BsonReader(ms))
                     {
-                        Newtonsoft.Json.JsonSerializer seiralizer = new Newtonsoft.Json.JsonSerializer();
-                        msg2 = seiralizer.Deserialize<Hashtable>(reader);
+                        Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
+                        reply = serializer.Deserialize<Hashtable>(reader);
                     }
                 }
-                return System.Convert.ToInt32(msg2["s"]);
+                return System.Convert.ToInt32(reply["s"]);
             }
         }
         return -2;
