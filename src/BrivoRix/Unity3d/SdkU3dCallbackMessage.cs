@@ -44,7 +44,7 @@ namespace BrivoRix.Unity3d
                     OnLeaveSdk(code, (string)data);
                     break;
                 case "OnOrderCheck":				//  订单检查回调
-                    OnOrderCheck(code, (JsonData)data);
+                    OnOrderCheck(code, data);
                     break;
                 case "OnContinue": 					//  继续游戏回调
                     OnContinue(code, (string)data);
@@ -146,10 +146,10 @@ namespace BrivoRix.Unity3d
                     string strTemp = (string)retTable["d"];
                     byte[] bTemp = Convert.FromBase64String(strTemp);
                     strTemp = System.Text.Encoding.UTF8.GetString(bTemp);
-                    Hashtable retTable2 = globalData.strToTable(strTemp);
-                    globalData.aid = Convert.ToString(retTable2["aid"]);
-                    globalData.uid = Convert.ToString(retTable2["sdkUid"]);
-                    globalData.session = Convert.ToString(retTable2["token"]);
+                    Hashtable dataTable = globalData.strToTable(strTemp);
+                    globalData.aid = Convert.ToString(dataTable["aid"]);
+                    globalData.uid = Convert.ToString(dataTable["sdkUid"]);
+                    globalData.session = Convert.ToString(dataTable["token"]);
                     SdkU3d.setPropStr("UIN",globalData.uid);
                     SdkU3d.setPropStr("SESSION",globalData.session);
                     SdkU3d.ntGameLoginSuccess();
@@ -412,8 +412,7 @@ namespace BrivoRix.Unity3d
             WWW www = new WWW(url);
             yield return www;
             if (string.IsNullOrEmpty (www.error)) {
-                string text = www.text;
-                Debug.Log("PayLog?return=" + text);
+                Debug.Log("PayLog?return=" + www.text);
             }
             if(iappack == "iappack10" || iappack == "iappack11" || iappack == "iappack12")
             {
