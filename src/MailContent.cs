@@ -46,11 +46,11 @@ public class MailContent : MonoBehaviour {
             }
             // Only the first ':' splits, so a value keeps its ':'. A value containing ',' is still
             // cut short there (a piece without ':' is skipped); a repeated key keeps the last.
-            string[] keys = s.Split(new char[] { ':' }, 2);
-            if (keys.Length < 2) {
+            string[] kv = s.Split(new char[] { ':' }, 2);
+            if (kv.Length < 2) {
                 continue;
             }
-            tb[keys[0].Trim()] = keys[1].Trim();
+            tb[kv[0].Trim()] = kv[1].Trim();
         }
 
 		sender.text = globalData.unicodeToChinese(Convert.ToString(tb["sender"]));

@@ -18,8 +18,8 @@ public class MailContentSelect : MonoBehaviour {
     void OnClick() {
         // Scrolls the parent text list by 12 in the clicked direction, then moves the page counter
         // to match.
-        float i = style == Style.Left ? -12 : 12;
-        textList.SendMessage("pageScroll", i);
+        float scroll = style == Style.Left ? -12 : 12;
+        textList.SendMessage("pageScroll", scroll);
 		if(mailContent != null){
 			if(style == Style.Left){
                 mailContent.current -= 1;
