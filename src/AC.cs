@@ -32,7 +32,7 @@ public class AC : MonoBehaviour {
 	
 	void OnTriggerStay(Collider other) {
 		Character c = other.GetComponent<Character>();
-		if (other.gameObject.layer == 10 && c &&
+		if (other.gameObject.layer == Layers.enemy && c &&
 			!c.HasInfluence(Character.Inf.Chill) &&
 			!c.HasInfluence(Character.Inf.Freeze)) {
 			

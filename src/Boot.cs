@@ -73,7 +73,7 @@ public class Boot : MonoBehaviour {
 	}
 	
 	public void OnTriggerEnter(Collider other) {
-		if (kicking && other.gameObject.layer == 10) {
+		if (kicking && other.gameObject.layer == Layers.enemy) {
 			// Push direction follows facing: left gives -speed along x, right gives +speed.
 			float sign = GetComponent<Construct>().facing == Facing.Left ? -1 : 1;
 			Character c = other.GetComponent<Character>();

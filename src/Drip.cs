@@ -30,7 +30,7 @@ public class Drip : MonoBehaviour
 	void OnTriggerEnter(Collider other)
 	{
 		// hit stops one drop from damaging or splashing twice.
-		if(other.gameObject.layer == 10 && !hit)
+		if(other.gameObject.layer == Layers.enemy && !hit)
 		{
 			other.GetComponent<Attackable>().Hit(damage, gameObject);
 			if(Random.value < poisonChance)
@@ -42,7 +42,7 @@ public class Drip : MonoBehaviour
 	
 	void OnCollisionEnter(Collision collision)
 	{
-		if(collision.collider.gameObject.layer == 11 && !hit)
+		if(collision.collider.gameObject.layer == Layers.castle && !hit)
 		{
 			Hit();
 			// dripper may be unset; the drop still splashes.

@@ -6,7 +6,7 @@ using UnityEngine;
 public class LaserBullet : MonoBehaviour {
 	
 	void OnTriggerEnter(Collider other) {
-		if (other.gameObject.layer == 10) {
+		if (other.gameObject.layer == Layers.enemy) {
 			Challenge.ReportLaser();
 		}
 	}

@@ -498,7 +498,7 @@ public class Minion : MonoBehaviour, Center {
 				Construct c = Castle.GetConstruct(coords);
 				// Layer 13 marks healable constructs; the same test is used in GetHealables and
 				// Heal.
-				if (c && c.gameObject.layer == 13) {
+				if (c && c.gameObject.layer == Layers.trap) {
 					Attackable att = c.GetComponent<Attackable>();
 					if (!att.isFullHealth) {
 						float dist = Mathf.Abs(Castle.GetWallCenter(coords).x - pos.x);
@@ -829,7 +829,7 @@ public class Minion : MonoBehaviour, Center {
 			}
 		}
 		Construct trap = Castle.GetConstruct(coords);
-		if (trap && trap.gameObject.layer == 13) {
+		if (trap && trap.gameObject.layer == Layers.trap) {
 			Attackable att = trap.GetComponent<Attackable>();
 			if (!att.isFullHealth)
 				yield return att;
@@ -855,7 +855,7 @@ public class Minion : MonoBehaviour, Center {
 					Transform fx = Instantiate(Protos.healing) as Transform;
 					fx.name = Protos.healing.name;
 					Vector3 pos;
-					if (heal.gameObject.layer == 13)
+					if (heal.gameObject.layer == Layers.trap)
 						pos = heal.GetComponent<Construct>().center;
 					else
 						pos = heal.GetComponent<Minion>().center;

@@ -34,7 +34,7 @@ public class Projectile : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		if (spent || other.gameObject.layer != 10)
+		if (spent || other.gameObject.layer != Layers.enemy)
 			return;
 		Character c = other.GetComponent<Character>();
 		if (!c)

@@ -49,7 +49,7 @@ public class Tentacles : MonoBehaviour
 
 	void OnTriggerStay(Collider other)
 	{
-		if (other.gameObject.layer != 10)
+		if (other.gameObject.layer != Layers.enemy)
 			return;
 		Character c = other.GetComponent<Character>();
 		if (c && c.canBeAttacked)

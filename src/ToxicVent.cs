@@ -18,7 +18,7 @@ public class ToxicVent : MonoBehaviour
 
 	void OnTriggerStay(Collider other)
 	{
-		if (other.gameObject.layer != 10 || Construct.IsLifted(gameObject))
+		if (other.gameObject.layer != Layers.enemy || Construct.IsLifted(gameObject))
 			return;
 		Character c = other.GetComponent<Character>();
 		if (c && !c.HasInfluence(Character.Inf.Poison))

@@ -76,7 +76,7 @@ public class Trap : MonoBehaviour
 
 	void OnTriggerStay(Collider other)
 	{
-		if (other.gameObject.layer != 10)
+		if (other.gameObject.layer != Layers.enemy)
 			return;
 		Character c = other.GetComponent<Character>();
 		if (!c)

@@ -43,7 +43,7 @@ public class TrapDoor : MonoBehaviour
 
 	void OnTriggerStay(Collider other)
 	{
-		if (other.gameObject.layer != 10 || Construct.IsLifted(gameObject))
+		if (other.gameObject.layer != Layers.enemy || Construct.IsLifted(gameObject))
 			return;
 		Character c = other.GetComponent<Character>();
 		if (!c || c.state != Character.State.run)

@@ -41,7 +41,7 @@ public class Treadmill : MonoBehaviour
 
 	void OnTriggerStay(Collider other)
 	{
-		if (runner || cooldownNow > 0 || other.gameObject.layer != 10 || Construct.IsLifted(gameObject))
+		if (runner || cooldownNow > 0 || other.gameObject.layer != Layers.enemy || Construct.IsLifted(gameObject))
 			return;
 		Character c = other.GetComponent<Character>();
 		if (!c || c.state != Character.State.run || c.carriedGoal)
