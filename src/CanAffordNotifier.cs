@@ -38,7 +38,7 @@ public class CanAffordNotifier : MonoBehaviour {
 
 		if (show) {
 			sprite.enabled = true;
-			transform.position = NGUIMath.CalculateAbsoluteWidgetBounds(onWidget.transform).center + (offset * 0.0013020834f);
+			transform.position = NGUIMath.CalculateAbsoluteWidgetBounds(onWidget.transform).center + (offset * Jive.uiPixelsToUnit);
 		} else {
 			sprite.enabled = false;
 		}

@@ -872,7 +872,7 @@ public class Minion : MonoBehaviour, Center {
 	}
 	
 	void Explode() {
-		Game.ExplosionDamage(center, 5f, damage, gameObject,
+		Game.ExplosionDamage(center, bombMinionRange, damage, gameObject,
 			Random.value < bombMinionFireChance);
 		Game.ExplosionBombMinion(center + new Vector3(0, bombMinionExplodeYOffset, 0));
 		Audio.Play(Audio.audioIns.bombMinionExplode);

@@ -123,7 +123,7 @@ public class TrapShelf : MonoBehaviour {
 		SetXPos(rPart, left);
 		
 		// The offset is scaled from pixels to world units by this factor.
-		SetXPos(addSpaceButton, rPart.RightBound() + addSpaceButtonOffset*0.0013020834f);
+		SetXPos(addSpaceButton, rPart.RightBound() + addSpaceButtonOffset*Jive.uiPixelsToUnit);
 		
 		garbageCan.transform.position = garbageCanPlace.position;
 		
