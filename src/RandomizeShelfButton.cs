@@ -10,7 +10,7 @@ public class RandomizeShelfButton : MonoBehaviour
 
 	private void OnEnable()
 	{
-		if (TrapShelf.spaces <= 4 || TrapMeta.countPurchased <= TrapShelf.spaces || Game.game.isTutorial || Game.game.isTutorial2)
+		if (TrapShelf.spaces <= TrapShelf.spacesInitial || TrapMeta.countPurchased <= TrapShelf.spaces || Game.game.isTutorial || Game.game.isTutorial2)
 		{
 			base.gameObject.SetActive(false);
 		}

@@ -252,14 +252,14 @@ public class TrapShelf : MonoBehaviour {
 		List<TrapType> peaceful = new List<TrapType>();
 
 		// Assumes 27 trap types.
-		for (int i=0; i<27; i++) {
+		for (int i=0; i<TrapMeta.countTraps; i++) {
 			TrapType type = (TrapType)i;
 			if (TrapMeta.IsPurchased(type) && TrapMeta.DoesDamage(type)) {
 				damaging.Add(type);
 			}
 		}
 		int maxPeaceful = 0;
-		for (int i=0; i<27; i++) {
+		for (int i=0; i<TrapMeta.countTraps; i++) {
 			TrapType type = (TrapType)i;
 			if (TrapMeta.IsPurchased(type) && !TrapMeta.DoesDamage(type)) {
 				peaceful.Add(type);

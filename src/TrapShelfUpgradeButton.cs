@@ -12,7 +12,7 @@ public class TrapShelfUpgradeButton : MonoBehaviour
 	{
 		// The first expansion, from 4 spaces, skips the popup and is bought at once, which also
 		// brings up the randomize button.
-		if (TrapShelf.spaces == 4)
+		if (TrapShelf.spaces == TrapShelf.spacesInitial)
 		{
 			this.confirmButton.OnClick();
 			if (this.randomizeShelfButton != null)

@@ -483,7 +483,7 @@ public class TutorialShop : MonoBehaviour {
                 // The arrow is re-shown every frame while waiting. The part advances once
                 // TrapShelf.spaces exceeds 4.
                 tutorial.ShowArrow(trapShelfUpgradeButton.GetComponent<UIWidget>(), -1);
-                if (TrapShelf.spaces > 4) {
+                if (TrapShelf.spaces > TrapShelf.spacesInitial) {
                     Proceed();
                 }
                 break;
@@ -531,7 +531,7 @@ public class TutorialShop : MonoBehaviour {
         //Depth of this object
         UIWidget parentWidget = parent.GetComponent<UIWidget>();
         if (!!parentWidget) {
-            parentWidget.depth += toFront ? pullout : -10;
+            parentWidget.depth += toFront ? pullout : -pullout;
         }
         //Depth of children objects
         foreach (Transform child in parent) {
