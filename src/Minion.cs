@@ -760,7 +760,7 @@ public class Minion : MonoBehaviour, Center {
 					minionCoords = new Coords(Castle.GetFloorEnd(minionCoords.y), minionCoords.y);
 				}
 				minionPos.y = Mathf.Clamp(minionPos.y, Castle.GetTile(minionCoords) == Tile.Gap ? -999 : floorWalkHeight,
-					-2 + floorWalkHeight + 5.361702f - 1.438326f);
+					-2 + floorWalkHeight + Castle.wallHeight - 1.438326f);
 				minionPos.z = -10;
 				// Move down past gaps, and for spark minions past ladder tops with a playable
 				// floor below, to the first floor it can stand on.

@@ -61,7 +61,7 @@ public class PlacementOverlay : MonoBehaviour {
 	public void SetCoords(Coords coords) {
 		// Big constructs get the full-height overlay; the small case below uses a third of this
 		// height.
-		transform.localScale = new Vector3(3, 5.361702f, 1);
+		transform.localScale = new Vector3(Castle.wallWidth, Castle.wallHeight, 1);
 		transform.position = Castle.GetWallCenter(coords) - new Vector3(0, 1.438326f, 1.5f);
 	}	
 	
