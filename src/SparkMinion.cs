@@ -54,9 +54,9 @@ public class SparkMinion : MonoBehaviour
 	/// <summary>
 	/// Lookup tables indexed [x, floor] over a 10-wide castle.
 	/// </summary>
-	private static ICP[,] partsMap = new ICP[10, Castle.floors];
+	private static ICP[,] partsMap = new ICP[Castle.spaces, Castle.floors];
 	private static List<SpacePart> parts = new List<SpacePart>();
-	private static int[,] startMap = new int[10, Castle.floors];
+	private static int[,] startMap = new int[Castle.spaces, Castle.floors];
 
 	private static readonly Quaternion[] rotations = new Quaternion[]{
 		Quaternion.Euler(0,180,90), Quaternion.Euler(0,180,180),
@@ -64,7 +64,7 @@ public class SparkMinion : MonoBehaviour
 
 	private Quaternion QuaternionFromRotation(Rot rotation)
 	{
-		return rotations[(int)(byte)rotation];
+		return rotations[(int)rotation];
 	}
 
 	/// <summary>
@@ -78,7 +78,7 @@ public class SparkMinion : MonoBehaviour
 
 		for(int y = 0; y < Castle.floors; y++)
 		{
-			for(int x = 0; x < 10; x++)
+			for(int x = 0; x < Castle.spaces; x++)
 			{
 				Coords c = new Coords(x, y);
 				if (Castle.GetTile(c) == Tile.Empty)
@@ -227,8 +227,8 @@ public class SparkMinion : MonoBehaviour
 		}
 
 		SpacePart p = new SpacePart();
-		p.origin = new Vector3(x1, y, -1.4f);
-		p.dest = new Vector3(x2, y, -1.4f);
+		p.origin = new Vector3(x1, y, z);
+		p.dest = new Vector3(x2, y, z);
 
 		p.length = Jive.ManhattanDistance(p.origin, p.dest);
 		// If the run's end is not open, it continues into the next tile in that direction.
@@ -253,7 +253,7 @@ public class SparkMinion : MonoBehaviour
 		// Sits radius inside the tile edge, plus 0.25 more inside a wall.
 		float x = center.x + dir*1.5f - dir*(radius + (inWall ? 0.25f : 0));
 		float y1 = center.y + ((b) ? radius : -0.5f);
-		float y2 = center.y + 5.361702f - 0.5f - ((t) ? radius : 0);
+		float y2 = center.y + Castle.wallHeight - 0.5f - ((t) ? radius : 0);
 
 		float y;
 		bool yValidForS = false;
@@ -278,8 +278,8 @@ public class SparkMinion : MonoBehaviour
 		Coords c = yValidForS ? coords : coords + new Coords(0,(int)-dir);
 
 		SpacePart p = new SpacePart();
-		p.origin = new Vector3(x, y, -1.4f);
-		p.dest = new Vector3(x, y2, -1.4f);
+		p.origin = new Vector3(x, y, z);
+		p.dest = new Vector3(x, y2, z);
 		p.length = Jive.ManhattanDistance(p.origin, p.dest);
 		p.nextIndex = Castle.GetIndex(c);
 		p.rotation = rot;
@@ -325,8 +325,8 @@ public class SparkMinion : MonoBehaviour
 		{
 			if(xDir == -1)
 			{
-				y2 = center.y + 5.361702f - 0.5f;
-				y1 = center.y + 5.361702f - 0.5f - radius;
+				y2 = center.y + Castle.wallHeight - 0.5f;
+				y1 = center.y + Castle.wallHeight - 0.5f - radius;
 				x = x1;
 				y = x2;
 				newCoords = coords + new Coords(0, 1);
@@ -334,8 +334,8 @@ public class SparkMinion : MonoBehaviour
 			}
 			else
 			{
-				y2 = center.y + 5.361702f - 0.5f - radius;
-				y1 = center.y + 5.361702f - 0.5f;
+				y2 = center.y + Castle.wallHeight - 0.5f - radius;
+				y1 = center.y + Castle.wallHeight - 0.5f;
 				x = x2;
 				y = x1;
 				newCoords = coords + new Coords(1, 0);
@@ -344,9 +344,9 @@ public class SparkMinion : MonoBehaviour
 		}
 
 		SpacePart p = new SpacePart();
-		p.origin = new Vector3(x, y1, -1.4f);
+		p.origin = new Vector3(x, y1, z);
 		// Here the locals x and y hold the start and end x coordinates.
-		p.dest = new Vector3(y, y2, -1.4f);
+		p.dest = new Vector3(y, y2, z);
 		// Quarter circle of the given radius: 0.65 × π / 2 ≈ 1.0210.
 		p.length = arcLength;
 		p.nextIndex = Castle.GetIndex(newCoords);
@@ -444,8 +444,8 @@ public class SparkMinion : MonoBehaviour
             
 			if (spacePart.rotational)
 			{
-				transform.rotation = Quaternion.Slerp(rotations[(int)(byte)spacePart.rotation],
-				                              rotations[(int)(byte)spacePart.rotation2],
+				transform.rotation = Quaternion.Slerp(rotations[(int)spacePart.rotation],
+				                              rotations[(int)spacePart.rotation2],
 				                              lerp);
 			}
 
