@@ -41,8 +41,7 @@ public class Zapper : MonoBehaviour {
       Attackable att = GetComponent<Attackable>();
       att.onDie = OnDie;
       att.onHit = OnHit;
-      Construct.OnPlaceDelegate dlgate = OnPlace;
-      GetComponent<Construct>().onPlace =dlgate;
+      GetComponent<Construct>().onPlace = OnPlace;
    }
 
    void FixedUpdate ()
@@ -60,11 +59,10 @@ public class Zapper : MonoBehaviour {
             if (attackTarget) {
                Vector3 lastPos = origin.position;
                ClearVictims ();
-               int num = chainCount;
                bool doubleTarget = false;
                // The first target is always hit; each further iteration needs a new target, found
                // with i as its chain index, or the loop ends.
-               for (int i = 1; i <= num; ++i){
+               for (int i = 1; i <= chainCount; ++i){
                   attackTarget.GetComponent<Attackable>().Hit(damage, gameObject, 0f, true);
                   attackTarget.Influence(Character.Inf.Shock, -1.0f);
                   Challenge.ReportZapper();
