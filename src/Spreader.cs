@@ -49,26 +49,26 @@ public class Spreader : MonoBehaviour
 
     public static void Initialize(){
         if (lWall == null) {
-            var o = new GameObject();
-            lWall = o.AddComponent<Spreader>();
+            var lWallObject = new GameObject();
+            lWall = lWallObject.AddComponent<Spreader>();
             lWall.z = -1.5f;
             lWall.mobile = false;
 
-            var oo = new GameObject();
-            rWall = oo.AddComponent<Spreader>();
+            var rWallObject = new GameObject();
+            rWall = rWallObject.AddComponent<Spreader>();
             rWall.z = 1.5f;
             rWall.mobile = false;
 
-            var ooo = new GameObject();
-            lDoor = ooo.AddComponent<Spreader>();
+            var lDoorObject = new GameObject();
+            lDoor = lDoorObject.AddComponent<Spreader>();
             // Door sentinels sit at plus and minus 0.3 of doorWidth, so door defenders gather in a
             // narrower band than the wall's plus and minus 1.5.
             lDoor.z = -doorWidth * 0.3f;
             lDoor.mobile = false;
             lDoor.door = true;
 
-            var oooo = new GameObject();
-            rDoor = oooo.AddComponent<Spreader>();
+            var rDoorObject = new GameObject();
+            rDoor = rDoorObject.AddComponent<Spreader>();
             rDoor.z = doorWidth * 0.3f;
             rDoor.mobile = false;
             rDoor.door = true;
