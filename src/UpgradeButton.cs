@@ -77,10 +77,10 @@ public class UpgradeButton : MonoBehaviour
 				// An upgrade is ignored while the previous upgrade animation is still running.
 				if (Jive.IsFinished(animationState) || !animationState.enabled)
 				{
-					foreach (Transform transform in this.trapUpgrade.transform)
+					foreach (Transform child in this.trapUpgrade.transform)
 					{
 						// Every child of trapUpgrade must carry a UILabel.
-						transform.GetComponent<UILabel>().text = TrapMeta.GetGotUpgrade(type);
+						child.GetComponent<UILabel>().text = TrapMeta.GetGotUpgrade(type);
 					}
 					// The cost is read before Upgrade, so the price paid belongs to the current
 					// level.
