@@ -16,8 +16,8 @@ public class ProtoSelect : MonoBehaviour {
 	void OnDestroy() { userProto = null; }
 
 	void OnClick() {
-		float go = style == Style.Left ? -14 : 14;
-		textList.SendMessage("pageScroll", go);
+		float scroll = style == Style.Left ? -14 : 14;
+		textList.SendMessage("pageScroll", scroll);
 		if (userProto != null ) {
 			if (style == Style.Left ) {
 				userProto.current -= 1;
