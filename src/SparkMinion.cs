@@ -297,7 +297,7 @@ public class SparkMinion : MonoBehaviour
 		float x1 = center.x + xDir*1.5f;
 		float x2 = center.x + xDir*0.85f;
 
-		float y1, y2, x, y;
+		float y1, y2, xStart, xEnd;
 		Rot rot1, rot2;
 		Coords newCoords;
 		if (height == 0)
@@ -306,8 +306,8 @@ public class SparkMinion : MonoBehaviour
 			{
 				y1 = center.y;
 				y2 = center.y + radius;
-				x = x2;
-				y = x1;
+				xStart = x2;
+				xEnd = x1;
 				newCoords = coords + new Coords(-1, 0);
 				rot1 = Rot.N; rot2 = Rot.W;
 			}
@@ -315,8 +315,8 @@ public class SparkMinion : MonoBehaviour
 			{
 				y1 = center.y + radius;
 				y2 = center.y;
-				x = x1;
-				y = x2;
+				xStart = x1;
+				xEnd = x2;
 				newCoords = coords + new Coords(0, -1);
 				rot1 = Rot.W; rot2 = Rot.S;
 			}
@@ -327,8 +327,8 @@ public class SparkMinion : MonoBehaviour
 			{
 				y2 = center.y + Castle.wallHeight - 0.5f;
 				y1 = center.y + Castle.wallHeight - 0.5f - radius;
-				x = x1;
-				y = x2;
+				xStart = x1;
+				xEnd = x2;
 				newCoords = coords + new Coords(0, 1);
 				rot1 = Rot.E; rot2 = Rot.N;
 			}
@@ -336,17 +336,17 @@ public class SparkMinion : MonoBehaviour
 			{
 				y2 = center.y + Castle.wallHeight - 0.5f - radius;
 				y1 = center.y + Castle.wallHeight - 0.5f;
-				x = x2;
-				y = x1;
+				xStart = x2;
+				xEnd = x1;
 				newCoords = coords + new Coords(1, 0);
 				rot1 = Rot.S; rot2 = Rot.E;
 			}
 		}
 
 		SpacePart p = new SpacePart();
-		p.origin = new Vector3(x, y1, z);
-		// Here the locals x and y hold the start and end x coordinates.
-		p.dest = new Vector3(y, y2, z);
+		p.origin = new Vector3(xStart, y1, z);
+		// Here the locals xStart and xEnd hold the start and end x coordinates.
+		p.dest = new Vector3(xEnd, y2, z);
 		// Quarter circle of the given radius: 0.65 × π / 2 ≈ 1.0210.
 		p.length = arcLength;
 		p.nextIndex = Castle.GetIndex(newCoords);
