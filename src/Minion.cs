@@ -498,7 +498,7 @@ public class Minion : MonoBehaviour, Center {
 				Construct c = Castle.GetConstruct(coords);
 				// Layer 13 marks healable constructs; the same test is used in GetHealables and
 				// Heal.
-				if (c && c.gameObject.layer == 13) {
+				if (c && c.gameObject.layer == Layers.trap) {
 					Attackable att = c.GetComponent<Attackable>();
 					if (!att.isFullHealth) {
 						float dist = Mathf.Abs(Castle.GetWallCenter(coords).x - pos.x);
@@ -760,7 +760,7 @@ public class Minion : MonoBehaviour, Center {
 					minionCoords = new Coords(Castle.GetFloorEnd(minionCoords.y), minionCoords.y);
 				}
 				minionPos.y = Mathf.Clamp(minionPos.y, Castle.GetTile(minionCoords) == Tile.Gap ? -999 : floorWalkHeight,
-					-2 + floorWalkHeight + 5.361702f - 1.438326f);
+					-2 + floorWalkHeight + Castle.wallHeight - 1.438326f);
 				minionPos.z = -10;
 				// Move down past gaps, and for spark minions past ladder tops with a playable
 				// floor below, to the first floor it can stand on.
@@ -829,7 +829,7 @@ public class Minion : MonoBehaviour, Center {
 			}
 		}
 		Construct trap = Castle.GetConstruct(coords);
-		if (trap && trap.gameObject.layer == 13) {
+		if (trap && trap.gameObject.layer == Layers.trap) {
 			Attackable att = trap.GetComponent<Attackable>();
 			if (!att.isFullHealth)
 				yield return att;
@@ -855,7 +855,7 @@ public class Minion : MonoBehaviour, Center {
 					Transform fx = Instantiate(Protos.healing) as Transform;
 					fx.name = Protos.healing.name;
 					Vector3 pos;
-					if (heal.gameObject.layer == 13)
+					if (heal.gameObject.layer == Layers.trap)
 						pos = heal.GetComponent<Construct>().center;
 					else
 						pos = heal.GetComponent<Minion>().center;
@@ -872,7 +872,7 @@ public class Minion : MonoBehaviour, Center {
 	}
 	
 	void Explode() {
-		Game.ExplosionDamage(center, 5f, damage, gameObject,
+		Game.ExplosionDamage(center, bombMinionRange, damage, gameObject,
 			Random.value < bombMinionFireChance);
 		Game.ExplosionBombMinion(center + new Vector3(0, bombMinionExplodeYOffset, 0));
 		Audio.Play(Audio.audioIns.bombMinionExplode);

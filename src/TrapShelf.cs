@@ -123,7 +123,7 @@ public class TrapShelf : MonoBehaviour {
 		SetXPos(rPart, left);
 		
 		// The offset is scaled from pixels to world units by this factor.
-		SetXPos(addSpaceButton, rPart.RightBound() + addSpaceButtonOffset*0.0013020834f);
+		SetXPos(addSpaceButton, rPart.RightBound() + addSpaceButtonOffset*Jive.uiPixelsToUnit);
 		
 		garbageCan.transform.position = garbageCanPlace.position;
 		
@@ -252,14 +252,14 @@ public class TrapShelf : MonoBehaviour {
 		List<TrapType> peaceful = new List<TrapType>();
 
 		// Assumes 27 trap types.
-		for (int i=0; i<27; i++) {
+		for (int i=0; i<TrapMeta.countTraps; i++) {
 			TrapType type = (TrapType)i;
 			if (TrapMeta.IsPurchased(type) && TrapMeta.DoesDamage(type)) {
 				damaging.Add(type);
 			}
 		}
 		int maxPeaceful = 0;
-		for (int i=0; i<27; i++) {
+		for (int i=0; i<TrapMeta.countTraps; i++) {
 			TrapType type = (TrapType)i;
 			if (TrapMeta.IsPurchased(type) && !TrapMeta.DoesDamage(type)) {
 				peaceful.Add(type);
