@@ -6,69 +6,69 @@ using UnityEngine;
 /// </summary>
 public class CharMap : MonoBehaviour
 {
-	private static CharMapSub<Character> c = new CharMapSub<Character>();
+	private static CharMapSub<Character> characters = new CharMapSub<Character>();
 
-	private static CharMapSub<Minion> m = new CharMapSub<Minion>();
+	private static CharMapSub<Minion> minions = new CharMapSub<Minion>();
 
-	private static CharMapSub<Attackable> l = new CharMapSub<Attackable>();
+	private static CharMapSub<Attackable> guards = new CharMapSub<Attackable>();
 
 	public static void Initialize()
 	{
-		CharMap.c.Initialize();
-		CharMap.m.Initialize();
-		CharMap.l.Initialize();
+		CharMap.characters.Initialize();
+		CharMap.minions.Initialize();
+		CharMap.guards.Initialize();
 	}
 
 	public static void Register(Character character)
 	{
-		CharMap.c.Register(character);
+		CharMap.characters.Register(character);
 	}
 
 	public static void Register(Minion minion)
 	{
-		CharMap.m.Register(minion);
+		CharMap.minions.Register(minion);
 	}
 
 	public static void Register(Attackable guard)
 	{
-		CharMap.l.Register(guard);
+		CharMap.guards.Register(guard);
 	}
 
 	public static void Clear()
 	{
-		CharMap.c.Clear();
-		CharMap.m.Clear();
-		CharMap.l.Clear();
+		CharMap.characters.Clear();
+		CharMap.minions.Clear();
+		CharMap.guards.Clear();
 	}
 
 	public static CharMapICP<Character> GetCharacters(Coords tile)
 	{
-		return CharMap.c.GetThings(tile);
+		return CharMap.characters.GetThings(tile);
 	}
 
 	public static CharMapICP<Minion> GetMinions(Coords tile)
 	{
-		return CharMap.m.GetThings(tile);
+		return CharMap.minions.GetThings(tile);
 	}
 
 	public static CharMapICP<Attackable> GetGuards(Coords tile)
 	{
-		return CharMap.l.GetThings(tile);
+		return CharMap.guards.GetThings(tile);
 	}
 
 	public static bool IsEmptyCharacters(Coords tile)
 	{
-		return CharMap.c.IsEmpty(tile);
+		return CharMap.characters.IsEmpty(tile);
 	}
 
 	public static bool IsEmptyMinions(Coords tile)
 	{
-		return CharMap.m.IsEmpty(tile);
+		return CharMap.minions.IsEmpty(tile);
 	}
 
 	public static bool IsEmptyGuards(Coords tile)
 	{
-		return CharMap.l.IsEmpty(tile);
+		return CharMap.guards.IsEmpty(tile);
 	}
 
 	private void FixedUpdate()

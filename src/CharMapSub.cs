@@ -2,7 +2,6 @@ public class CharMapSub<T> where T : class, Center, new()
 {
 	/// <summary>
 	/// At most 4 units per tile. Further registrations on a full tile are dropped without notice.
-	/// The literal 4 below must match this value.
 	/// </summary>
 	private const int maxPerTile = 4;
 
@@ -16,13 +15,13 @@ public class CharMapSub<T> where T : class, Center, new()
 	/// </summary>
 	public void Initialize()
 	{
-		int num = Castle.countTiles;
-		this.chars = new T[num * 4];
-		this.icps = new CharMapICP<T>[num];
-		for (int i = 0; i < num; i++)
+		int countTiles = Castle.countTiles;
+		this.chars = new T[countTiles * maxPerTile];
+		this.icps = new CharMapICP<T>[countTiles];
+		for (int i = 0; i < countTiles; i++)
 		{
 			CharMapICP<T> charMapICP = default(CharMapICP<T>);
-			charMapICP.index = i * 4;
+			charMapICP.index = i * maxPerTile;
 			charMapICP.mapSub = this;
 			this.icps[i] = charMapICP;
 		}
@@ -36,9 +35,9 @@ public class CharMapSub<T> where T : class, Center, new()
 			int index = Castle.GetIndex(coords);
 			// The struct is copied out and written back, otherwise the count change would be lost.
 			CharMapICP<T> charMapICP = this.icps[index];
-			if (charMapICP.count < 4)
+			if (charMapICP.count < maxPerTile)
 			{
-				this.chars[index * 4 + charMapICP.count] = character;
+				this.chars[index * maxPerTile + charMapICP.count] = character;
 				charMapICP.count++;
 				this.icps[index] = charMapICP;
 			}
@@ -63,11 +62,11 @@ public class CharMapSub<T> where T : class, Center, new()
 	public CharMapICP<T> GetThings(Coords tile)
 	{
 		// No bounds check here, unlike Register. The tile must be in bounds.
-		return this.icps[(int)Castle.GetIndex(tile)];
+		return this.icps[Castle.GetIndex(tile)];
 	}
 
 	public bool IsEmpty(Coords tile)
 	{
-		return this.icps[(int)Castle.GetIndex(tile)].count == 0;
+		return this.icps[Castle.GetIndex(tile)].count == 0;
 	}
 }
