@@ -685,7 +685,7 @@ public class Castle : MonoBehaviour
             for (int x = 0; x < spaces; x++)
             {
                 Construct construct = GetConstruct(new Coords(x, newSolid), VerticalPlacement.ceiling);
-                if (construct && construct.gameObject.layer == 17)
+                if (construct && construct.gameObject.layer == Layers.chandelier)
                 {
                     Game.Explosion(construct.center);
                     Destroy(construct.gameObject);

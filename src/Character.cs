@@ -1970,7 +1970,7 @@ public class Character : MonoBehaviour, Center
 		stateInternal = State.run;
 		anims[die].enabled = false;
 		anims[die].weight = 0;
-		gameObject.layer = 10;
+		gameObject.layer = Layers.enemy;
 		GetComponent<Collider>().isTrigger = true;
 		spreader.mobile = true;
 	}
@@ -2015,7 +2015,7 @@ public class Character : MonoBehaviour, Center
 		}
 
 		// Disable collider.
-		gameObject.layer = ceilingdie;
+		gameObject.layer = Layers.castleOnly;
 		GetComponent<Collider>().isTrigger = type == Type.Ninja ? true : false;
 	}
 
@@ -2485,7 +2485,7 @@ public class Character : MonoBehaviour, Center
 		while(!seenTrap && (coords.x >= Castle.GetFloorStart (coords.y) && coords.x <= Castle.GetFloorEnd (coords.y)) &&
 		      Castle.GetSection (coords) == section) {
 			Construct ctrct = Castle.GetConstruct (coords);
-			if (ctrct && ctrct.gameObject.layer == ceilinghit &&
+			if (ctrct && ctrct.gameObject.layer == Layers.trap &&
 			    CanAttack (ctrct) &&
 			    FindAttackPath (coords)) {
 				int dist = Mathf.Abs (coords.x - Castle.GetCoords (center).x);

@@ -37,15 +37,15 @@ public class Grenade : MonoBehaviour {
             Construct wall = Castle.GetConstruct(coords, VerticalPlacement.wall);
             Construct ceiling = Castle.GetConstruct(coords, VerticalPlacement.ceiling);
 
-            if (floor && floor.gameObject.layer == 13) {
+            if (floor && floor.gameObject.layer == Layers.trap) {
                 floor.GetComponent<Attackable>().Destroy();
                 floor.Remove();
             }
-            if (wall && wall.gameObject.layer == 13 && wall != floor) {
+            if (wall && wall.gameObject.layer == Layers.trap && wall != floor) {
                 wall.GetComponent<Attackable>().Destroy();
                 wall.Remove();
             }
-            if (ceiling && ceiling.gameObject.layer == 13 && ceiling != floor && ceiling != wall) {
+            if (ceiling && ceiling.gameObject.layer == Layers.trap && ceiling != floor && ceiling != wall) {
                 ceiling.GetComponent<Attackable>().Destroy();
                 ceiling.Remove();
             }
