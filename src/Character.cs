@@ -601,7 +601,7 @@ public class Character : MonoBehaviour, Center
 						Jive.PlayAnimation(anims, cpr);
 					}
 					else if (value == State.jet) {
-						anims[climb].time = 0;
+						anims[jet].time = 0;
 						Jive.PlayAnimation(anims, jet);
 						NewDirective ();
 					}
@@ -1678,7 +1678,7 @@ public class Character : MonoBehaviour, Center
 			break;
 		case State.jet:
 			Jive.Halt (rigidbody, accel);
-			if (Jive.IsFinished (anims[climb])) {
+			if (Jive.IsFinished (anims[jet])) {
 				state = State.jetHold;
 			}
 			break;
@@ -1786,7 +1786,7 @@ public class Character : MonoBehaviour, Center
 				if(type == Type.Ninja) {
 					if(onCeiling) {
 						// Ceilingcrawl slot.
-						Jive.PlayAnimation (anims, run + 9);
+						Jive.PlayAnimation (anims, ceilingcrawl);
 					}
 					else if(state != State.jumpLadder) {
 						Jive.PlayAnimation (anims, run);
@@ -2559,8 +2559,8 @@ public class Character : MonoBehaviour, Center
 		// Swaps slots 2 and 10, so the attack slot holds either the dismantle or the fight clip.
 		// The mode is read from the clip's name.
 		if(toTrap != adventureManIsAttackingTrap) {
-			AnimationState dismantleAnimation = anims[2];
-			anims[2] = anims[dismantle];
+			AnimationState dismantleAnimation = anims[attack];
+			anims[attack] = anims[dismantle];
 			anims[dismantle] = dismantleAnimation;
 			anims[dismantle].weight = 0;
 		}
@@ -2578,9 +2578,9 @@ public class Character : MonoBehaviour, Center
 		// indices play either the up or the lateral set.
 		if(toUp != sexyKnightIsJumpUp) {
 			AnimationState a = anims[jump];
-			anims[jump] = anims[climb];
-			anims[climb] = a;
-			anims[climb].weight = 0;
+			anims[jump] = anims[jumpAlt];
+			anims[jumpAlt] = a;
+			anims[jumpAlt].weight = 0;
 
 			AnimationState b = anims[jumpHold];
 			anims[jumpHold] = anims[jumpHoldAlt];

@@ -62,7 +62,7 @@ public class Troll : MonoBehaviour
          // fresh delay.
          if (timer <= 0.0f)
             animation.Play("idleB");
-         if (Jive.IsFinished(anims[1])) {
+         if (Jive.IsFinished(anims[idleB])) {
             animation.Play("idleA");
             timer = Random.Range(clapDelayMin, clapDelayMax);
          }
