@@ -861,7 +861,7 @@ public class Game : MonoBehaviour
                 {
                     // The siege tower starts once, a fixed time before the active spawn controller
                     // is due to spawn.
-                    if (!this.siegeStarted && this.sceneMeta.GetActiveController(stageNight).TimeToSpawningLessThan(5.836167f))
+                    if (!this.siegeStarted && this.sceneMeta.GetActiveController(stageNight).TimeToSpawningLessThan(SiegeTower.hitDelay))
                     {
                         this.siegeTower.Go();
                         this.siegeStarted = true;
