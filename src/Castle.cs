@@ -407,10 +407,10 @@ public class Castle : MonoBehaviour
     /// </summary>
     public void FlipEmpty(Coords coords) // hack for dungeon fireplace
     {
-        if (((byte)GetTile(coords + new Coords(-1, 0)) != (byte)Tile.Empty && 
-             (byte)GetTile(coords + new Coords(1, 0)) != (byte)Tile.Empty) || 
-            ((byte)GetTile(coords + new Coords(-1, 0)) == (byte)Tile.Empty && 
-             (byte)GetTile(coords + new Coords(1, 0)) == (byte)Tile.Empty))
+        if ((GetTile(coords + new Coords(-1, 0)) != Tile.Empty && 
+             GetTile(coords + new Coords(1, 0)) != Tile.Empty) || 
+            (GetTile(coords + new Coords(-1, 0)) == Tile.Empty && 
+             GetTile(coords + new Coords(1, 0)) == Tile.Empty))
             return;
         int index = GetIndex(coords);
         int tilep = tilesp[index];

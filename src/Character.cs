@@ -2449,13 +2449,13 @@ public class Character : MonoBehaviour, Center
 	// necessarily.
 	bool FindAttackPath(Coords to) {
 		Coords from = Castle.GetCoords (transform.position);
-		int dir = (int)Mathf.Sign ((float)(to.x - from.x));
+		int dir = (int)Mathf.Sign (to.x - from.x);
 		bool lastGap = false;
 		
 		Coords coords = from;
 		// Two consecutive gap tiles block the path. A Superhero ignores this, and ranged heroes
 		// pass if the target is within 3 tiles of the last tile before the gaps.
-		while(Mathf.Sign ((float)(to.x - coords.x)) != -dir) {
+		while(Mathf.Sign (to.x - coords.x) != -dir) {
 			Tile currentTile = Castle.GetTile(coords);
 			if(currentTile == Tile.Gap) {
 				if (!lastGap) {

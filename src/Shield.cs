@@ -96,7 +96,7 @@ public class Shield : MonoBehaviour
 	{
 		get{
 			// Held means parented; a knocked-off shield has its parent cleared.
-			return (bool)transform.parent;
+			return transform.parent;
 		}
 	}
 	
@@ -111,7 +111,7 @@ public class Shield : MonoBehaviour
 	{
 		// Only a Character holder receives the shield stacked on this one; other holders lose it.
 		Character holderCharacter = holder.GetComponent<Character>();
-		if((bool)holderCharacter)
+		if(holderCharacter)
 		{
 			Attackable shield = GetComponent<Attackable>().shield;
 			if(shield)
