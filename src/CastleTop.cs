@@ -189,9 +189,9 @@ public class CastleTop : MonoBehaviour
 
     public void ClearBottom()
     {
-        Transform x = transform.Find("BottomFill");
+        Transform bottomFill = transform.Find("BottomFill");
         // The piece may have no BottomFill child; then nothing is cleared.
-        if (x)
-            x.GetComponent<BottomFill>().Clear();
+        if (bottomFill)
+            bottomFill.GetComponent<BottomFill>().Clear();
     }
 }

@@ -48,7 +48,7 @@ public class Evilstein : MonoBehaviour
 	public Animation deskGlow;
 	public GameObject redFlash;
 
-	int i(State state) { return (int)state; }
+	int Index(State state) { return (int)state; }
 
 	void InitSub(Animation animation, AnimationState[] anims)
 	{

@@ -216,17 +216,17 @@ public class SpawnController : MonoBehaviour {
 					}
 
 					// Now spawn from it
-					Character.Type pt = (CharProtos.GetProtoType(type).type);
-					Transform t = Instantiate(CharProtos.GetProto(type).transform) as Transform;
-					Character ch = t.GetComponent<Character>();
-					CharProtos.GetProtoType(type).type = pt;
+					Character.Type protoType = (CharProtos.GetProtoType(type).type);
+					Transform spawned = Instantiate(CharProtos.GetProto(type).transform) as Transform;
+					Character ch = spawned.GetComponent<Character>();
+					CharProtos.GetProtoType(type).type = protoType;
 
 					if(Game.down)
 					{
 						Coords c = window.GetOrigin();
 						// Drilled-in enemies start off-screen at column -3 or 13 on the window's
 						// floor.
-						t.position = Castle.GetFloorCenter(new Coords(left ? -3 : 13, c.y));
+						spawned.position = Castle.GetFloorCenter(new Coords(left ? -3 : 13, c.y));
 						ch.Go();
 					}
 					else
@@ -238,28 +238,28 @@ public class SpawnController : MonoBehaviour {
 			}
 			case(SpawnerLoc.Door):
 			{
-				Character.Type t2 = (CharProtos.GetProtoType(type).type);
-				Transform t3 = Instantiate(CharProtos.GetProto(type).transform) as Transform;
-				CharProtos.GetProtoType(type).type = t2;
+				Character.Type protoType = (CharProtos.GetProtoType(type).type);
+				Transform spawned = Instantiate(CharProtos.GetProto(type).transform) as Transform;
+				CharProtos.GetProtoType(type).type = protoType;
 
-				t3.position = Castle.GetFloorCenter(new Coords(-3, Game.down ? Castle.floors : 0));
-				t3.GetComponent<Character>().Go();
+				spawned.position = Castle.GetFloorCenter(new Coords(-3, Game.down ? Castle.floors : 0));
+				spawned.GetComponent<Character>().Go();
 
 				if(nerfEnemies)
 				{
-					t3.GetComponent<Attackable>().health = nerfedHealth;
-					t3.GetComponent<Attackable>().healthNow = nerfedHealth;
+					spawned.GetComponent<Attackable>().health = nerfedHealth;
+					spawned.GetComponent<Attackable>().healthNow = nerfedHealth;
 				}
 				break;
 			}
 			default:
 			{
 				Coords coords = Castle.ladderCoordsVacation[(loc == SpawnerLoc.LadderLeft) ? 0 : 1];
-				Character.Type t2 = (CharProtos.GetProtoType(type).type);
-				Transform t3 = Instantiate(CharProtos.GetProto(type).transform) as Transform;
-				CharProtos.GetProtoType(type).type = t2;
-				t3.position = Castle.GetFloorCenter(coords) + Castle.ladderVacationOffset;
-				Character ch = t3.GetComponent<Character>();
+				Character.Type protoType = (CharProtos.GetProtoType(type).type);
+				Transform spawned = Instantiate(CharProtos.GetProto(type).transform) as Transform;
+				CharProtos.GetProtoType(type).type = protoType;
+				spawned.position = Castle.GetFloorCenter(coords) + Castle.ladderVacationOffset;
+				Character ch = spawned.GetComponent<Character>();
 				
 				ch.NewDirective();
 				
@@ -283,7 +283,7 @@ public class SpawnController : MonoBehaviour {
 				}
 				else
 				{
-					t3.GetComponent<Character>().state = Character.State.climb;
+					spawned.GetComponent<Character>().state = Character.State.climb;
 				}
 				
 				break;
