@@ -38,7 +38,6 @@ public class Enemy : Name
     public Enemy Copy()
     {
         // A shallow copy is enough because every field is a value type or enum.
-        Enemy copy = this.MemberwiseClone() as Enemy;
-        return copy;
+        return this.MemberwiseClone() as Enemy;
     }
 }

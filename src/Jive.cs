@@ -61,14 +61,12 @@ public static class Jive
 
     public static bool IsZero(Vector3 v, float m = 0.001f)
     {
-        bool result = IsZero(v.x, m) && IsZero(v.y, m) && IsZero(v.z, m);
-        return result;
+        return IsZero(v.x, m) && IsZero(v.y, m) && IsZero(v.z, m);
     }
 
     public static bool IsZero(float f, float m = 0.001f)
     {
-        bool result = Mathf.Abs(f) < m;
-        return result;
+        return Mathf.Abs(f) < m;
     }
 
     // these guys are NOT your usual Equals methods, they're actually SAFE! D:OwO

@@ -243,8 +243,7 @@ public class Quads
 		int[] triangles = new int[6];
 		Vector2[] uv = new Vector2[4];
 		AddToMesh(vertices, triangles, uv, 0, q, o);
-		Mesh m = new Mesh { vertices = vertices, triangles = triangles, uv = uv };
-		return m;
+		return new Mesh { vertices = vertices, triangles = triangles, uv = uv };
 	} // MakeMesh()
 
 	public static Mesh MakeMesh(Quad q1, Quad q2, Vector3 o1, Vector3 o2)
@@ -255,8 +254,7 @@ public class Quads
 		Vector2[] uv = new Vector2[8];
 		AddToMesh(vertices, triangles, uv, 0, q1, o1);
 		AddToMesh(vertices, triangles, uv, 1, q2, o2);
-		Mesh m = new Mesh { vertices = vertices, triangles = triangles, uv = uv };
-		return m;
+		return new Mesh { vertices = vertices, triangles = triangles, uv = uv };
 	} // MakeMesh()
 
 } // Quads
