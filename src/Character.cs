@@ -601,7 +601,7 @@ public class Character : MonoBehaviour, Center
 						Jive.PlayAnimation(anims, cpr);
 					}
 					else if (value == State.jet) {
-						anims[climb].time = 0;
+						anims[jet].time = 0;
 						Jive.PlayAnimation(anims, jet);
 						NewDirective ();
 					}
@@ -1678,7 +1678,7 @@ public class Character : MonoBehaviour, Center
 			break;
 		case State.jet:
 			Jive.Halt (rigidbody, accel);
-			if (Jive.IsFinished (anims[climb])) {
+			if (Jive.IsFinished (anims[jet])) {
 				state = State.jetHold;
 			}
 			break;
@@ -1786,7 +1786,7 @@ public class Character : MonoBehaviour, Center
 				if(type == Type.Ninja) {
 					if(onCeiling) {
 						// Ceilingcrawl slot.
-						Jive.PlayAnimation (anims, run + 9);
+						Jive.PlayAnimation (anims, ceilingcrawl);
 					}
 					else if(state != State.jumpLadder) {
 						Jive.PlayAnimation (anims, run);
@@ -1970,7 +1970,7 @@ public class Character : MonoBehaviour, Center
 		stateInternal = State.run;
 		anims[die].enabled = false;
 		anims[die].weight = 0;
-		gameObject.layer = 10;
+		gameObject.layer = Layers.enemy;
 		GetComponent<Collider>().isTrigger = true;
 		spreader.mobile = true;
 	}
@@ -2015,7 +2015,7 @@ public class Character : MonoBehaviour, Center
 		}
 
 		// Disable collider.
-		gameObject.layer = ceilingdie;
+		gameObject.layer = Layers.castleOnly;
 		GetComponent<Collider>().isTrigger = type == Type.Ninja ? true : false;
 	}
 
@@ -2449,13 +2449,13 @@ public class Character : MonoBehaviour, Center
 	// necessarily.
 	bool FindAttackPath(Coords to) {
 		Coords from = Castle.GetCoords (transform.position);
-		int dir = (int)Mathf.Sign ((float)(to.x - from.x));
+		int dir = (int)Mathf.Sign (to.x - from.x);
 		bool lastGap = false;
 		
 		Coords coords = from;
 		// Two consecutive gap tiles block the path. A Superhero ignores this, and ranged heroes
 		// pass if the target is within 3 tiles of the last tile before the gaps.
-		while(Mathf.Sign ((float)(to.x - coords.x)) != -dir) {
+		while(Mathf.Sign (to.x - coords.x) != -dir) {
 			Tile currentTile = Castle.GetTile(coords);
 			if(currentTile == Tile.Gap) {
 				if (!lastGap) {
@@ -2485,7 +2485,7 @@ public class Character : MonoBehaviour, Center
 		while(!seenTrap && (coords.x >= Castle.GetFloorStart (coords.y) && coords.x <= Castle.GetFloorEnd (coords.y)) &&
 		      Castle.GetSection (coords) == section) {
 			Construct ctrct = Castle.GetConstruct (coords);
-			if (ctrct && ctrct.gameObject.layer == ceilinghit &&
+			if (ctrct && ctrct.gameObject.layer == Layers.trap &&
 			    CanAttack (ctrct) &&
 			    FindAttackPath (coords)) {
 				int dist = Mathf.Abs (coords.x - Castle.GetCoords (center).x);
@@ -2559,8 +2559,8 @@ public class Character : MonoBehaviour, Center
 		// Swaps slots 2 and 10, so the attack slot holds either the dismantle or the fight clip.
 		// The mode is read from the clip's name.
 		if(toTrap != adventureManIsAttackingTrap) {
-			AnimationState dismantleAnimation = anims[2];
-			anims[2] = anims[dismantle];
+			AnimationState dismantleAnimation = anims[attack];
+			anims[attack] = anims[dismantle];
 			anims[dismantle] = dismantleAnimation;
 			anims[dismantle].weight = 0;
 		}
@@ -2578,9 +2578,9 @@ public class Character : MonoBehaviour, Center
 		// indices play either the up or the lateral set.
 		if(toUp != sexyKnightIsJumpUp) {
 			AnimationState a = anims[jump];
-			anims[jump] = anims[climb];
-			anims[climb] = a;
-			anims[climb].weight = 0;
+			anims[jump] = anims[jumpAlt];
+			anims[jumpAlt] = a;
+			anims[jumpAlt].weight = 0;
 
 			AnimationState b = anims[jumpHold];
 			anims[jumpHold] = anims[jumpHoldAlt];
