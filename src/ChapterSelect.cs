@@ -138,8 +138,8 @@ public class ChapterSelect : MonoBehaviour
 			{
 				// Until the finger moves more than maxMoveForTap world units, the press still
 				// counts as a tap, so x does not follow the finger.
-				float num = Mathf.Abs(this.cam.ScreenToWorldPoint(new Vector3(this.xAncTouch, 0f, 0f)).x - this.cam.ScreenToWorldPoint(TouchCollector.lastTouchPosition).x);
-				if (num > this.maxMoveForTap)
+				float dragDistance = Mathf.Abs(this.cam.ScreenToWorldPoint(new Vector3(this.xAncTouch, 0f, 0f)).x - this.cam.ScreenToWorldPoint(TouchCollector.lastTouchPosition).x);
+				if (dragDistance > this.maxMoveForTap)
 				{
 					ChapterSelect.Drag();
 					this.canTap = false;
@@ -156,13 +156,13 @@ public class ChapterSelect : MonoBehaviour
 		}
 		else
 		{
-			float num2 = this.dt;
+			float dtOld = this.dt;
 			this.dt += Time.deltaTime;
 			if (this.dt > this.dtEnd)
 			{
 				// Fires only on the frame the glide crosses dtEnd. It needs a real drag (canTap
 				// false) or a programmatic move, so a plain tap never plays the settle effect.
-				if (num2 <= this.dtEnd && (!this.canTap || this.movedByTap))
+				if (dtOld <= this.dtEnd && (!this.canTap || this.movedByTap))
 				{
 					int settle = (int)(this.x / this.length * (float)this.icons.Length);
 					this.OnSettle(settle);
@@ -180,17 +180,17 @@ public class ChapterSelect : MonoBehaviour
 		}
 		this.x = this.Clamp(this.x);
 		this.xOld = this.x;
-		float num3 = this.x / this.length * (float)this.icons.Length;
+		float slot = this.x / this.length * (float)this.icons.Length;
 		// Truncation picks the slot under x. With slot width 2, x = 3.9 gives focus 1.
-		this.focus = (int)num3;
+		this.focus = (int)slot;
 		for (int i = 0; i < this.icons.Length; i++)
 		{
-			Transform transform = this.icons[i];
-			Vector3 position = transform.position;
+			Transform icon = this.icons[i];
+			Vector3 position = icon.position;
 			// Icon i sits i slots to the right, shifted left by x. The half slot centers the
 			// focused icon at xOffset.
 			position.x = this.xOffset + (float)i * this.sizeIcon - (this.x + this.sizeIcon * 0.5f);
-			transform.position = position;
+			icon.position = position;
 		}
 		if (ChapterSelect.chapter == 3 && this.focus == 1 && this.focusOld == 0)
 		{
@@ -204,10 +204,10 @@ public class ChapterSelect : MonoBehaviour
 				animation.Play("idle");
 			}
 		}
-		bool activeSelf = ChapterSelect.selector.stageSelectGroup.activeSelf;
+		bool stageSelectOpen = ChapterSelect.selector.stageSelectGroup.activeSelf;
 		// Slot 4 is the last icon, so the arrows assume exactly 5 icons.
-		this.lArrow.alpha = ((activeSelf || this.focus == 0) ? ChapterSelect.arrowDisabledAlpha : 1f);
-		this.rArrow.alpha = ((activeSelf || this.focus == 4) ? ChapterSelect.arrowDisabledAlpha : 1f);
+		this.lArrow.alpha = ((stageSelectOpen || this.focus == 0) ? ChapterSelect.arrowDisabledAlpha : 1f);
+		this.rArrow.alpha = ((stageSelectOpen || this.focus == 4) ? ChapterSelect.arrowDisabledAlpha : 1f);
 		// Each slot shows the "new" badge for its own chapter and not-played markers for its
 		// neighbours. The numbers passed to hasPlayedChapter follow that method's own numbering,
 		// not the slot index.
@@ -325,7 +325,7 @@ public class ChapterSelect : MonoBehaviour
 			}
 			this.rArrowChapterNotPlayed.SetActive(false);
 		}
-		if (activeSelf)
+		if (stageSelectOpen)
 		{
 			this.lArrow.alpha = 0f;
 			this.rArrow.alpha = 0f;
@@ -336,11 +336,11 @@ public class ChapterSelect : MonoBehaviour
 		// screen, and an unlocked one is hidden.
 		for (int j = 0; j < 4; j++)
 		{
-			int num4 = j + 1;
-			if (SceneMeta.ChapterLocked(num4))
+			int chapterIndex = j + 1;
+			if (SceneMeta.ChapterLocked(chapterIndex))
 			{
 				Vector3 localPosition = this.chains[j].localPosition;
-				localPosition.x = Jive.WorldToPanelX(this.FocusCenter(ChapterSelect.focusAtChapter[num4]) - this.x);
+				localPosition.x = Jive.WorldToPanelX(this.FocusCenter(ChapterSelect.focusAtChapter[chapterIndex]) - this.x);
 				this.chains[j].localPosition = localPosition;
 			}
 			else
@@ -439,33 +439,33 @@ public class ChapterSelect : MonoBehaviour
 	{
 		// Maps a chapter number to its carousel slot, the same as focusAtChapter. Unknown values
 		// fall back to slot 1.
-		int num = -1;
+		int slot = -1;
 
 		if (focusTo == 0)
 		{
-			num = 1;
+			slot = 1;
 		}
 		if (focusTo == 1)
 		{
-			num = 2;
+			slot = 2;
 		}
 		if (focusTo == 2)
 		{
-			num = 3;
+			slot = 3;
 		}
 		if (focusTo == 3)
 		{
-			num = 0;
+			slot = 0;
 		}
 		if (focusTo == 4)
 		{
-			num = 4;
+			slot = 4;
 		}
-		if (num == -1)
+		if (slot == -1)
 		{
-			num = 1;
+			slot = 1;
 		}
-		focusTo = num;
+		focusTo = slot;
 		this.xTarg = this.FocusCenter(focusTo);
 		this.vel = 0f;
 		this.vel0 = 0f;
@@ -486,10 +486,10 @@ public class ChapterSelect : MonoBehaviour
 	private void Focus(int focusTo)
 	{
 		this.xTarg = this.FocusCenter(focusTo);
-		float num = this.xTarg - this.x;
+		float distance = this.xTarg - this.x;
 		// Starting speed that brings the carousel to rest exactly at xTarg under deceleration
 		// accel: v = sqrt(2*a*d). With a = 8 and d = 4, v = 8 and dtEnd = 1.
-		this.vel = Mathf.Sign(num) * Mathf.Sqrt(2f * this.accel * Mathf.Abs(num));
+		this.vel = Mathf.Sign(distance) * Mathf.Sqrt(2f * this.accel * Mathf.Abs(distance));
 		this.vel0 = this.vel;
 		this.dtEnd = Mathf.Abs(this.vel) / this.accel;
 		this.dt = 0f;
@@ -499,9 +499,9 @@ public class ChapterSelect : MonoBehaviour
 	public static void FocusChange(int delta)
 	{
 		ChapterSelect.selector.movedByTap = true;
-		int num = Mathf.Clamp(ChapterSelect.selector.focus + delta, 0, ChapterSelect.selector.icons.Length - 1);
-		ChapterSelect.selector.Focus(num);
-		ChapterSelect.selector.chapterSelectGroup.OnShift(num);
+		int focusTo = Mathf.Clamp(ChapterSelect.selector.focus + delta, 0, ChapterSelect.selector.icons.Length - 1);
+		ChapterSelect.selector.Focus(focusTo);
+		ChapterSelect.selector.chapterSelectGroup.OnShift(focusTo);
 	}
 
 	public static void Drag()
@@ -525,15 +525,15 @@ public class ChapterSelect : MonoBehaviour
 		this.dt = 0f;
 		// Predicts where the fling would stop, x + v*|v|/(2a), and snaps to that slot.
 		float pos = this.Clamp(this.x + Mathf.Sign(this.vel) * this.vel * this.vel / (2f * this.accel));
-		int num = this.GetFocus(pos);
+		int focusTo = this.GetFocus(pos);
 		// A real flick that would stop in the same slot still advances one slot in the flick's
 		// direction.
-		if (num == this.focusStart && !Jive.IsZero(this.vel, 0.001f) && !this.canTap)
+		if (focusTo == this.focusStart && !Jive.IsZero(this.vel, 0.001f) && !this.canTap)
 		{
-			num = Mathf.Clamp(num + (int)Mathf.Sign(this.vel), 0, this.icons.Length - 1);
+			focusTo = Mathf.Clamp(focusTo + (int)Mathf.Sign(this.vel), 0, this.icons.Length - 1);
 		}
 		this.dragging = false;
-		this.Focus(num);
+		this.Focus(focusTo);
 	}
 
 	private int GetFocus(float pos)
