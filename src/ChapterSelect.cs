@@ -87,7 +87,7 @@ public class ChapterSelect : MonoBehaviour
 	{
 		get
 		{
-			return this.length / (float)this.icons.Length;
+			return this.length / this.icons.Length;
 		}
 	}
 
@@ -143,7 +143,7 @@ public class ChapterSelect : MonoBehaviour
 				{
 					ChapterSelect.Drag();
 					this.canTap = false;
-					int shift = (int)(this.x / this.length * (float)this.icons.Length);
+					int shift = (int)(this.x / this.length * this.icons.Length);
 					this.chapterSelectGroup.OnShift(shift);
 				}
 			}
@@ -164,7 +164,7 @@ public class ChapterSelect : MonoBehaviour
 				// false) or a programmatic move, so a plain tap never plays the settle effect.
 				if (dtOld <= this.dtEnd && (!this.canTap || this.movedByTap))
 				{
-					int settle = (int)(this.x / this.length * (float)this.icons.Length);
+					int settle = (int)(this.x / this.length * this.icons.Length);
 					this.OnSettle(settle);
 				}
 				this.x = this.xTarg;
@@ -180,7 +180,7 @@ public class ChapterSelect : MonoBehaviour
 		}
 		this.x = this.Clamp(this.x);
 		this.xOld = this.x;
-		float slot = this.x / this.length * (float)this.icons.Length;
+		float slot = this.x / this.length * this.icons.Length;
 		// Truncation picks the slot under x. With slot width 2, x = 3.9 gives focus 1.
 		this.focus = (int)slot;
 		for (int i = 0; i < this.icons.Length; i++)
@@ -189,7 +189,7 @@ public class ChapterSelect : MonoBehaviour
 			Vector3 position = icon.position;
 			// Icon i sits i slots to the right, shifted left by x. The half slot centers the
 			// focused icon at xOffset.
-			position.x = this.xOffset + (float)i * this.sizeIcon - (this.x + this.sizeIcon * 0.5f);
+			position.x = this.xOffset + i * this.sizeIcon - (this.x + this.sizeIcon * 0.5f);
 			icon.position = position;
 		}
 		if (ChapterSelect.chapter == 3 && this.focus == 1 && this.focusOld == 0)
@@ -405,7 +405,7 @@ public class ChapterSelect : MonoBehaviour
 	private float FocusCenter(int focus)
 	{
 		// Centre of a slot. Focus 2 with slot width 2 gives 5.
-		return ((float)focus + 0.5f) * this.sizeIcon;
+		return (focus + 0.5f) * this.sizeIcon;
 	}
 
 	public static bool IsFocused(Transform scrollIcon)
@@ -538,7 +538,7 @@ public class ChapterSelect : MonoBehaviour
 
 	private int GetFocus(float pos)
 	{
-		return (int)(pos / this.length * (float)this.icons.Length);
+		return (int)(pos / this.length * this.icons.Length);
 	}
 
 	public static ScrollIcon GetFocusedIcon()
