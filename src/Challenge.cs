@@ -691,7 +691,7 @@ public class Challenge : MonoBehaviour
             for (int x = x1; x <= x2; x++)
             {
                 Construct trap = Castle.GetConstruct(new Coords(x, y), vertP);
-                if (trap && trap != construct && trap.gameObject.layer == 13)
+                if (trap && trap != construct && trap.gameObject.layer == Layers.trap)
                 {
                     twoOrMorePerFloor = true;
                     break;
@@ -833,8 +833,7 @@ public class Challenge : MonoBehaviour
 
     public static void ReportZapper()
     {
-        // countAchievements is 26, so this increments challenge 26, "zap 20 knights".
-        challengeProg[countAchievements]++;
+        challengeProg[26]++;
     }
 
     public static void ReportBoulder() 
@@ -1085,7 +1084,7 @@ public class Challenge : MonoBehaviour
             CheckAchievementComplete(43);// achievement_D_upgradeten
         }
 
-        if (fullyUpgradedTraps == countAchievements)
+        if (fullyUpgradedTraps == 26)
         {
             challengeProg[45] = 1;
             CheckAchievementComplete(45); //achievement_D_upgradetheholeaca
@@ -1094,7 +1093,7 @@ public class Challenge : MonoBehaviour
 
     /// <summary>
     /// Counts the purchased trap types among ids 0-26. Achievement 44 fires only when that count
-    /// equals countAchievements (26).
+    /// equals 26.
     /// </summary>
     public static void ReportTrapUnlock()
     {
@@ -1106,7 +1105,7 @@ public class Challenge : MonoBehaviour
                 unlocked++;
             }
         }
-        if (unlocked == countAchievements)
+        if (unlocked == 26)
         {
             challengeProg[44] = 1;
             CheckAchievementComplete(44);

@@ -67,6 +67,6 @@ public class ChallengeDebrief : MonoBehaviour
 	void OnEnable()
 	{
 		print("CHALLENGE DEBRIEF ENABLE");
-		transform.Find("ToDoomsLabel").GetComponent<UILabel>().text = "成就 " + Challenge.countChallengeCompleteEver + "/" + 30;
+		transform.Find("ToDoomsLabel").GetComponent<UILabel>().text = "成就 " + Challenge.countChallengeCompleteEver + "/" + Challenge.countChallenges;
 	}
 }
