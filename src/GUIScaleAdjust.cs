@@ -22,9 +22,9 @@ public class GUIScaleAdjust : MonoBehaviour {
 		if (!ResolutionAdjust.isPad) {
 			foreach (Transform t in itemsToAdjust) {
 				if (t) {
-					float eps = 1.125f;
+					float factor = 1.125f;
 					Vector3 v = t.localScale;
-					t.localScale = new Vector3(v.x * eps, v.y * eps, v.z);
+					t.localScale = new Vector3(v.x * factor, v.y * factor, v.z);
 				}
 			}
 		}
