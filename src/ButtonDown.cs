@@ -27,8 +27,8 @@ public class ButtonDown : MonoBehaviour {
 	void OnDrag() {
 		if (!active) return;		
 		RaycastHit r = new RaycastHit();
-		bool b = UICamera.Raycast(UICamera.lastTouchPosition, out r);
-		if (!b || r.collider.gameObject != gameObject) Rest();
+		bool hit = UICamera.Raycast(UICamera.lastTouchPosition, out r);
+		if (!hit || r.collider.gameObject != gameObject) Rest();
 	}
 	
 	void Rest() {
