@@ -95,12 +95,12 @@ public class Results : MonoBehaviour
 			"night " + (Game.night+1) :
 			"stage " + (Game.stage+1);
 		
-		int num = Score.now.kills;
+		int kills = Score.now.kills;
 		// Multiplier from the shekel doubler. Display values here must match what Update pays out.
 		int m = Game.shekelDoublerAdjust;
 		if (endless)
 		{
-			open.Find("HerosSlain_Label").GetComponent<UILabel>().text = "击杀英雄：" + num;
+			open.Find("HerosSlain_Label").GetComponent<UILabel>().text = "击杀英雄：" + kills;
 			open.Find("Floor_Label").GetComponent<UILabel>().text = "第 " + Score.now.floors + " 层";
 			if (won)
 			{
@@ -110,7 +110,7 @@ public class Results : MonoBehaviour
 				princessBonus.gameObject.SetActive(crowned);
 				if (crowned)
 				{
-					open.Find("LowGroupWin/PrincessBonus/PrincessBonusCount").GetComponent<UILabel>().text = "+" + 200 * m;
+					open.Find("LowGroupWin/PrincessBonus/PrincessBonusCount").GetComponent<UILabel>().text = "+" + Game.princessBonus * m;
 				}
 				Audio.Play(endlessWinClip);
 			}
@@ -119,7 +119,7 @@ public class Results : MonoBehaviour
 		}
 		else if (won)
 		{
-			open.Find("HerosSlainNumber_Label").GetComponent<UILabel>().text = "" + num;
+			open.Find("HerosSlainNumber_Label").GetComponent<UILabel>().text = "" + kills;
 			if (crowned)
 			{
 				open.Find("LowGroupWin/LowGroupWin_AnimGRP/RandomGroup").gameObject.SetActive(Jive.trapShelf.random);
@@ -223,7 +223,7 @@ public class Results : MonoBehaviour
 					if (crowned && time < endlessCrownRewardTime && 
 					    time + Time.deltaTime >= endlessCrownRewardTime)
 					{
-						Game.shekels = globalData.Encryptnum(globalData.Decryptionnum(Game.shekels) + 200 * dm);
+						Game.shekels = globalData.Encryptnum(globalData.Decryptionnum(Game.shekels) + Game.princessBonus * dm);
 					}
 				}
 				else
@@ -277,10 +277,10 @@ public class Results : MonoBehaviour
 		else
 		{
 	    	// First of all, we need to check how many fails the player has already
-	    	int wins = PlayerPrefs.GetInt("Game_Results_Failure_Count");
-	    	PlayerPrefs.SetInt("Game_Results_Failure_Count", (wins + 1));
+	    	int failures = PlayerPrefs.GetInt("Game_Results_Failure_Count");
+	    	PlayerPrefs.SetInt("Game_Results_Failure_Count", (failures + 1));
 	    	// So, depending on the amount of times, we show a different ad.
-	    	if(wins >= 3)
+	    	if(failures >= 3)
 			{
 				try
 				{	// Play Upsight CPI Ad on Three+ Failures
