@@ -47,9 +47,9 @@ public class RecaptureButton : MonoBehaviour {
 				print ("RECAPTURE GO GO GO!!!!");
 				Game.evilness = globalData.Encryptnum(globalData.Decryptionnum(Game.evilness)-cost);
 				Persistent.Save();
-				int num = PlayerPrefs.GetInt("Game_Recapture_Count");
-				num = num+1;
-				PlayerPrefs.SetInt("Game_Recapture_Count",num);
+				int count = PlayerPrefs.GetInt("Game_Recapture_Count");
+				count = count+1;
+				PlayerPrefs.SetInt("Game_Recapture_Count",count);
 			}
 			Enable(false);
 			usedThisNight = true;
