@@ -12,8 +12,8 @@ public class ResolutionSpecificPlacement : MonoBehaviour
 	
 	void Awake()
 	{
-		int q = ResolutionAdjust.GetScale();
+		int scale = ResolutionAdjust.GetScale();
 		// Any scale value other than 0 or 1 falls through to pos4x.
-		transform.localPosition = (q == 0)? pos1x : (q == 1)? pos2x : pos4x;
+		transform.localPosition = (scale == 0)? pos1x : (scale == 1)? pos2x : pos4x;
 	}
 }
