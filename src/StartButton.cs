@@ -51,14 +51,14 @@ public class StartButton : MonoBehaviour {
 			Debug.Log("GetRecord?return=" + returnString);
 			
 			int haveSelected = PlayerPrefs.GetInt("serverData");
-			Hashtable t = globalData.strToTable(returnString);
-			if (haveSelected == 0 && Convert.ToInt64(t["c"]) > SceneMeta.countCompleted)
+			Hashtable record = globalData.strToTable(returnString);
+			if (haveSelected == 0 && Convert.ToInt64(record["c"]) > SceneMeta.countCompleted)
 			{
 				PlayerPrefs.SetInt("serverData",1);
 				PlayerPrefs.Save();
 				
-				globalData.serverRecord = Convert.ToString(t["d"]);
-				string desc =  "存档进度: 关卡完成数" + Convert.ToInt64(t["c"]) + ", 金币" + Convert.ToInt64(t["g"]) + ", 魂币" + Convert.ToInt64(t["s"]);
+				globalData.serverRecord = Convert.ToString(record["d"]);
+				string desc =  "存档进度: 关卡完成数" + Convert.ToInt64(record["c"]) + ", 金币" + Convert.ToInt64(record["g"]) + ", 魂币" + Convert.ToInt64(record["s"]);
 				string header = "同步存档";
 				popup.ShowOn(PopupExtras.Show.serverData, header, desc);
 			}
