@@ -26,10 +26,10 @@ public class tk2dAnimationAdapter : MonoBehaviour
 
         foreach (Transform child in transform)
         {
-            tk2dBaseSprite temp = child.gameObject.GetComponent<tk2dBaseSprite>();
-            if (temp != null)
+            tk2dBaseSprite childSprite = child.gameObject.GetComponent<tk2dBaseSprite>();
+            if (childSprite != null)
             {
-                temp.color = colorChildren;
+                childSprite.color = colorChildren;
             }
         }
     }
