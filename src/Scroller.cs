@@ -190,7 +190,7 @@ public class Scroller : MonoBehaviour
 		this.category = c;
 		int count = this.icons.Length;
 		// E.g. 6 cards, sizeIcon 100 and margin 20 give a length of 720.
-		this.length = (float)count * (this.sizeIcon + this.margin);
+		this.length = count * (this.sizeIcon + this.margin);
 		this.focus = 0;
 		this.focusStart = 0;
 		this.focusOld = 0;
@@ -246,15 +246,15 @@ public class Scroller : MonoBehaviour
 		if (this.iconsUp != this.icons.Length)
 		{
 			this.time += Time.deltaTime;
-			if (!this.useDelayIconsUp || this.time >= 0.5f)
+			if (!this.useDelayIconsUp || this.time >= delayIconsUp)
 			{
 				if (this.useDelayIconsUp)
 				{
 					this.useDelayIconsUp = false;
 					// Subtracting the delay keeps the per-card timing counted from its end.
-					this.time -= 0.5f;
+					this.time -= delayIconsUp;
 				}
-				int iconsToShow = Mathf.Clamp((int)(this.time / 0.1f), 0, this.icons.Length);
+				int iconsToShow = Mathf.Clamp((int)(this.time / timePerIcon), 0, this.icons.Length);
 				for (int i = this.iconsUp; i < iconsToShow; i++)
 				{
 					this.icons[i].GetChild(0).animation.Play("enable");
@@ -274,7 +274,7 @@ public class Scroller : MonoBehaviour
 			{
 				// Movement is measured as a fraction of screen width; past maxMoveForTap the press
 				// becomes a drag and can no longer tap.
-				float moved = Mathf.Abs((this.xAncTouch - Touches.firstTouchPosition.x) / (float)Screen.width);
+				float moved = Mathf.Abs((this.xAncTouch - Touches.firstTouchPosition.x) / Screen.width);
 				if (moved > this.maxMoveForTap)
 				{
 					Scroller.Drag();
@@ -309,12 +309,12 @@ public class Scroller : MonoBehaviour
 		this.xOld = this.x;
 		// Position in card units, e.g. x 390 in a 720 strip of 6 cards gives 3.25, so focus is
 		// card 3.
-		float position = this.x / this.length * (float)this.icons.Length;
-		this.focus = (int)Mathf.Clamp(position, 0f, (float)(this.icons.Length - 1));
+		float position = this.x / this.length * this.icons.Length;
+		this.focus = (int)Mathf.Clamp(position, 0f, this.icons.Length - 1);
 		// The neighbor is the next card toward which the position leans past the card's middle;
 		// focusWeight peaks at the center.
-		int neighbor = (int)Mathf.Sign(position - (float)this.focus - 0.5f) + this.focus;
-		float focusWeight = 1f - Mathf.Abs(position - (float)this.focus - 0.5f);
+		int neighbor = (int)Mathf.Sign(position - this.focus - 0.5f) + this.focus;
+		float focusWeight = 1f - Mathf.Abs(position - this.focus - 0.5f);
 		// Focused and neighbor scales share the weight and interpolate between scaleIconSmall and
 		// 1.
 		float focusScale = this.scaleIconSmall + focusWeight * (1f - this.scaleIconSmall);
@@ -327,9 +327,9 @@ public class Scroller : MonoBehaviour
 			neighborOffset = this.sizeIconBig * neighborScale + this.margin;
 		}
 		firstIndex = Mathf.Clamp(firstIndex, 0, this.icons.Length - 1);
-		float focusOffset = (this.sizeIconBig * focusScale + this.margin) * (position - (float)this.focus);
+		float focusOffset = (this.sizeIconBig * focusScale + this.margin) * (position - this.focus);
 		// Cards are laid out left to right from -start so the focused point stays centered.
-		float start = (float)firstIndex * (this.sizeIcon + this.margin) + neighborOffset + focusOffset;
+		float start = firstIndex * (this.sizeIcon + this.margin) + neighborOffset + focusOffset;
 		float left = -start;
 		for (int j = 0; j < this.icons.Length; j++)
 		{
@@ -386,7 +386,7 @@ public class Scroller : MonoBehaviour
 	private float FocusCenter(int focus)
 	{
 		// Center of a card along the strip, e.g. card 2 with 100 and 20 is at 300.
-		return ((float)focus + 0.5f) * (this.sizeIcon + this.margin);
+		return (focus + 0.5f) * (this.sizeIcon + this.margin);
 	}
 
 	public static bool IsFocused(Transform scrollIcon)
@@ -453,7 +453,7 @@ public class Scroller : MonoBehaviour
 
 	private int GetFocus(float pos)
 	{
-		return (int)(pos / this.length * (float)this.icons.Length);
+		return (int)(pos / this.length * this.icons.Length);
 	}
 
 	public static ScrollIcon GetFocusedIcon()
