@@ -111,19 +111,19 @@ public class Scroller : MonoBehaviour
 
 	private void Disable(Transform[] iconsCat)
 	{
-		foreach (Transform transform in iconsCat)
+		foreach (Transform slot in iconsCat)
 		{
 			// Inactive cards are parked off-screen rather than deactivated.
-			transform.position = new Vector3(0f, -5f, 0f);
-			transform.GetChild(0).GetComponentInChildren<ScrollIcon>().Enable(false);
+			slot.position = new Vector3(0f, -5f, 0f);
+			slot.GetChild(0).GetComponentInChildren<ScrollIcon>().Enable(false);
 		}
 	}
 
 	private void InitializeIcons(Transform[] icons)
 	{
-		foreach (Transform transform in icons)
+		foreach (Transform slot in icons)
 		{
-			Transform child = transform.GetChild(0);
+			Transform child = slot.GetChild(0);
 			// Cards start at zero scale and grow in through the "enable" clip.
 			child.localScale = new Vector3(0f, 0f, 1f);
 			child.gameObject.AddComponent<Animation>();
@@ -147,9 +147,9 @@ public class Scroller : MonoBehaviour
 	{
 		if (Scroller.scroller != null)
 		{
-			foreach (Transform transform in Scroller.scroller.icons)
+			foreach (Transform slot in Scroller.scroller.icons)
 			{
-				transform.GetChild(0).GetComponentInChildren<ScrollIcon>().Refresh();
+				slot.GetChild(0).GetComponentInChildren<ScrollIcon>().Refresh();
 			}
 		}
 		if (Jive.trapShelf != null)
@@ -206,9 +206,9 @@ public class Scroller : MonoBehaviour
 		this.vel0 = 0f;
 		this.iconsUp = 0;
 		this.time = 0f;
-		foreach (Transform transform in this.icons)
+		foreach (Transform slot in this.icons)
 		{
-			Transform child = transform.GetChild(0);
+			Transform child = slot.GetChild(0);
 			child.animation.Stop();
 			child.localScale = new Vector3(0f, 0f, 1f);
 			Transform nameChild = child.FindChild("Name");
@@ -334,24 +334,24 @@ public class Scroller : MonoBehaviour
 		for (int j = 0; j < this.icons.Length; j++)
 		{
 			float width;
-			Transform transform = this.icons[j];
+			Transform slot = this.icons[j];
 			if (j == this.focus || j == neighbor)
 			{
 				float scale = (j != this.focus) ? neighborScale : focusScale;
-				transform.localScale = new Vector3(scale, scale, scale);
+				slot.localScale = new Vector3(scale, scale, scale);
 				width = this.sizeIconBig * scale;
 			}
 			else
 			{
-				transform.localScale = new Vector3(this.scaleIconSmall, this.scaleIconSmall, this.scaleIconSmall);
+				slot.localScale = new Vector3(this.scaleIconSmall, this.scaleIconSmall, this.scaleIconSmall);
 				width = this.sizeIcon;
 			}
-			Vector3 vector = Vector3.zero;
-			vector.x = left + this.margin * 0.5f + width * 0.5f;
-			vector.y = base.transform.position.y + this.offset;
-			vector.z = -0.01f;
-			transform.position = vector;
-			left = vector.x + this.margin * 0.5f + width * 0.5f;
+			Vector3 slotPosition = Vector3.zero;
+			slotPosition.x = left + this.margin * 0.5f + width * 0.5f;
+			slotPosition.y = base.transform.position.y + this.offset;
+			slotPosition.z = -0.01f;
+			slot.position = slotPosition;
+			left = slotPosition.x + this.margin * 0.5f + width * 0.5f;
 		}
 		// On focus change the old loop stops and the new card loops; otherwise the loop starts
 		// once "enable" has finished.
