@@ -11,9 +11,9 @@ public class ScrollIcon : MonoBehaviour
 
 	private const float dimmer = 0.5f;
 
-	private static Color dimColor = new Color(0.7f, 0.7f, 0.7f, 1f);
+	private static Color dimColor = new Color(dim, dim, dim, 1f);
 
-	private static Color dimmerColor = new Color(0.5f, 0.5f, 0.5f, 1f);
+	private static Color dimmerColor = new Color(dimmer, dimmer, dimmer, 1f);
 
 	public TrapType type;
 
