@@ -101,8 +101,7 @@ public class ScrollIcon : MonoBehaviour
 		if (!this.isSkip)
 		{
 			int graphicLevel = TrapMeta.GetGraphicLevel(this.type);
-			bool hasGraphicLevel = graphicLevel != 0;
-			if (hasGraphicLevel)
+			if (graphicLevel != 0)
 			{
 				UIAtlas atlas = this.icon.atlas;
 				string spriteName = this.icon.spriteName;
