@@ -273,7 +273,7 @@ public class Tutorial : MonoBehaviour
 		next.localScale = new Vector3(localScale.x, Mathf.Abs(localScale.y) * dir == 1 ? -1 : 1, localScale.z);
 		next.gameObject.SetActive(false);
 		
-		label.lineWidth = (int)speechBubbleMaxWidth;
+		label.lineWidth = speechBubbleMaxWidth;
 		
 		Speak();
 		
@@ -305,7 +305,7 @@ public class Tutorial : MonoBehaviour
 		
 		label.pivot = UIWidget.Pivot.TopLeft;
 		label.transform.localPosition = faceSayTextPos;
-		label.lineWidth = (int)faceSayMaxWidth;
+		label.lineWidth = faceSayMaxWidth;
 		
 		Speak();
 		
@@ -1719,11 +1719,11 @@ public class Tutorial : MonoBehaviour
 	{
 		for (int j = 0; j < Castle.floors; j++)
 		{
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < Castle.spaces; i++)
 			{
 				Coords c = new Coords(i, j);
 				Construct cn = Castle.GetConstruct(c);
-				if (cn && cn.gameObject.layer == 13)
+				if (cn && cn.gameObject.layer == Layers.trap)
 				{
 					return c;
 				}
