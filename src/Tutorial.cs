@@ -416,10 +416,10 @@ public class Tutorial : MonoBehaviour
 	
 	private void PulseArrows()
 	{
-		float working = Jive.Pulse(speedPulseArrow, 0, highOffsetArrow);
+		float pulse = Jive.Pulse(speedPulseArrow, 0, highOffsetArrow);
 		
 		Vector3 pos = arrow1.localPosition;
-		pos.y = Mathf.Sign(arrow1.localScale.y) * working;
+		pos.y = Mathf.Sign(arrow1.localScale.y) * pulse;
 		arrow1.localPosition = pos;
 	}
 	
@@ -743,9 +743,9 @@ public class Tutorial : MonoBehaviour
 				"如果脑子坏掉的你改变主意想要移除一个陷阱，[hi]点击那个垃圾桶[-]。试试！");
 			garbageCan.gameObject.SetActive(true);
 			
-			Transform charm = garbageCan.transform.Find("SpriteDummy");
-			charm.gameObject.SetActive(true);
-			ShowArrow(charm.GetComponent<UIWidget>(), -1);
+			Transform spriteDummy = garbageCan.transform.Find("SpriteDummy");
+			spriteDummy.gameObject.SetActive(true);
+			ShowArrow(spriteDummy.GetComponent<UIWidget>(), -1);
 			trapShelf.GetTrap(TrapType.Spikes).locked = true;
 			break;
 		case Part.p1o8e1:
@@ -1382,8 +1382,8 @@ public class Tutorial : MonoBehaviour
 			}
 			break;
 		case Part.p3o6:
-			Transform t = powerupTray.transform.Find("BtnDoomsday");
-			ShowArrow(t.GetComponent<UIWidget>(), 1);
+			Transform doomsdayButton = powerupTray.transform.Find("BtnDoomsday");
+			ShowArrow(doomsdayButton.GetComponent<UIWidget>(), 1);
 			break;
 		case Part.p3end:
 			break;
@@ -1412,8 +1412,8 @@ public class Tutorial : MonoBehaviour
 			}
 			break;
 		case Part.p4o3:
-			Transform d = powerupTray.transform.Find("BtnMegaScream");
-			ShowArrow(d.GetComponent<UIWidget>(), 1);
+			Transform megaScreamButton = powerupTray.transform.Find("BtnMegaScream");
+			ShowArrow(megaScreamButton.GetComponent<UIWidget>(), 1);
 			break;
 		case Part.p4end:
 			break;
