@@ -273,7 +273,7 @@ public class Tutorial : MonoBehaviour
 		next.localScale = new Vector3(localScale.x, Mathf.Abs(localScale.y) * dir == 1 ? -1 : 1, localScale.z);
 		next.gameObject.SetActive(false);
 		
-		label.lineWidth = (int)speechBubbleMaxWidth;
+		label.lineWidth = speechBubbleMaxWidth;
 		
 		Speak();
 		
@@ -305,7 +305,7 @@ public class Tutorial : MonoBehaviour
 		
 		label.pivot = UIWidget.Pivot.TopLeft;
 		label.transform.localPosition = faceSayTextPos;
-		label.lineWidth = (int)faceSayMaxWidth;
+		label.lineWidth = faceSayMaxWidth;
 		
 		Speak();
 		
@@ -416,10 +416,10 @@ public class Tutorial : MonoBehaviour
 	
 	private void PulseArrows()
 	{
-		float working = Jive.Pulse(speedPulseArrow, 0, highOffsetArrow);
+		float pulse = Jive.Pulse(speedPulseArrow, 0, highOffsetArrow);
 		
 		Vector3 pos = arrow1.localPosition;
-		pos.y = Mathf.Sign(arrow1.localScale.y) * working;
+		pos.y = Mathf.Sign(arrow1.localScale.y) * pulse;
 		arrow1.localPosition = pos;
 	}
 	
@@ -743,9 +743,9 @@ public class Tutorial : MonoBehaviour
 				"如果脑子坏掉的你改变主意想要移除一个陷阱，[hi]点击那个垃圾桶[-]。试试！");
 			garbageCan.gameObject.SetActive(true);
 			
-			Transform charm = garbageCan.transform.Find("SpriteDummy");
-			charm.gameObject.SetActive(true);
-			ShowArrow(charm.GetComponent<UIWidget>(), -1);
+			Transform spriteDummy = garbageCan.transform.Find("SpriteDummy");
+			spriteDummy.gameObject.SetActive(true);
+			ShowArrow(spriteDummy.GetComponent<UIWidget>(), -1);
 			trapShelf.GetTrap(TrapType.Spikes).locked = true;
 			break;
 		case Part.p1o8e1:
@@ -1382,8 +1382,8 @@ public class Tutorial : MonoBehaviour
 			}
 			break;
 		case Part.p3o6:
-			Transform t = powerupTray.transform.Find("BtnDoomsday");
-			ShowArrow(t.GetComponent<UIWidget>(), 1);
+			Transform doomsdayButton = powerupTray.transform.Find("BtnDoomsday");
+			ShowArrow(doomsdayButton.GetComponent<UIWidget>(), 1);
 			break;
 		case Part.p3end:
 			break;
@@ -1412,8 +1412,8 @@ public class Tutorial : MonoBehaviour
 			}
 			break;
 		case Part.p4o3:
-			Transform d = powerupTray.transform.Find("BtnMegaScream");
-			ShowArrow(d.GetComponent<UIWidget>(), 1);
+			Transform megaScreamButton = powerupTray.transform.Find("BtnMegaScream");
+			ShowArrow(megaScreamButton.GetComponent<UIWidget>(), 1);
 			break;
 		case Part.p4end:
 			break;
@@ -1719,11 +1719,11 @@ public class Tutorial : MonoBehaviour
 	{
 		for (int j = 0; j < Castle.floors; j++)
 		{
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < Castle.spaces; i++)
 			{
 				Coords c = new Coords(i, j);
 				Construct cn = Castle.GetConstruct(c);
-				if (cn && cn.gameObject.layer == 13)
+				if (cn && cn.gameObject.layer == Layers.trap)
 				{
 					return c;
 				}
