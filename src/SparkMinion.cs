@@ -345,7 +345,6 @@ public class SparkMinion : MonoBehaviour
 
 		SpacePart p = new SpacePart();
 		p.origin = new Vector3(xStart, y1, z);
-		// Here the locals xStart and xEnd hold the start and end x coordinates.
 		p.dest = new Vector3(xEnd, y2, z);
 		// Quarter circle of the given radius: 0.65 × π / 2 ≈ 1.0210.
 		p.length = arcLength;
